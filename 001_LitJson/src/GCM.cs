@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// This is a placeholder class for GCM Notification.
+/// </summary>
+public class GCM {
+
+}

@@ -1,0 +1,50 @@
+using UnityEngine;
+using System;
+using Boo.Lang.Runtime;
+
+[Serializable]
+public class IconData
+{
+	private SelectIconManager _selectIconManager;
+
+	public UIButton btnMainIcon;
+
+	public Vector3 mainPos;
+
+	public int[] masterIds;
+
+	public Vector3[] subPos;
+
+	private int[] _buyCost;
+
+	public IconData()
+	{
+		masterIds = new int[6];
+	}
+
+	public virtual void setSelectIconManager(SelectIconManager inSelectIconManager)
+	{
+		_selectIconManager = inSelectIconManager;
+	}
+
+	/// <summary>
+	/// The cost array is created on first use, sized to masterIds, so index must be below
+	/// masterIds.Length.
+	/// </summary>
+	public virtual void setCost(int index, int inCost)
+	{
+		if (RuntimeServices.op_Equality(_buyCost, null))
+		{
+			_buyCost = new int[masterIds.Length];
+		}
+		_buyCost[index] = inCost;
+	}
+
+	/// <summary>
+	/// Throws if setCost has never been called.
+	/// </summary>
+	public virtual int getCost(int index)
+	{
+		return _buyCost[index];
+	}
+}
