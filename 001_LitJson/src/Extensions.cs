@@ -50,6 +50,10 @@ public static class Extensions {
 		transform.localPosition = pos;
 	}
 	
+	//Vector3の値を差し替えたコピー
+	public static Vector3 SetX(this Vector3 v, float x) { v.x = x; return v; }
+	public static Vector3 SetZ(this Vector3 v, float z) { v.z = z; return v; }
+	
 	//スケールのセット
 	public static void SetScaleX(this Transform transform, float x) {
 		Vector3 pos = new Vector3(x, transform.localScale.y, transform.localScale.z);

@@ -19,7 +19,8 @@ public class FacebookController : MonoBehaviour
     {
         MAP,
         CHALLENGE,
-        NONE
+        NONE,
+        LARGE = MAP, MALL = CHALLENGE, STANDARD = NONE
     }
 
     /// <summary>

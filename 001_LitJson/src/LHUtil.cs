@@ -59,6 +59,10 @@ public class LHUtil : MonoBehaviour
 	
 	public static string GetFQDN ()
 	{
+		// The server this machine runs in its place, when the setting names one.
+		string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+		if(!string.IsNullOrEmpty(server))
+			return server;
 		
 		if(LHUtil.IsSmartPhone())
 		{

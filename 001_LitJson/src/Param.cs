@@ -15,6 +15,8 @@ public class Param
 		STOCK,
 		SELL,
 		GOAL,
+		ATK_DELAY,
+		HEAL_WAIT,
 	}
 
 	public enum Personality	//性格
@@ -26,6 +28,7 @@ public class Param
 	{
 		UNIT,
 		ENEMY,
+		PC = UNIT,
 	}
 	
 	public enum Element	//属性
@@ -61,6 +64,11 @@ public class Param
 		STRAIGHT,
 	}
 	
+	public enum SkillType
+	{
+		NONE,
+	}
+	
 	public enum MoveType
 	{
 		WALK,
@@ -75,6 +83,7 @@ public class Param
 		BOMB5,
 		HEART,
 		MAX,
+		Item_Up_Atk1 = COST, Item_Up_Atk2 = ATTACK, HEAL_UP = COST, FREEZE = ATTACK, Bomb_1 = BOMB, Bomb_2 = BOMB5, STUMP = HEART,
 	}
 	
 	public enum ItemsGPCoin
@@ -90,6 +99,7 @@ public class Param
         ITEM_BUY,
         COIN_BUY,
         STAGE_PROGRESS,
+        CLEAR_STAGE,
     }
 	
 	public enum MailCheckStatus
@@ -97,6 +107,7 @@ public class Param
 		OK,
 		ERR_EMPTY,
 		ERR_FORMAT,
+		NO_ERROR = OK, SEND_MESSAGE = OK, ERROR_EMPTY = ERR_EMPTY, NONE_TITLE_MESSAGE = ERR_EMPTY, ERROR_MAIL = ERR_FORMAT, MAIL_ADDRESS_ERROR = ERR_FORMAT,
 	}
 	
 	public enum LoginAfterProcess
@@ -114,6 +125,7 @@ public class Param
 		CODEERROR,
 		CODEGETTED,
 		COINMAX,
+		ONLY_FRAME, NO_USED = OK, SUCCESS = OK,
 		}
 
         // ボムアイテムの上限

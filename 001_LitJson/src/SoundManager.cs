@@ -60,6 +60,7 @@ public class SoundManager : MonoBehaviour
 		LOSE,
 		
 		NONE,
+		Title = MENU, MAP = MENU, CHALLENGE = MENU, CATCH_LOOP = MENU, BOSS_BACK_1 = BATTLE_INTRO, BOSS_1 = BATTLE_LOOP, BOSS_BACK_2 = BATTLE_INTRO2, BOSS_2 = BATTLE_LOOP2, RESULT = WIN, GAMEOVER = LOSE,
 	};
 	
 	public enum SE_ID {
@@ -83,7 +84,8 @@ public class SoundManager : MonoBehaviour
 		HEART,
 		BOMB,
 
-		NUM
+		NUM,
+		COUNT = COUNTUP, SUCCESS = WIN, KYOKA = LEVELUP, BombUse = BOMB
 	};
 
 	public enum VOICE_ID {

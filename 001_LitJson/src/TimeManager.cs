@@ -7,7 +7,8 @@ public class TimeManager {
         FAST = 2,
         VERY_FAST = 3,
         DEBUG = 4,
-        NUM
+        NUM,
+        OFF = STOP, Stop = STOP, MID = NORMAL
     }
     /// <summary>
     /// Indexed by the TimeScale value, so the order must match the enum.

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Param;
+using static Param;
 using System.Collections.Generic;
 using System;
 using Boo.Lang.Runtime;

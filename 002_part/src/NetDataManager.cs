@@ -210,10 +210,10 @@ public class NetDataManager : MonoBehaviour
 			// edit, but coins are updated on every successful response.
 			if(nwUpdateData.IsEdit()){ 
 				UserData.Update(nwUpdateData.getgradeUnit);
-				UserData.SetStageDatas(nwUpdateData.getStageUnlock(), nwUpdateData.getStarNum(), nwUpdateData.stage, nwUpdateData.score);
+				UserData.SetStageDatas(nwUpdateData.getStageUnlock(), nwUpdateData.getStarNum(), nwUpdateData.get_stage(), nwUpdateData.get_score());
 				nwUpdateData.SetUnitDatas();
 				UserData.SetUnitDatas(nwUpdateData.getgradeUnit, nwUpdateData.getgradeLevel);
-				UserData.pushNotify = nwUpdateData.push_flag;
+				UserData.pushNotify = nwUpdateData.get_push_flag();
 			}
 			nwUpdateData.UpdateCoin();
 		}
@@ -228,10 +228,10 @@ public class NetDataManager : MonoBehaviour
 			FaceBookData.PresentFriendID = nwRestore.getPresentFriendID();
 			// Restore replaces local data on every success, with no IsEdit check.
 			UserData.Refresh(nwRestore.getgradeUnit);
-			UserData.SetStageDatas(nwRestore.getStageUnlock(), nwRestore.getStarNum(), nwRestore.stage, nwRestore.score);
+			UserData.SetStageDatas(nwRestore.getStageUnlock(), nwRestore.getStarNum(), nwRestore.get_stage(), nwRestore.get_score());
 			nwRestore.SetUnitDatas();
 			UserData.SetUnitDatas(nwRestore.getgradeUnit, nwRestore.getgradeLevel);
-			UserData.pushNotify = nwRestore.push_flag;
+			UserData.pushNotify = nwRestore.get_push_flag();
 		}
 	}
 	
@@ -275,7 +275,7 @@ public class NetDataManager : MonoBehaviour
 			yield return StartCoroutine(nwUpdateItem.download());
 			if(NwBase.IsSuccess){ 
 				nwUpdateItem.UpdateCoin();
-				ItemManager.AddExchangeItemNum((int) inItemType, nwUpdateItem.dbValue, nwUpdateItem.dbNum);
+				ItemManager.AddExchangeItemNum((int) inItemType, nwUpdateItem.get_dbValue(), nwUpdateItem.get_dbNum());
 				UserData.Save();
 			}
 		}
@@ -311,7 +311,7 @@ public class NetDataManager : MonoBehaviour
 			var nwUpdateMagzine = (NwUpdateMagzine) nwManager.GetComponent("NwUpdateMagzine");
 			nwUpdateMagzine.magzineCode = magzinecode;
 			yield return StartCoroutine(nwUpdateMagzine.download());
-			_magzineStatus = (Param.PresentStatus)nwUpdateMagzine.userstate;
+			_magzineStatus = (Param.PresentStatus)nwUpdateMagzine.get_userstate();
 			// Coins are applied only for NO_USED; every other status leaves the coin total alone.
 			if(_magzineStatus == Param.PresentStatus.NO_USED) nwUpdateMagzine.UpdateCoin();
 		}

@@ -48,7 +48,7 @@ public class ScrollUnitListManager : MonoBehaviour
         ExplainTextTop = ((SpriteText)(UnityEngine.Object.Instantiate(UText)));
         ExplainTextDown = ((SpriteText)(UnityEngine.Object.Instantiate(UText)));
         _anim = AnimeManager.GetInstance();
-        _UnitCount = Extensions.get_length(UserData.partyIndexes);
+        _UnitCount = UserData.partyIndexes.Length;
         OrderUnit = UserData.GetOrderUnit(UserData.partyIndexes);
         _createText();
         btnPowerUp.SetValueChangedDelegate(obj => { this._pushPowerUp(); }); StartCoroutine_Auto(InstantiateItemPic()); _StartFinish = 1;
@@ -553,7 +553,7 @@ public class ScrollUnitListManager : MonoBehaviour
         _monsterdata = DataBase.GetMonsterData(OrderUnit[_selectIndex]);
         // Descriptions are split at a fixed 22 characters. For example, 30 characters become a
         // 22-character top line and an 8-character bottom line.
-        if (Extensions.get_length(_monsterdata.text) < 22)
+        if (_monsterdata.text.Length < 22)
         {
             ExplainTextTop.text = _monsterdata.text;
             // A short description clears the second line so text from a previously selected unit
@@ -568,7 +568,7 @@ public class ScrollUnitListManager : MonoBehaviour
             object s2 = null;
             s1 = str.Substring(0, 22);
             ExplainTextTop.text = ((string)(s1));
-            s2 = str.Substring(22, Extensions.get_length(_monsterdata.text) - 22);
+            s2 = str.Substring(22, _monsterdata.text.Length - 22);
             ExplainTextDown.text = ((string)(s2));
             // With two lines, the top line moves up from y -521 to -495 so both lines fit above
             // -547.

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Param;
+using static Param;
 
 [Serializable]
 public class TDManager : MonoBehaviour

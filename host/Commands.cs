@@ -1,0 +1,73 @@
+// The host's typed commands, one per line: frames N, tap NAME, type NAME TEXT, touch X Y,
+// drag X1 Y1 X2 Y2, pinch F, show, quit. Each prints what it did; the game's own log lines and
+// show are the screen.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Commands
+	{
+		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+		public static void Run(Session session, TextReader input, TextWriter output)
+		{
+			string line;
+			while ((line = input.ReadLine()) != null)
+			{
+				string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+				if (w.Length == 0 || w[0].StartsWith("#")) continue;
+				output.WriteLine("> " + line.Trim());
+				try
+				{
+					switch (w[0])
+					{
+						case "frames": session.Frames(int.Parse(w[1])); break;
+						case "tap": output.WriteLine(session.Tap(w[1])); break;
+						case "type": output.WriteLine(session.Type(w[1], string.Join(" ", w.Skip(2)))); break;
+						case "touch": session.Touch(F(w[1]), F(w[2])); break;
+						case "drag": session.Drag(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
+						case "pinch": session.Pinch(F(w[1])); break;
+						case "show": output.Write(Show()); break;
+						case "quit": return;
+						default: output.WriteLine("unknown command: " + w[0]); break;
+					}
+				}
+				catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+				{
+					output.WriteLine("bad arguments: " + line.Trim());
+				}
+			}
+		}
+
+		/// <summary>The screen: every active object of the scenes (the boot object's own parts left
+		/// out) with its text, sprite animation and controls.</summary>
+		public static string Show()
+		{
+			StringBuilder sb = new StringBuilder();
+			sb.AppendLine("== scene " + Application.loadedLevelName + (UIManager.instance.IsLocked ? " (input locked)" : ""));
+			foreach (GameObject root in Engine.Objects.Where(g => g.transform.parent == null && g.activeInHierarchy && g.name != "Boot"))
+				Show(root, root.name, sb);
+			return sb.ToString();
+		}
+
+		static void Show(GameObject go, string path, StringBuilder sb)
+		{
+			StringBuilder parts = new StringBuilder();
+			foreach (Component c in go.GetComponents(typeof(Component)))
+			{
+				if (c is SpriteText && ((SpriteText)c).Text != "") parts.Append(" \"" + ((SpriteText)c).Text.Replace("\n", "\\n") + "\"");
+				if (c is AutoSpriteControlBase && ((AutoSpriteControlBase)c).Text != "") parts.Append(" \"" + ((AutoSpriteControlBase)c).Text + "\"");
+				if (c is SpriteBase && ((SpriteBase)c).CurrentAnim != null) parts.Append(" anim=" + ((SpriteBase)c).CurrentAnim);
+				if (c is IUIObject && !(c is UIListItemContainer) && !(c is UIScrollList)) parts.Append(((IUIObject)c).controlIsEnabled ? " [tap]" : " [off]");
+			}
+			if (parts.Length > 0) sb.AppendLine("  " + path + parts);
+			foreach (Transform t in go.transform)
+				if (t.gameObject.activeInHierarchy) Show(t.gameObject, path + "/" + t.name, sb);
+		}
+	}
+}
