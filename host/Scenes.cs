@@ -12,6 +12,16 @@ namespace Host
 		{
 			{ "Boot", Boot },
 			{ "TopTwo", TopTwo },
+			{ "GameMap", GameMap },
+			{ "Challenge", Challenge },
+			{ "TD", TD },
+			{ "ResultTwo", ResultTwo },
+			{ "GameOver", GameOver },
+			{ "PowerUp", PowerUp },
+			{ "Exchange", Exchange },
+			{ "Coin", Coin },
+			{ "Tutorial", Tutorial },
+			{ "Opening", Opening },
 		};
 
 		public static void Load(string name)

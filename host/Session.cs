@@ -64,7 +64,11 @@ namespace Host
 			if (c == null) return "no control " + name;
 			if (!c.controlIsEnabled) return name + " is disabled";
 			if (!UIManager.instance.Press(c)) return "input is locked";
+			Camera cam = Camera.main;
+			if (cam != null) Input.mousePosition = cam.WorldToScreenPoint(((Component)c).transform.position);
+			Input.SetMouseButton(0, true);
 			Frames(1);
+			Input.SetMouseButton(0, false);
 			UIManager.instance.Release(c);
 			Frames(1);
 			return "tapped " + name;

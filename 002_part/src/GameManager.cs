@@ -36,6 +36,9 @@ public class GameManager : MonoBehaviour
 		if(!new UserData().Load())
 		{
 			UserData.Init();
+			// A new player starts with the first unit in display order, the one the exchange
+			// never offers.
+			UserData.partyIndexes = new int[] { UserData.GetOrderUnit(Param.UnitId)[0] };
 			UserData.Register();
 		}
 		NwManager.CreateInstance(nwManager);

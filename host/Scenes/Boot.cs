@@ -134,13 +134,5 @@ namespace Host
 			error.UnitText = Scene.Child<SpriteText>(prefabs, "ErrorText");
 			return window;
 		}
-
-		/// <summary>The unit deck window (PopUpUnitManager); its prefabs are placeholders.</summary>
-		static GameObject UnitWindow(GameObject prefabs)
-		{
-			GameObject window = Popup(prefabs, "_PopupUnitWindow");
-			window.AddComponent<PopUpUnitManager>();
-			return window;
-		}
 	}
 }
