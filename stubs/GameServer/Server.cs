@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -44,17 +45,33 @@ namespace GameServer
 		/// Present code (16 letters or digits; separators are dropped) -> coins. Each is usable once per player.
 		public Dictionary<string, int> PresentCodes { get; } = new Dictionary<string, int> {
 			{ "1111222233334444", 100 }, { "5555666677778888", 500 }, { "9999000099990000", 9999 } };
-		/// Store product id -> coins, matched inside the payment receipt.
-		public Dictionary<string, int> Products { get; } = new Dictionary<string, int> {
-			{ "coin100", 100 }, { "coin550", 550 }, { "coin1200", 1200 } };
-		/// Param.Items value -> what update/useitem sells.
-		public Dictionary<int, ShopItem> Items { get; } = new Dictionary<int, ShopItem> {
-			{ 0, new ShopItem(10, 1, 1) }, { 1, new ShopItem(10, 1, 1) }, { 2, new ShopItem(10, 1, 1) },
-			{ 3, new ShopItem(40, 5, 5) }, { 4, new ShopItem(10, 5, 1) } };
+		/// Store product id -> coins, matched inside the payment receipt (from the coin master).
+		public Dictionary<string, int> Products { get; } = new Dictionary<string, int>();
+		/// Param.Items value -> what update/useitem sells (from the item master; GP items cost no coins).
+		public Dictionary<int, ShopItem> Items { get; } = new Dictionary<int, ShopItem>();
+
+		/// The server sells what the game's own master tables list: items (m_item) and coin packs (m_coin).
+		void LoadMasterTables()
+		{
+			foreach (string[] row in Rows("m_item"))
+			{
+				int value = (int)float.Parse(row[4], CultureInfo.InvariantCulture);
+				Items[int.Parse(row[0])] = new ShopItem(row[2].Trim() == "1" ? int.Parse(row[3]) : 0, value, value);
+			}
+			foreach (string[] row in Rows("m_coin"))
+				Products[row[7].Trim()] = int.Parse(row[6]);
+		}
+
+		static IEnumerable<string[]> Rows(string table)
+		{
+			string file = Path.Combine(UnityEngine.Resources.Folder, "MasterData", table + ".txt");
+			return File.ReadAllLines(file).Where(l => l.Trim().Length > 0).Select(l => l.Split(','));
+		}
 
 		Server(string url)
 		{
 			Url = url;
+			LoadMasterTables();
 			listener.Prefixes.Add(url + "/");
 			commands = new Dictionary<string, Func<NameValueCollection, Dictionary<string, object>>> {
 				{ "/login/token", Connect },
