@@ -9,53 +9,27 @@ using System.Globalization;
 public static class Helper
 {
 	#region マスターデータ
-	/// <summary>
-	/// "3;5" split gives {3, 5}. An empty column (one empty entry) gives an empty array; an entry
-	/// that is not a number reads as 0.
-	/// </summary>
+	// "3;5" split gives {3, 5}
 	public static int[] FormatArrayIntFromString(string[] inValues)
 	{
-		if(_isEmpty(inValues)) return new int[0];
-
 		int[] ret = new int[inValues.Length];
 		for(int i = 0; i < inValues.Length; i++) {
-			ret[i] = _parseInt(inValues[i]);
+			ret[i] = int.Parse(inValues[i], CultureInfo.InvariantCulture);
 		}
 		return ret;
 	}
 
-	/// <summary>
-	/// r;g;b[;a] as 0..1 values, as Color holds them; if any part is above 1 all are read as
-	/// 0..255. Missing parts are 1, so an empty column gives white (no tint).
-	/// </summary>
+	// r;g;b[;a] as 0..1 values; alpha is 1 when left out
 	public static Color FormatColorFromArrayString(string[] inValues)
 	{
-		float[] rgba = new float[] { 1f, 1f, 1f, 1f };
-		bool isByte = false;
-		if(!_isEmpty(inValues)) {
-			for(int i = 0; i < inValues.Length && i < rgba.Length; i++) {
-				rgba[i] = _parseFloat(inValues[i], 1f);
-				if(rgba[i] > 1f) isByte = true;
-			}
-		}
-		if(isByte) {
-			for(int i = 0; i < rgba.Length; i++) {
-				// Parts left at the default already mean full.
-				if(i < inValues.Length) rgba[i] /= 255f;
-			}
-		}
-		return new Color(rgba[0], rgba[1], rgba[2], rgba[3]);
+		float a = inValues.Length > 3 ? _parseFloat(inValues[3]) : 1f;
+		return new Color(_parseFloat(inValues[0]), _parseFloat(inValues[1]), _parseFloat(inValues[2]), a);
 	}
 
-	// x;y, a missing part is 0
+	// x;y
 	public static Vector2 FormatVector2FromArrayString(string[] inValues)
 	{
-		Vector2 ret = Vector2.zero;
-		if(_isEmpty(inValues)) return ret;
-
-		ret.x = _parseFloat(inValues[0], 0f);
-		if(inValues.Length > 1) ret.y = _parseFloat(inValues[1], 0f);
-		return ret;
+		return new Vector2(_parseFloat(inValues[0]), _parseFloat(inValues[1]));
 	}
 	#endregion
 
@@ -112,25 +86,9 @@ public static class Helper
 	#endregion
 
 	#region 非Public メソッド
-	private static bool _isEmpty(string[] inValues)
+	private static float _parseFloat(string inValue)
 	{
-		return inValues == null || inValues.Length == 0 || (inValues.Length == 1 && inValues[0].Trim() == "");
-	}
-
-	// Accepts "3", " 3 " and "3.0" (cut to 3); anything else gives 0.
-	private static int _parseInt(string inValue)
-	{
-		int ret;
-		if(inValue != null && int.TryParse(inValue.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out ret)) return ret;
-		return (int)_parseFloat(inValue, 0f);
-	}
-
-	// Accepts " 0.5 " and "1"; anything else gives inDefault.
-	private static float _parseFloat(string inValue, float inDefault)
-	{
-		float ret;
-		if(inValue != null && float.TryParse(inValue.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out ret)) return ret;
-		return inDefault;
+		return float.Parse(inValue, CultureInfo.InvariantCulture);
 	}
 	#endregion
 }

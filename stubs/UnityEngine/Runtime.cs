@@ -144,8 +144,8 @@ namespace UnityEngine
 			{
 				string dir = Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR");
 				if (!string.IsNullOrEmpty(dir)) return dir;
-				for (DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
-					if (System.IO.File.Exists(Path.Combine(d.FullName, "Game.sln"))) return Path.Combine(d.FullName, "Resources");
+				foreach (System.Reflection.AssemblyMetadataAttribute a in typeof(Resources).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false))
+					if (a.Key == "RepositoryRoot") return Path.Combine(a.Value, "Resources");
 				return "Resources";
 			}
 		}
