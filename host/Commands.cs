@@ -2,9 +2,11 @@
 // drag X1 Y1 X2 Y2, pinch F, show, quit. Each prints what it did; the game's own log lines and
 // show are the screen.
 using System;
+using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -55,6 +57,16 @@ namespace Host
 			return sb.ToString();
 		}
 
+		/// <summary>The sprites an atlas draws, by name, with their counts.</summary>
+		static string AtlasSprites(LHMeshMerge2D merger)
+		{
+			IEnumerable children = typeof(LHMeshMerge2D).GetProperty("_children", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(merger) as IEnumerable;
+			if (children == null) return "";
+			string names = string.Join(" ", children.Cast<LHMeshChild2D>().GroupBy(c => c.spriteName)
+				.Select(g => g.Count() > 1 ? g.Key + "x" + g.Count() : g.Key));
+			return names.Length == 0 ? "" : " sprites: " + names;
+		}
+
 		static void Show(GameObject go, string path, StringBuilder sb)
 		{
 			StringBuilder parts = new StringBuilder();
@@ -63,6 +75,8 @@ namespace Host
 				if (c is SpriteText && ((SpriteText)c).Text != "") parts.Append(" \"" + ((SpriteText)c).Text.Replace("\n", "\\n") + "\"");
 				if (c is AutoSpriteControlBase && ((AutoSpriteControlBase)c).Text != "") parts.Append(" \"" + ((AutoSpriteControlBase)c).Text + "\"");
 				if (c is SpriteBase && ((SpriteBase)c).CurrentAnim != null) parts.Append(" anim=" + ((SpriteBase)c).CurrentAnim);
+				if (c is SpriteRoot && ((SpriteRoot)c).texture != null) parts.Append(" tex=" + ((SpriteRoot)c).texture.name);
+				if (c is LHMeshMerge2D) parts.Append(AtlasSprites((LHMeshMerge2D)c));
 				if (c is IUIObject && !(c is UIListItemContainer) && !(c is UIScrollList)) parts.Append(((IUIObject)c).controlIsEnabled ? " [tap]" : " [off]");
 			}
 			if (parts.Length > 0) sb.AppendLine("  " + path + parts);

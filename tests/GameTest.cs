@@ -17,6 +17,10 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("GAME_PREFS_DIR", prefsDir);
 		Environment.SetEnvironmentVariable("GAME_FACEBOOK_ACCOUNT", null);
+		// A new process starts signed out of Facebook, with no friend list of an earlier run.
+		FacebookBinding.logout();
+		UserData.FriendListData = null;
+		UserData.FriendListScoreSort = null;
 	}
 
 	/// <summary>Boots the game and runs frames until the boot has reached the title.</summary>

@@ -453,7 +453,7 @@ public class EffectData
 
 	public void dealloc() {
 		foreach(FrameEffectData data in _frameEffectDatas) {
-			data.effectMesh.remove();
+			if(data.effectMesh != null) data.effectMesh.remove();
 		}
 	}
 }

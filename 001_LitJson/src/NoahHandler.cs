@@ -51,6 +51,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 		}
 		
 		Noah.Instance.SetDebugMode(noahDebug);
+		Noah.Instance.Connect(consumer_key, secret_key, action_id);
 	}
 		
 	public void OnApplicationPause(bool flag)

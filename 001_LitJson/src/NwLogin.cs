@@ -36,7 +36,7 @@ public class NwLogin : NwBase
 			if(isEnd())	break;
 		}
 		
-		// These lines read _data without checking IsSuccess.
+		if( !IsSuccess ) yield break;
 		string returnUUID  = ((Hashtable)_data)["uuid"].ToString();
 		string returnToken = (string)((Hashtable)_data)["token"];
 

@@ -336,9 +336,9 @@ public class UnitData {
                     _atkWaitProgress = 0;
                     
                     calcAttack();
-                    // After calcAttack the state goes to ATK; nothing in this switch handles ATK,
-                    // so another caller must move it on to ATK_DELAY or HEAL_WAIT.
-                    setState (Param.CharaState.ATK);
+                    // After the hit the unit waits out the rest of its attack speed (aspd, counted
+                    // since ATK_WAIT began): ATK_DELAY for attackers, HEAL_WAIT for support skills.
+                    setState (defaultSkillData.isAttack() ? Param.CharaState.ATK_DELAY : Param.CharaState.HEAL_WAIT);
                 }
                 // モーション中
                 else {

@@ -43,6 +43,8 @@ public class GameManager : MonoBehaviour
 		}
 		NwManager.CreateInstance(nwManager);
 		FlurryManager.Initialize();
+		// From here network failures are shown to the player (NwBase's error popups).
+		PopupManager.GetInstance().isShowError = true;
 
 		_isFinishLoading = true;
 		yield return StartCoroutine(SceneLoadManager.GetInstance().ChangeScene(firstSceneName));

@@ -366,7 +366,7 @@ public class GameMapManager : MonoBehaviour {
 		// When the user just advanced, for example because OldUserStage is below userStage, the
 		// icon starts one stage back and _play animates it forward. The first stage of a map is
 		// excluded because there is no earlier position on this map.
-		if(UserData.OldUserStage < userStage && userStage != UserData.GetStageRealCount(mapIndex , 1)){
+		if(UserData.OldUserStage < userStage && userStage != UserData.GetStageRealCount(UserData.openMainStage , 1)){
 			UserStage.transform.localPosition = _arrMapPos[userStage-2];
 		}else{
 			UserStage.transform.localPosition = _arrMapPos[userStage-1];

@@ -75,8 +75,10 @@ public class PaymentManager
 
 	private IEnumerator _sendReceipt(NwPayment nwPayment, string receipt)
 	{
+		// Signs in without Facebook first when needed, as NetDataManager does for its other calls.
+		if(!NetDataManager.IsFaceBookLogin()) yield return NetDataManager.Instance.StartCoroutine(NetDataManager.Instance.DoLoginNoFacebook());
 		nwPayment.receiptData = receipt;
-		yield return nwPayment.StartCoroutine(nwPayment.download());
+		if(NwBase.IsSuccess) yield return nwPayment.StartCoroutine(nwPayment.download());
 		if(NwBase.IsSuccess)
 		{
 			nwPayment.UpdateCoin();

@@ -272,7 +272,7 @@ public class ResultTwoManager : MonoBehaviour
 			UserData.UpdateMaxScore(UserData.score, UserData.selectStageMainId, UserData.selectStageSubId);
 			if (NetDataManager.IsCanConnectServer())
 			{
-				yield return StartCoroutine_Auto(NetDataManager.Instance.RefreshScore(UserData.openMainStage.ToString() + UserData.selectStageSubId.ToString("D2"), UserData.score.ToString()));
+				yield return StartCoroutine_Auto(NetDataManager.Instance.RefreshScore(UserData.selectStageMainId.ToString() + UserData.selectStageSubId.ToString("D2"), UserData.score.ToString()));
 			}
 		}
 	}

@@ -1,6 +1,6 @@
 // The boot scene: the persistent object with the game's GameManager and the shared managers it
 // keeps across scene loads, and the prefabs they instantiate (popup windows, curtain, sound
-// channels, the network managers).
+// channels, the network managers); the loading layer with the popups' camera.
 using UnityEngine;
 
 namespace Host
@@ -13,7 +13,10 @@ namespace Host
 			GameObject prefabs = Scene.Child(boot, "Prefabs");
 			prefabs.SetActive(false);
 
-			Camera camera = Scene.Child<Camera>(boot, "LoadingCamera", new Vector3(0, 0, -100));
+			// The loading layer, kept across loads by its LoadingEffectManager: the camera the popups
+			// show on, and the scene-change cover.
+			GameObject loading = s.Root("Loading");
+			Camera camera = Scene.Child<Camera>(loading, "LoadingCamera", new Vector3(0, 0, -100));
 			camera.tag = "MainCamera";
 
 			GameManager game = boot.AddComponent<GameManager>();
@@ -23,7 +26,7 @@ namespace Host
 			nw.AddComponent<NetDataManager>();
 
 			boot.AddComponent<AsyncLoadManager>();
-			boot.AddComponent<SceneLoadManager>().loadingEffect = boot.AddComponent<LoadingEffectManager>();
+			boot.AddComponent<SceneLoadManager>().loadingEffect = loading.AddComponent<LoadingEffectManager>();
 
 			CurtainManager curtain = boot.AddComponent<CurtainManager>();
 			curtain.curtainBase = Scene.Child<PackedSpriteManager>(prefabs, "Curtain");
@@ -118,16 +121,17 @@ namespace Host
 			return window;
 		}
 
-		/// <summary>The error window: one button group per kind of error.</summary>
+		/// <summary>The error window (its panel, Error, closes with its OK button): a close button and
+		/// one button group per kind of error.</summary>
 		static GameObject ErrorPopup(GameObject prefabs, string name)
 		{
 			GameObject window = Popup(prefabs, name);
 			ErrorWindow error = window.AddComponent<ErrorWindow>();
-			error.Error = Scene.Child(window, "Error");
+			error.Error = window;
 			error.Back = Scene.Child(window, "Back");
 			error.Update = Scene.Child(window, "Update");
 			error.PresentOk = Scene.Child(window, "PresentOk");
-			error.BtnClose = Scene.Child<UIButton>(error.Error, "BtnClose");
+			error.BtnClose = Scene.Child<UIButton>(window, "BtnClose");
 			error.BtnBack = Scene.Child<UIButton>(error.Back, "BtnBack");
 			error.BtnUpdate = Scene.Child<UIButton>(error.Update, "BtnUpdate");
 			error.BtnOk = Scene.Child<UIButton>(error.PresentOk, "BtnOk");

@@ -1,4 +1,5 @@
-// The coin shop (CoinManager over PaymentManager).
+// The coin shop (CoinManager over PaymentManager): a back button, the coin balance and the pack
+// button template, copied once per pack under Parent_.
 using UnityEngine;
 
 namespace Host
@@ -7,7 +8,11 @@ namespace Host
 	{
 		static void Coin(Scene s)
 		{
-			s.Root("Coin");
+			GameObject root = s.Root("Coin");
+			CoinManager shop = root.AddComponent<CoinManager>();
+			shop.BtnBack = Scene.Child<UIButton>(root, "BtnBack", new Vector3(80, -60, 0));
+			shop.Parent_ = Scene.Child(root, "Packs", new Vector3(480, -200, 0));
+			s.PrefabFields("packButton");
 		}
 	}
 }

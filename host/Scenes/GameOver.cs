@@ -1,4 +1,5 @@
-// The game-over sequence, loaded additively over TD (GameOverManager).
+// The game-over sequence, loaded additively over TD (GameOverManager). TDManager finds its
+// controller by the name "GameOverController".
 using UnityEngine;
 
 namespace Host
@@ -7,7 +8,8 @@ namespace Host
 	{
 		static void GameOver(Scene s)
 		{
-			s.Root("GameOver");
+			GameObject root = s.Root("GameOver");
+			Scene.Child<GameOverManager>(root, "GameOverController");
 		}
 	}
 }

@@ -1,4 +1,5 @@
-// The opening scene the option popup loads.
+// The opening scene the option popup loads. No opening controller is in the code: the game's
+// opening screen, the title (TopTwoManager), plays it, and its start button goes on to the map.
 using UnityEngine;
 
 namespace Host
@@ -7,7 +8,7 @@ namespace Host
 	{
 		static void Opening(Scene s)
 		{
-			s.Root("Opening");
+			TopTwo(s);
 		}
 	}
 }

@@ -7,7 +7,39 @@ namespace Host
 	{
 		static void PowerUp(Scene s)
 		{
-			s.Root("PowerUp");
+			GameObject root = s.Root("PowerUp");
+			root.AddComponent<PowerUpManager>();
+			ScrollUnitListManager list = Scene.Child<ScrollUnitListManager>(root, "ScrollUnitList");
+			// The centred card is the one whose world x lies in 354..646: the list stands in the middle.
+			list.uiItemScrollList_ = Scene.Child<UIScrollList>(list.gameObject, "uiItemScrollList_", new Vector3(480, -300, 0));
+			list.ItemContainer_ = s.Prefab<UIListItemContainer>("ItemContainer_").gameObject;
+			list.PowerUsing = PowerUsingPrefab(s);
+			SpritePrefabs(s, list, "UnitBase_", "UnitChara_", "UnitCharaGray_", "UnitIconAttack_", "UnitIconAttackSmall_", "UnitLv_",
+				"UnitLevelNum_", "UnitLevelMax_", "UnitNameBallon_", "UnitNumberBase_", "UnitGp_", "UnitNumDot_", "UnitNumCurrent_");
+			s.PrefabFields("UnitText", "UText");
+		}
+
+		/// <summary>The power-up / exchange dialog. Destroying ParticularsObject closes the whole
+		/// window; the buttons it shows or hides as a group sit under Button and BtnExchange.</summary>
+		static PowerUsing PowerUsingPrefab(Scene s)
+		{
+			PowerUsing dialog = s.Prefab<PowerUsing>("PowerUsing");
+			dialog.ParticularsObject = dialog.gameObject;
+			dialog.Button = Scene.Child(dialog.gameObject, "Button");
+			dialog.BtnPowerUp = Scene.Child<UIButton>(dialog.Button, "BtnPowerUp");
+			dialog.BtnNo = Scene.Child<UIButton>(dialog.Button, "BtnNo");
+			dialog.BtnExchange = Scene.Child(dialog.gameObject, "BtnExchange");
+			dialog.BtnYes = Scene.Child<UIButton>(dialog.BtnExchange, "BtnYes");
+			dialog.BtnExchangeNo = Scene.Child<UIButton>(dialog.BtnExchange, "BtnExchangeNo");
+			s.PrefabFields("UnitCharaLine_");
+			return dialog;
+		}
+
+		/// <summary>Sprite templates that the code instantiates as PackedSpriteManager, whatever the
+		/// field's declared type.</summary>
+		static void SpritePrefabs(Scene s, Component owner, params string[] fields)
+		{
+			foreach (string f in fields) owner.GetType().GetField(f).SetValue(owner, s.Prefab<PackedSpriteManager>(f));
 		}
 	}
 }

@@ -146,7 +146,8 @@ public class UIManager : MonoBehaviour
 	public EZCameraSettings[] uiCameras = { new EZCameraSettings(), new EZCameraSettings() };
 	private int locks;
 
-	/// <summary>Made on first use and kept across scene loads.</summary>
+	/// <summary>Made on first use in the current scene, as each scene holds its own UIManager: a
+	/// level load takes it (and its input lock) away with the scene.</summary>
 	public static UIManager instance
 	{
 		get
@@ -154,12 +155,7 @@ public class UIManager : MonoBehaviour
 			if (!_instance)
 			{
 				_instance = (UIManager)FindObjectOfType(typeof(UIManager));
-				if (!_instance)
-				{
-					GameObject go = new GameObject("UIManager");
-					DontDestroyOnLoad(go);
-					_instance = go.AddComponent<UIManager>();
-				}
+				if (!_instance) _instance = new GameObject("UIManager").AddComponent<UIManager>();
 			}
 			return _instance;
 		}

@@ -2,7 +2,9 @@
 // every command path of NwDefine with the JSON the matching Nw* class reads: "result" (an
 // NETWORK_STATUS value), "message" on errors, "total" with lists, "entry". Replies are computed
 // from the posted form and from what this run keeps in memory: players, their stages and scores,
-// hearts waiting, present codes used, coins, inquiry mails. Nothing is saved between runs.
+// hearts waiting, present codes used, coins, inquiry mails. Nothing is saved between runs. A form
+// whose "hash" is not the one NwBase signs it with is refused. The setting GAME_SERVER_RESULT
+// (e.g. 20 maintenance, 30 new client version) makes every command answer that result.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -11,7 +13,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Web;
@@ -35,6 +39,7 @@ namespace GameServer
 		readonly List<Inquiry> inquiries = new List<Inquiry>();
 		readonly HashSet<string> receipts = new HashSet<string>();
 		readonly List<string> received = new List<string>();
+		readonly List<NameValueCollection> forms = new List<NameValueCollection>();
 
 		public string Url { get; private set; }
 		/// When set, every command answers this result (e.g. 20 maintenance, 30 new client version).
@@ -42,6 +47,8 @@ namespace GameServer
 		/// Message sent with ForcedResult; by default a maintenance text, or for 30 the update URL.
 		public string ForcedMessage { get; set; }
 		public int CoinMax { get; set; } = 9999;
+		/// The key NwBase signs its forms with (NwDefine.SECRET_KEY).
+		public string SecretKey { get; set; } = "YOUR_SECRET_KEY";
 		/// Present code (16 letters or digits; separators are dropped) -> coins. Each is usable once per player.
 		public Dictionary<string, int> PresentCodes { get; } = new Dictionary<string, int> {
 			{ "1111222233334444", 100 }, { "5555666677778888", 500 }, { "9999000099990000", 9999 } };
@@ -71,6 +78,8 @@ namespace GameServer
 		Server(string url)
 		{
 			Url = url;
+			int forced;
+			if (int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_RESULT"), out forced)) ForcedResult = forced;
 			LoadMasterTables();
 			listener.Prefixes.Add(url + "/");
 			commands = new Dictionary<string, Func<NameValueCollection, Dictionary<string, object>>> {
@@ -128,6 +137,8 @@ namespace GameServer
 		public IReadOnlyList<Inquiry> Inquiries { get { lock (users) return inquiries.ToList(); } }
 		/// Command paths in the order they came in.
 		public IReadOnlyList<string> Received { get { lock (users) return received.ToList(); } }
+		/// The posted forms, in the same order.
+		public IReadOnlyList<NameValueCollection> Forms { get { lock (users) return forms.ToList(); } }
 
 		/// The player with this facebook id, else the last signed in with this uuid.
 		public User FindUser(string facebookIdOrUuid)
@@ -189,9 +200,11 @@ namespace GameServer
 			lock (users)
 			{
 				received.Add(path);
+				forms.Add(form);
 				if (ForcedResult.HasValue) reply = Fail(ForcedResult.Value, ForcedMessage ?? DefaultMessage(ForcedResult.Value));
 				else if (!commands.TryGetValue(path, out var command)) reply = null;
 				else if (string.IsNullOrEmpty(form["uuid"])) reply = Fail(ERROR_PARAM, "no uuid");
+				else if (form["hash"] != Hash(body, context.Request.Url.AbsolutePath)) reply = Fail(ERROR_PARAM, "bad hash");
 				else reply = command(form);
 			}
 			if (reply == null)
@@ -211,6 +224,16 @@ namespace GameServer
 			if (result == ERROR_CLIENT_VERSION) return Url + "/update";	// the client opens it as the store page
 			if (result == ERROR_MAINTENANCE) return "SvMsg:The server is under maintenance. Please try again later.";
 			return "error " + result;
+		}
+
+		/// NwBase's signature: HMAC-SHA256 (lower-case hex) of the form text before "&hash=", its
+		/// %-escapes in upper case, followed by the command path as the client wrote it.
+		string Hash(string body, string commandPath)
+		{
+			int end = body.LastIndexOf("&hash=", StringComparison.Ordinal);
+			string text = Regex.Replace(end < 0 ? body : body.Substring(0, end), "%[a-z0-9][a-z0-9]", m => m.Value.ToUpperInvariant()) + commandPath;
+			using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(SecretKey)))
+				return string.Concat(hmac.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
 		}
 
 		static Dictionary<string, object> Fail(int result, string message)

@@ -2,7 +2,9 @@
 // calls them: new Request(url, form) is a POST of form.data with the form's headers, sent in the
 // background by Send(); the caller polls isDone, exception and response every frame. The request
 // ends with exactly one of exception (no answer: refused, timed out, ...) or response (any HTTP
-// status), set before isDone turns true.
+// status), set before isDone turns true. Headless frames run far faster than a device's, so the
+// first poll of isDone waits for the answer: a reply comes the frame after the request is sent,
+// whatever the machine's speed.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,7 +41,7 @@ namespace HTTP
 		volatile bool done;
 		volatile Exception error;
 		volatile Response answer;
-		bool sent;
+		Task posting;
 
 		public readonly Headers headers = new Headers();
 
@@ -51,16 +53,14 @@ namespace HTTP
 			foreach (DictionaryEntry h in form.headers) headers.Set(h.Key.ToString(), h.Value == null ? "" : h.Value.ToString());
 		}
 
-		public bool isDone { get { return done; } }
+		public bool isDone { get { if (posting != null) posting.Wait(); return done; } }
 		public Exception exception { get { return error; } }
 		public Response response { get { return answer; } }
 
 		/// <summary>Starts the request in the background; a second call does nothing.</summary>
 		public void Send()
 		{
-			if (sent) return;
-			sent = true;
-			Task.Run(Post);
+			if (posting == null) posting = Task.Run(Post);
 		}
 
 		async Task Post()

@@ -54,7 +54,11 @@ namespace UnityEngine
 		/// <summary>Destroys every object and coroutine, for a fresh start (tests).</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in objects.ToArray()) go.destroyed = true;
+			foreach (GameObject go in objects.ToArray())
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			objects.Clear();
 			coroutines.Clear();
 			toDestroy.Clear();

@@ -135,7 +135,8 @@ namespace UnityEngine
 	}
 
 	/// <summary>Text assets from the folder that GAME_RESOURCES_DIR names (default: the repository's
-	/// Resources/); any other asset type comes back as a blank placeholder of that type.</summary>
+	/// Resources/); any other asset type comes back as a blank placeholder of that type, but for a name
+	/// that no asset has (a sentence).</summary>
 	public static class Resources
 	{
 		public static string Folder
@@ -163,6 +164,10 @@ namespace UnityEngine
 				return null;
 			}
 			if (type == typeof(Object) || type.IsAbstract || typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject)) return null;
+			// A sentence (spaces, non-ASCII letters) names no asset: nothing is found there, as in the
+			// engine, and PopupManager shows such a message as text.
+			foreach (char ch in Path.GetFileName(path))
+				if (ch > 127 || char.IsWhiteSpace(ch)) return null;
 			Object placeholder = (Object)Activator.CreateInstance(type, true);
 			placeholder.name = Path.GetFileName(path);
 			return placeholder;
