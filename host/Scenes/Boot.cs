@@ -16,7 +16,7 @@ namespace Host
 			// The loading layer, kept across loads by its LoadingEffectManager: the camera the popups
 			// show on, and the scene-change cover.
 			GameObject loading = s.Root("Loading");
-			Camera camera = Scene.Child<Camera>(loading, "LoadingCamera", new Vector3(0, 0, -100));
+			Camera camera = Scene.Child<Camera>(loading, "LoadingCamera", new Vector3(480, -320, -100));
 			camera.tag = "MainCamera";
 
 			GameManager game = boot.AddComponent<GameManager>();
