@@ -57,14 +57,23 @@ namespace Host
 			return sb.ToString();
 		}
 
-		/// <summary>The sprites an atlas draws, by name, with their counts.</summary>
+		/// <summary>The sprites an atlas draws, in drawing order, a run of one name as namexN; those
+		/// the game parks off screen (x -1000, as the battle's unused HUD digits) left out.</summary>
 		static string AtlasSprites(LHMeshMerge2D merger)
 		{
 			IEnumerable children = typeof(LHMeshMerge2D).GetProperty("_children", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(merger) as IEnumerable;
 			if (children == null) return "";
-			string names = string.Join(" ", children.Cast<LHMeshChild2D>().GroupBy(c => c.spriteName)
-				.Select(g => g.Count() > 1 ? g.Key + "x" + g.Count() : g.Key));
-			return names.Length == 0 ? "" : " sprites: " + names;
+			StringBuilder sb = new StringBuilder();
+			string last = null;
+			int run = 0;
+			foreach (LHMeshChild2D c in children.Cast<LHMeshChild2D>().Where(c => c.position.x > -1000).Concat(new LHMeshChild2D[] { null }))
+			{
+				if (c != null && c.spriteName == last) { run++; continue; }
+				if (last != null) sb.Append(" " + last + (run > 1 ? "x" + run : ""));
+				last = c == null ? null : c.spriteName;
+				run = 1;
+			}
+			return sb.Length == 0 ? "" : " sprites:" + sb;
 		}
 
 		static void Show(GameObject go, string path, StringBuilder sb)

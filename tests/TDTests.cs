@@ -190,6 +190,7 @@ public class TDTests : GameTest
 		ToTD(1, 1);
 		session.Touch(420, 132);
 		session.Frames(5);
+		Assert.Equal(new Vector3(224, -64, -500), TD.cameraObjects.transform.localPosition);
 		Assert.Null(GameObject.Find("SelectIcon(Clone)"));
 		UserData.cost = 99;
 		session.Touch(420, 388);
@@ -198,6 +199,20 @@ public class TDTests : GameTest
 		Assert.False(Ready("btnSubIcons0(Clone)"));
 		UserData.cost = 100;
 		Assert.True(session.FramesUntil(() => Ready("btnSubIcons0(Clone)"), 3));
+	}
+
+	[Fact]
+	public void AFieldBlockThatCutsTheOnlyRouteIsRefused()
+	{
+		ToTD(2, 1);
+		session.Tap("BtnOk");
+		session.Frames(1);
+		session.Touch(548, 324);
+		session.Frames(5);
+		Assert.Equal(new Vector3(352, -256, -500), TD.cameraObjects.transform.localPosition);
+		Assert.Null(GameObject.Find("SelectIcon(Clone)"));
+		Place(388, 292);
+		Assert.True(Chara.mapManager.mapMaster.getHexData(new Vector2(7, 6)).isUnit);
 	}
 
 	[Fact]
