@@ -84,7 +84,7 @@ namespace Host
 				if (c is SpriteText && ((SpriteText)c).Text != "") parts.Append(" \"" + ((SpriteText)c).Text.Replace("\n", "\\n") + "\"");
 				if (c is AutoSpriteControlBase && ((AutoSpriteControlBase)c).Text != "") parts.Append(" \"" + ((AutoSpriteControlBase)c).Text + "\"");
 				if (c is SpriteBase && ((SpriteBase)c).CurrentAnim != null) parts.Append(" anim=" + ((SpriteBase)c).CurrentAnim);
-				if (c is SpriteRoot && ((SpriteRoot)c).texture != null) parts.Append(" tex=" + ((SpriteRoot)c).texture.name);
+				if (c is SpriteRoot && ((SpriteRoot)c).texture != null && ((SpriteRoot)c).texture.name != "") parts.Append(" tex=" + ((SpriteRoot)c).texture.name);
 				if (c is LHMeshMerge2D) parts.Append(AtlasSprites((LHMeshMerge2D)c));
 				if (c is IUIObject && !(c is UIListItemContainer) && !(c is UIScrollList)) parts.Append(((IUIObject)c).controlIsEnabled ? " [tap]" : " [off]");
 			}

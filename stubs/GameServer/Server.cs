@@ -4,7 +4,9 @@
 // from the posted form and from what this run keeps in memory: players, their stages and scores,
 // hearts waiting, present codes used, coins, inquiry mails. Nothing is saved between runs. A form
 // whose "hash" is not the one NwBase signs it with is refused. The setting GAME_SERVER_RESULT
-// (e.g. 20 maintenance, 30 new client version) makes every command answer that result.
+// (e.g. 20 maintenance, 30 new client version) makes every command answer that result;
+// GAME_SERVER_PLAYERS ("facebookId:openStage,...", e.g. "1002:105") names players the server
+// already knows, as friends who have played on other phones.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -80,6 +82,11 @@ namespace GameServer
 			Url = url;
 			int forced;
 			if (int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_RESULT"), out forced)) ForcedResult = forced;
+			foreach (string player in Split(Environment.GetEnvironmentVariable("GAME_SERVER_PLAYERS")))
+			{
+				string[] parts = player.Split(':');
+				AddUser(NewKey(), parts[0]).StageUnlock = int.Parse(parts[1]);
+			}
 			LoadMasterTables();
 			listener.Prefixes.Add(url + "/");
 			commands = new Dictionary<string, Func<NameValueCollection, Dictionary<string, object>>> {
