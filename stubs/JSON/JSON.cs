@@ -12,44 +12,13 @@ public class JSON
 
 	public static object JsonDecode(string json)
 	{
-		if (json == null) return null;
-		try
+		return JsonTree.Decode(json, () => new Hashtable(), () => new ArrayList(), e =>
 		{
-			using (JsonDocument doc = JsonDocument.Parse(json))
-				return Build(doc.RootElement);
-		}
-		catch (JsonException)
-		{
-			return null;
-		}
-	}
-
-	static object Build(JsonElement e)
-	{
-		switch (e.ValueKind)
-		{
-			case JsonValueKind.Object:
-				Hashtable table = new Hashtable();
-				foreach (JsonProperty p in e.EnumerateObject()) table[p.Name] = Build(p.Value);
-				return table;
-			case JsonValueKind.Array:
-				ArrayList list = new ArrayList();
-				foreach (JsonElement item in e.EnumerateArray()) list.Add(Build(item));
-				return list;
-			case JsonValueKind.String:
-				return e.GetString();
-			case JsonValueKind.Number:
-				int i;
-				long l;
-				if (e.TryGetInt32(out i)) return i;
-				if (e.TryGetInt64(out l)) return l;
-				return e.GetDouble();
-			case JsonValueKind.True:
-				return true;
-			case JsonValueKind.False:
-				return false;
-			default:
-				return null;
-		}
+			int i;
+			long l;
+			if (e.TryGetInt32(out i)) return i;
+			if (e.TryGetInt64(out l)) return l;
+			return e.GetDouble();
+		});
 	}
 }

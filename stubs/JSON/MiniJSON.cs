@@ -12,43 +12,12 @@ namespace MiniJSON
 	{
 		public static object Deserialize(string json)
 		{
-			if (json == null) return null;
-			try
+			return JsonTree.Decode(json, () => new Dictionary<string, object>(), () => new List<object>(), e =>
 			{
-				using (JsonDocument doc = JsonDocument.Parse(json))
-					return Build(doc.RootElement);
-			}
-			catch (JsonException)
-			{
-				return null;
-			}
-		}
-
-		static object Build(JsonElement e)
-		{
-			switch (e.ValueKind)
-			{
-				case JsonValueKind.Object:
-					Dictionary<string, object> table = new Dictionary<string, object>();
-					foreach (JsonProperty p in e.EnumerateObject()) table[p.Name] = Build(p.Value);
-					return table;
-				case JsonValueKind.Array:
-					List<object> list = new List<object>();
-					foreach (JsonElement item in e.EnumerateArray()) list.Add(Build(item));
-					return list;
-				case JsonValueKind.String:
-					return e.GetString();
-				case JsonValueKind.Number:
-					long l;
-					if (e.TryGetInt64(out l)) return l;
-					return e.GetDouble();
-				case JsonValueKind.True:
-					return true;
-				case JsonValueKind.False:
-					return false;
-				default:
-					return null;
-			}
+				long l;
+				if (e.TryGetInt64(out l)) return l;
+				return e.GetDouble();
+			});
 		}
 	}
 }
