@@ -13,7 +13,7 @@ public class SceneChangeTests : GameTest
 		Assert.Contains(GameObject.Find("Effects").transform.Cast<Transform>(), t => t.gameObject.activeSelf);
 
 		session.Frames(1);
-		Assert.True(UIManager.instance.IsLocked);
+		Assert.Equal("input is locked", session.Tap("btnStart"));
 		Assert.NotNull(GameObject.Find("LoadingBoard"));
 
 		Assert.True(session.FramesUntil(() => Application.loadedLevelName == "GameMap" && GameObject.Find("LoadingBoard") == null));
