@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -14,22 +13,17 @@ public class ChallengeTests : GameTest
 	{
 		Boot();
 		if (before != null) before();
-		Assert.True(Until(() => !UIManager.instance.IsLocked));
+		Assert.True(session.FramesUntil(() => !UIManager.instance.IsLocked));
 		Tap("btnStart");
-		Assert.True(Until(() => Session.Control("StageOn_1") != null && !UIManager.instance.IsLocked));
+		Assert.True(session.FramesUntil(() => Session.Control("StageOn_1") != null && !UIManager.instance.IsLocked));
 		Tap("StageOn_1");
 		Ready("Challenge");
 	}
 
-	/// <summary>Frames until the condition holds, a millisecond apart for the server's answers.</summary>
-	bool Until(Func<bool> condition, int max = 3000)
-	{
-		return session.FramesUntil(() => { Thread.Sleep(1); return condition(); }, max);
-	}
 
 	void Ready(string scene)
 	{
-		Assert.True(Until(() => Application.loadedLevelName == scene && !UIManager.instance.IsLocked));
+		Assert.True(session.FramesUntil(() => Application.loadedLevelName == scene && !UIManager.instance.IsLocked));
 	}
 
 	static ChallengeManager Manager { get { return (ChallengeManager)UnityEngine.Object.FindObjectOfType(typeof(ChallengeManager)); } }
@@ -82,7 +76,7 @@ public class ChallengeTests : GameTest
 		Assert.Equal(-10, Z("BtnUse_on_1"));
 
 		Buy("btnTransparence_3");
-		Assert.True(Until(() => !ItemWindowOpen));
+		Assert.True(session.FramesUntil(() => !ItemWindowOpen));
 		Assert.Equal(1, UserData.bombNum);
 		Assert.Equal(40, UserData.coin);
 		Assert.Equal(40, session.Server.FindUser(UserData.userId).Coins);
@@ -215,11 +209,11 @@ public class ChallengeTests : GameTest
 		Assert.Equal(0, Z("SendCheck0"));
 
 		Tap("BtnSend_0");
-		Assert.True(Until(() => Z("SendCheck0") == -15));
+		Assert.True(session.FramesUntil(() => Z("SendCheck0") == -15));
 		Assert.Equal(new[] { "fB" }, session.Server.HeartsWaiting("fA"));
 		Assert.Contains("fA", UserData.SendFaceBookID);
 		Tap("BtnSend_0");
-		Until(() => false, 100);
+		session.FramesUntil(() => false, 100);
 		Assert.Single(session.Server.Received, "/heart/sent");
 
 		// The next day every friend can have a heart again.
@@ -241,7 +235,7 @@ public class ChallengeTests : GameTest
 		Assert.Equal(5, UserData.heartNum);
 
 		Tap("btnPlay");
-		Assert.True(Until(() => Application.loadedLevelName == "TD"));
+		Assert.True(session.FramesUntil(() => Application.loadedLevelName == "TD"));
 		Assert.Equal(4, UserData.heartNum);
 
 		Restart();
@@ -257,7 +251,7 @@ public class ChallengeTests : GameTest
 		Assert.True(ItemWindowOpen);
 		Assert.StartsWith("Tickets", Manager.challengeItemManager.itemText.Text);
 		Tap("btnYes");
-		Assert.True(Until(() => UserData.heartNum == 5));
+		Assert.True(session.FramesUntil(() => UserData.heartNum == 5));
 		Assert.Equal(0, UserData.coin);
 		Assert.Equal("Challenge", Application.loadedLevelName);
 

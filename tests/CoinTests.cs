@@ -17,12 +17,6 @@ public class CoinTests : GameTest
 		Assert.True(session.FramesUntil(() => Application.loadedLevelName == "Coin" && !UIManager.instance.IsLocked, 600));
 	}
 
-	/// <summary>Frames until the condition holds; a reply takes wall-clock time, so each frame waits
-	/// a moment too (a few seconds at most).</summary>
-	bool Until(System.Func<bool> condition)
-	{
-		return session.FramesUntil(() => { System.Threading.Thread.Sleep(1); return condition(); }, 3000);
-	}
 
 	static string PopupText()
 	{
@@ -56,7 +50,7 @@ public class CoinTests : GameTest
 		try
 		{
 			session.Tap("coin_pack_550");
-			Assert.True(Until(() => PopupText() != null));
+			Assert.True(session.FramesUntil(() => PopupText() != null));
 		}
 		finally { StoreKitBinding.Paid = false; }
 		Assert.Equal("550枚のコインを購入しました。", PopupText());

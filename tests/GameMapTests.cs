@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -32,10 +31,10 @@ public abstract class GameMapTest : GameTest
 			&& !SceneLoadManager.GetInstance().IsLoading() && Session.Control(scene == "TopTwo" ? "btnStart" : "btnBack") != null));
 	}
 
-	/// <summary>Frames until the condition holds; server replies take wall-clock time.</summary>
+	/// <summary>Frames until the condition holds.</summary>
 	protected bool Until(Func<bool> condition, int max = 10000)
 	{
-		return session.FramesUntil(() => { Thread.Sleep(1); return condition(); }, max);
+		return session.FramesUntil(condition, max);
 	}
 
 	protected void Tap(string name) { Assert.Equal("tapped " + name, session.Tap(name)); }

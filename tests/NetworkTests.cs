@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -27,12 +26,6 @@ public class NetworkTests : GameTest
 		Assert.True(session.FramesUntil(() => !UIManager.instance.IsLocked, 300));
 	}
 
-	/// <summary>Frames until the condition holds; a reply takes wall-clock time, so each frame waits
-	/// a moment too (a few seconds at most).</summary>
-	bool Until(Func<bool> condition)
-	{
-		return session.FramesUntil(() => { Thread.Sleep(1); return condition(); }, 3000);
-	}
 
 	static ErrorWindow Popup() { return (ErrorWindow)UnityEngine.Object.FindObjectOfType(typeof(ErrorWindow)); }
 	static string PopupText(ErrorWindow w) { return ((SpriteText)w.GetComponentsInChildren(typeof(SpriteText))[0]).Text; }
@@ -47,7 +40,7 @@ public class NetworkTests : GameTest
 		NetDataManager net = NetDataManager.Instance;
 
 		Start(net, net.GetCoin());
-		Assert.True(Until(() => done));
+		Assert.True(session.FramesUntil(() => done));
 		Assert.Equal(new[] { "/login/token", "/login/nofacebook", "/get/coin" }, session.Server.Received);
 		Assert.Equal(NETWORK_STATUS.SUCCESS, NwBase.Status);
 		var form = session.Server.Forms[2];
@@ -70,13 +63,13 @@ public class NetworkTests : GameTest
 		try
 		{
 			Start(net, net.DoLoginConnect());
-			Assert.True(Until(() => Popup() != null));
+			Assert.True(session.FramesUntil(() => Popup() != null));
 		}
 		finally { Environment.SetEnvironmentVariable("GAME_SERVER_URL", url); }
 		Assert.StartsWith("サーバーとの通信に失敗しました", PopupText(Popup()));
 		Assert.Null(GameObject.Find("Update/BtnUpdate"));
 		session.Tap("Back/BtnBack");
-		Assert.True(Until(() => done));
+		Assert.True(session.FramesUntil(() => done));
 		Assert.Equal(NETWORK_STATUS.ERROR, NwBase.Status);
 
 		// A login the server refuses (login/new needs a Facebook id): the same popup, then the
@@ -87,9 +80,9 @@ public class NetworkTests : GameTest
 		try
 		{
 			Start(net, net.DoLoginNew());
-			Assert.True(Until(() => Popup() != null));
+			Assert.True(session.FramesUntil(() => Popup() != null));
 			session.Tap("Back/BtnBack");
-			Assert.True(Until(() => done));
+			Assert.True(session.FramesUntil(() => done));
 		}
 		finally { Console.SetOut(console); }
 		Assert.Equal(new[] { "/login/token", "/login/new" }, session.Server.Received);
@@ -111,7 +104,7 @@ public class NetworkTests : GameTest
 		try
 		{
 			Start(net, net.DoLoginConnect());
-			Assert.True(Until(() => Popup() != null));
+			Assert.True(session.FramesUntil(() => Popup() != null));
 			Assert.Equal(text, PopupText(Popup()));
 			Console.SetOut(log);
 			string tapped = session.Tap(button);
