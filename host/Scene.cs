@@ -104,7 +104,8 @@ namespace Host
 			GameObject go = prefabFields.Contains(field) ? Prefab(name) : Child(owner.gameObject, name);
 			if (type == typeof(GameObject)) return go;
 			if (type == typeof(Transform)) return go.transform;
-			Component c = go.AddComponent(type.IsAbstract ? typeof(PackedSprite) : type);
+			// A sprite field holds the game's own PackedSpriteManager, which the code casts such sprites to.
+			Component c = go.AddComponent(type.IsAbstract || type == typeof(PackedSprite) ? typeof(PackedSpriteManager) : type);
 			Fill(c, depth + 1);
 			return c;
 		}

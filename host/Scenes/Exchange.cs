@@ -14,9 +14,8 @@ namespace Host
 			list.uiItemScrollList_ = Scene.Child<UIScrollList>(list.gameObject, "uiItemScrollList_", new Vector3(480, -300, 0));
 			list.ItemContainer_ = s.Prefab<UIListItemContainer>("ItemContainer_").gameObject;
 			list.PowerUsing = PowerUsingPrefab(s);
-			SpritePrefabs(s, list, "UnitNumCurrent_", "UnitNumDot_", "UnitBase_", "UnitChara_", "UnitCharaGray_", "UnitNameBallon_",
-				"UnitTictketbase_", "UnitIconAttack_", "UnitIconAttackSmall_", "UnitLv_", "UnitLevelNum_", "UnitSoldout_", "UnitGp_");
-			s.PrefabFields("UnitText", "UText");
+			s.PrefabFields("UnitNumCurrent_", "UnitNumDot_", "UnitBase_", "UnitChara_", "UnitCharaGray_", "UnitNameBallon_",
+				"UnitTictketbase_", "UnitIconAttack_", "UnitIconAttackSmall_", "UnitLv_", "UnitLevelNum_", "UnitSoldout_", "UnitGp_", "UnitText", "UText");
 		}
 	}
 }

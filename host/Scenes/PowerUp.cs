@@ -14,9 +14,8 @@ namespace Host
 			list.uiItemScrollList_ = Scene.Child<UIScrollList>(list.gameObject, "uiItemScrollList_", new Vector3(480, -300, 0));
 			list.ItemContainer_ = s.Prefab<UIListItemContainer>("ItemContainer_").gameObject;
 			list.PowerUsing = PowerUsingPrefab(s);
-			SpritePrefabs(s, list, "UnitBase_", "UnitChara_", "UnitCharaGray_", "UnitIconAttack_", "UnitIconAttackSmall_", "UnitLv_",
-				"UnitLevelNum_", "UnitLevelMax_", "UnitNameBallon_", "UnitNumberBase_", "UnitGp_", "UnitNumDot_", "UnitNumCurrent_");
-			s.PrefabFields("UnitText", "UText");
+			s.PrefabFields("UnitBase_", "UnitChara_", "UnitCharaGray_", "UnitIconAttack_", "UnitIconAttackSmall_", "UnitLv_",
+				"UnitLevelNum_", "UnitLevelMax_", "UnitNameBallon_", "UnitNumberBase_", "UnitGp_", "UnitNumDot_", "UnitNumCurrent_", "UnitText", "UText");
 		}
 
 		/// <summary>The power-up / exchange dialog. Destroying ParticularsObject closes the whole
@@ -33,13 +32,6 @@ namespace Host
 			dialog.BtnExchangeNo = Scene.Child<UIButton>(dialog.BtnExchange, "BtnExchangeNo");
 			s.PrefabFields("UnitCharaLine_");
 			return dialog;
-		}
-
-		/// <summary>Sprite templates that the code instantiates as PackedSpriteManager, whatever the
-		/// field's declared type.</summary>
-		static void SpritePrefabs(Scene s, Component owner, params string[] fields)
-		{
-			foreach (string f in fields) owner.GetType().GetField(f).SetValue(owner, s.Prefab<PackedSpriteManager>(f));
 		}
 	}
 }
