@@ -229,12 +229,14 @@ public class ChallengeTests : GameTest
 	// ---- play -------------------------------------------------------------------------------------
 
 	[Fact]
-	public void PlaySpendsATicketSavesItAndStartsTheBattle()
+	public void PlaySpendsOneTicketThoughTappedTwiceSavesItAndStartsTheBattle()
 	{
 		OpenChallenge();
 		Assert.Equal(5, UserData.heartNum);
 
 		Tap("btnPlay");
+		session.Frames(5);
+		session.Tap("btnPlay");	// again, while the curtain closes
 		Assert.True(session.FramesUntil(() => Application.loadedLevelName == "TD"));
 		Assert.Equal(4, UserData.heartNum);
 

@@ -182,6 +182,24 @@ public class GameMapTests : GameMapTest
 	}
 
 	[Fact]
+	public void AnUnlockNoticeSeenBeforeAQuitIsNotShownAgain()
+	{
+		OpenMap(() =>
+		{
+			Stage(1).openSubId = 2;
+			UserData.clearMainStageID = 1;
+			UserData.clearMainStageSubID = 2;
+		});
+		Assert.True(Map.unLockManager.gameObject.activeSelf);
+
+		Restart();
+		Ready("TopTwo");
+		Tap("btnStart");
+		Ready("GameMap");
+		Assert.False(Map.unLockManager.gameObject.activeSelf);
+	}
+
+	[Fact]
 	public void AStageOpensItsBriefingThePagesSwitchAndTheMapDrags()
 	{
 		OpenMap();
@@ -368,6 +386,26 @@ public class GameMapTests : GameMapTest
 		Tap("BtnSend");
 		Assert.Equal("このコードは使用済みです。\nコードを確認してください。", PresentAnswer());
 		Assert.Equal(100, UserData.coin);
+	}
+
+	[Fact]
+	public void AfterAPresentCodeOkTheNextPopupShowsAndClosesOnItsButton()
+	{
+		OpenMap();
+		OpenOptions();
+		Tap("BtnPresent");
+		session.Type("TextFieldPresentCode", "1111222233334444");
+		Tap("BtnSend");
+		PresentAnswer();
+		Tap("PopupPresentAlert(Clone)/PresentOk/BtnOk");
+		Tap("BtnReturn");
+
+		Tap("btnCoin");
+		Assert.True(Until(() => Application.loadedLevelName == "Coin" && !UIManager.instance.IsLocked));
+		Tap("coin_pack_100");
+		Assert.True(Until(() => Find("PopupText(Clone)") != null, 60));
+		Tap("PopupText(Clone)/ButtonYes");
+		Assert.True(Until(() => Find("PopupText(Clone)") == null, 30));
 	}
 
 	/// <summary>The text of the present popup, once it is up.</summary>

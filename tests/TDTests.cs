@@ -132,7 +132,7 @@ public class TDTests : GameTest
 	}
 
 	[Fact]
-	public void NextWaveButtonPaysTheTimeLeftAndAFastAreaDragSpeedsTimeUp()
+	public void NextWaveButtonPaysTheTimeLeftTheClockStopsAtZeroAfterTheLastAndAFastAreaDragSpeedsTimeUp()
 	{
 		ToTD(1, 1);
 		Start();
@@ -148,6 +148,7 @@ public class TDTests : GameTest
 		session.Drag(50, 600, 100, 600);
 		Assert.Equal(1 + 10 * 4 + 1, TimeManager.frameProgress - before);
 		Assert.Equal(1, TimeManager.FrameRate);
+		Assert.All(TD.uiManager.timeSpriteDatas.Skip(1), d => Assert.Equal("time_num_0", d.child.spriteName));
 	}
 
 	[Fact]

@@ -168,9 +168,7 @@ public class ErrorWindow : MonoBehaviour {
     if (_status == NETWORK_STATUS.ERROR_MAINTENANCE) {
       Application.Quit ();
     }else{
-      // Only the Error object is destroyed here, not through DeleteWindow, so PopupManager's
-      // delegate and isActive are left unchanged.
-      Destroy (Error);
+      PopupManager.GetInstance().DeleteWindow();
     }
   }
   #endregion

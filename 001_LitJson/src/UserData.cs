@@ -420,6 +420,7 @@ public class UserData
         if (lastOpenUnitId != inMasterId)
         {
             lastOpenUnitId = inMasterId;
+            Save();
             return true;
         }
         return false;

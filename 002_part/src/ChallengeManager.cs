@@ -633,7 +633,7 @@ public class ChallengeManager : GameMainProcessBase {
 			if(UserData.heartNum >= 5)
 				UserData.heartTime = UserData.GetCurrentTime();
 				
-			((UIButton)(btnPlay.GetComponent(typeof(UIButton)))).RemoveValueChangedDelegate(obj => _pushBtnPlay());
+			((UIButton)(btnPlay.GetComponent(typeof(UIButton)))).SetValueChangedDelegate(null);
 			yield return StartCoroutine(CurtainManager.GetInstance().closeCurtain());
 			UserData.heartNum--;
 			UserData.Save();

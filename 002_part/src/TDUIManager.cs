@@ -329,9 +329,9 @@ public class TDUIManager : MonoBehaviour
         costSpriteDatas[5].child.spriteName = string.Format("cost_num_{0}", UserData.cost % 10);
 
         //残り時間の算出と表示
-        int leftFrame = _nextTimeLimit - TimeManager.frameProgress;
-        // Time is counted in frames, and 30 frames make one second. A negative remainder is
-        // clamped to 0 seconds here, so the countdown stops at zero instead of going below it.
+        int leftFrame = Mathf.Max(0, _nextTimeLimit - TimeManager.frameProgress);
+        // Time is counted in frames, and 30 frames make one second. The frames left are clamped
+        // to 0, so the countdown stops at zero instead of going below it.
         int leftSec = leftFrame / 30;
         if (leftSec < 0)
             leftSec = 0;
