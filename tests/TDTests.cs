@@ -217,7 +217,7 @@ public class TDTests : GameTest
 	}
 
 	[Fact]
-	public void SellingDuringTheBattleRefundsHalfAfterTheSellTime()
+	public void SellingDuringTheBattleRefundsHalfAfterTheSellTimeAndFreesTheInput()
 	{
 		ToTD(1, 1);
 		Place(356, 196);
@@ -229,6 +229,9 @@ public class TDTests : GameTest
 		Assert.Equal(cost, UserData.cost);
 		Assert.True(session.FramesUntil(() => UserData.cost > cost, 100));
 		Assert.Equal(cost + 25, UserData.cost);
+		Assert.False(Chara.mapManager.mapMaster.getHexData(new Vector2(4, 3)).isUnit);
+		Assert.True(session.FramesUntil(() => GameObject.Find("UnitMenu(Clone)") == null && !UIManager.instance.IsLocked, 30));
+		Assert.Equal("tapped btnStop", session.Tap("btnStop"));
 	}
 
 	[Fact]

@@ -82,9 +82,16 @@ namespace Host
 			charaManager.uiManagerObject = uiRoot;
 			charaManager.atlasDatas = new LHSpriteAtlas[(int)CharaManager.AtlasType.UNIT_CHEER + 1];
 			for (int i = 0; i < charaManager.atlasDatas.Length; i++) charaManager.atlasDatas[i] = TDAtlas(s, ((CharaManager.AtlasType)i).ToString());
-			// A level up re-reads the unit's current animation (wait or attack) at the new level from its atlas.
+			// A level up re-reads the unit's current animation (wait or attack) at the new level from its atlas;
+			// a unit sold during the battle moves to the UNIT_SELL atlas and plays its sell animation there.
+			System.Collections.Generic.List<LHSpriteAtlas.Anim> sell = new System.Collections.Generic.List<LHSpriteAtlas.Anim>();
 			for (CharaManager.AtlasType t = CharaManager.AtlasType.UNIT_ZOMBIE; t <= CharaManager.AtlasType.UNIT_CHEER; t++)
-				charaManager.atlasDatas[(int)t].animDatas = TDUnitAnims(t.ToString().Substring(5).ToLower());
+			{
+				string unit = t.ToString().Substring(5).ToLower();
+				charaManager.atlasDatas[(int)t].animDatas = TDUnitAnims(unit, "wait", "atk");
+				sell.AddRange(TDUnitAnims(unit, "sell"));
+			}
+			charaManager.atlasDatas[(int)CharaManager.AtlasType.UNIT_SELL].animDatas = sell.ToArray();
 			charaManager.dropItems = new PackedSpriteManager[3];
 
 			EffectManager effects = chara.AddComponent<EffectManager>();
@@ -147,12 +154,12 @@ namespace Host
 			return atlas;
 		}
 
-		/// <summary>"name_lvL_wait" and "name_lvL_atk" for levels 1 to 3, one 8-frame sprite each.</summary>
-		static LHSpriteAtlas.Anim[] TDUnitAnims(string name)
+		/// <summary>"name_lvL_motion" for levels 1 to 3 and each motion, one 8-frame sprite each.</summary>
+		static LHSpriteAtlas.Anim[] TDUnitAnims(string name, params string[] motions)
 		{
 			System.Collections.Generic.List<LHSpriteAtlas.Anim> anims = new System.Collections.Generic.List<LHSpriteAtlas.Anim>();
 			for (int level = 1; level <= 3; level++)
-				foreach (string motion in new[] { "wait", "atk" })
+				foreach (string motion in motions)
 				{
 					string anim = name + "_lv" + level + "_" + motion;
 					anims.Add(new LHSpriteAtlas.Anim { animName = anim, spriteNames = new[] { anim + "_0001" }, frames = new[] { 8 }, totalFrame = 8 });
