@@ -46,8 +46,9 @@ namespace Host
 			}
 		}
 
-		/// <summary>The screen: every active object of the scenes (the boot object's own parts left
-		/// out) with its text, sprite animation and controls.</summary>
+		/// <summary>The screen: every active object of the scenes that draws a sprite or a text, holds a
+		/// control or a camera (the boot object's own parts left out), with its text, animation,
+		/// texture, camera position and whether it takes taps.</summary>
 		public static string Show()
 		{
 			StringBuilder sb = new StringBuilder();
@@ -76,21 +77,41 @@ namespace Host
 			return sb.Length == 0 ? "" : " sprites:" + sb;
 		}
 
+		/// <summary>An object the game hides by moving it to -1000 (x or z), as the map's and cards'
+		/// unused sprites.</summary>
+		static bool Parked(Transform t) { return t.localPosition.x == -1000 || t.localPosition.z == -1000; }
+
+		/// <summary>An object and its shown children, a line each; a run of siblings that print the
+		/// same single line is one line, the name as namexN.</summary>
 		static void Show(GameObject go, string path, StringBuilder sb)
 		{
 			StringBuilder parts = new StringBuilder();
+			bool drawn = false;
 			foreach (Component c in go.GetComponents(typeof(Component)))
 			{
 				if (c is SpriteText && ((SpriteText)c).Text != "") parts.Append(" \"" + ((SpriteText)c).Text.Replace("\n", "\\n") + "\"");
 				if (c is AutoSpriteControlBase && ((AutoSpriteControlBase)c).Text != "") parts.Append(" \"" + ((AutoSpriteControlBase)c).Text + "\"");
 				if (c is SpriteBase && ((SpriteBase)c).CurrentAnim != null) parts.Append(" anim=" + ((SpriteBase)c).CurrentAnim);
 				if (c is SpriteRoot && ((SpriteRoot)c).texture != null && ((SpriteRoot)c).texture.name != "") parts.Append(" tex=" + ((SpriteRoot)c).texture.name);
+				if (c is SpriteRoot) drawn = go.GetComponent<MeshRenderer>() == null || go.GetComponent<MeshRenderer>().enabled;
+				if (c is Camera) parts.Append(" camera at " + c.transform.position);
 				if (c is LHMeshMerge2D) parts.Append(AtlasSprites((LHMeshMerge2D)c));
 				if (c is IUIObject && !(c is UIListItemContainer) && !(c is UIScrollList)) parts.Append(((IUIObject)c).controlIsEnabled ? " [tap]" : " [off]");
 			}
-			if (parts.Length > 0) sb.AppendLine("  " + path + parts);
-			foreach (Transform t in go.transform)
-				if (t.gameObject.activeInHierarchy) Show(t.gameObject, path + "/" + t.name, sb);
+			if (parts.Length > 0 || drawn) sb.AppendLine("  " + path + parts);
+			string last = null, lastPath = null;
+			int run = 0;
+			foreach (Transform t in go.transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy && !Parked(t)).Concat(new Transform[] { null }))
+			{
+				StringBuilder child = new StringBuilder();
+				if (t != null) Show(t.gameObject, path + "/" + t.name, child);
+				if (t != null && child.ToString() == last && last.Count(ch => ch == '\n') == 1) { run++; continue; }
+				if (run > 1) sb.Append("  " + lastPath + "x" + run + last.Substring(2 + lastPath.Length));
+				else if (last != null) sb.Append(last);
+				last = child.ToString();
+				lastPath = t == null ? null : path + "/" + t.name;
+				run = 1;
+			}
 		}
 	}
 }

@@ -160,10 +160,10 @@ namespace Prime31
 			return new Dictionary<string, object> { { "id", id }, { "name", name } };
 		}
 
-		/// <summary>On a later frame, a blank 50x50 picture.</summary>
+		/// <summary>On a later frame, a blank 50x50 picture named after the user id.</summary>
 		public void fetchProfileImageForUserId(string userId, Action<Texture2D> completion)
 		{
-			FacebookManager.Instance.Later(() => completion(new Texture2D(50, 50)));
+			FacebookManager.Instance.Later(() => completion(new Texture2D(50, 50) { name = userId }));
 		}
 	}
 
