@@ -2,9 +2,6 @@
 // and drag, gifts, help pages, options and the way back to the title.
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Security.Cryptography;
-using System.Text;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -56,20 +53,6 @@ public abstract class GameMapTest : GameTest
 			UserData.FriendListData = null;
 			FaceBookData.PresentFriendID = null;
 			FaceBookData.FaceBookFriendInfo = null;
-		}
-	}
-
-	/// <summary>A command posted to the server as another player's device would, signed as NwBase
-	/// signs it (plain field values).</summary>
-	protected static void Post(GameServer.Server server, string command, params string[] fields)
-	{
-		string body = string.Join("&", Enumerable.Range(0, fields.Length / 2).Select(i => fields[2 * i] + "=" + fields[2 * i + 1]));
-		using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(server.SecretKey)))
-			body += "&hash=" + string.Concat(hmac.ComputeHash(Encoding.UTF8.GetBytes(body + command)).Select(b => b.ToString("x2")));
-		using (var client = new HttpClient())
-		{
-			string reply = client.PostAsync(server.Url + command, new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
-			Assert.Contains("\"result\":0", reply);
 		}
 	}
 }
@@ -210,15 +193,10 @@ public class GameMapTests : GameMapTest
 	[Fact]
 	public void StockAcceptsGiftedTicketsListsTheSendersAndSendsHeartsBack() => SignedIn(() =>
 	{
-		OpenMap(() =>
-		{
-			UserData.heartNum = 2;
-			foreach (string friend in new[] { "1002", "1003" })
-			{
-				session.Server.AddUser("device-" + friend, friend);
-				Post(session.Server, "/heart/sent", "uuid", "device-" + friend, "facebookid", friend, "senderfacebookid", friend, "acceptfacebookids", "1001");
-			}
-		});
+		// Ann and Bob, who play on other phones, have each sent Me a heart.
+		Environment.SetEnvironmentVariable("GAME_SERVER_PLAYERS", "1002:105,1003:103");
+		Environment.SetEnvironmentVariable("GAME_SERVER_HEARTS", "1002:1001,1003:1001");
+		OpenMap(() => UserData.heartNum = 2);
 		Assert.Equal("2", Text("ticketStock"));
 
 		Tap("btnStock");
@@ -236,6 +214,12 @@ public class GameMapTests : GameMapTest
 		Assert.Equal(new[] { "1001" }, session.Server.HeartsWaiting("1002"));
 		Assert.Equal(new[] { "1001" }, session.Server.HeartsWaiting("1003"));
 		Assert.False(Map.presentManager.gameObject.activeSelf);
+
+		Tap("btnBack");
+		Ready("TopTwo");
+		Tap("btnStart");
+		Ready("GameMap");
+		Assert.Equal("0", Text("ticketStock"));
 	});
 
 	[Fact]

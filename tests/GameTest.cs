@@ -17,6 +17,8 @@ public abstract class GameTest : IDisposable
 	{
 		Environment.SetEnvironmentVariable("GAME_PREFS_DIR", prefsDir);
 		Environment.SetEnvironmentVariable("GAME_FACEBOOK_ACCOUNT", null);
+		Environment.SetEnvironmentVariable("GAME_SERVER_PLAYERS", null);
+		Environment.SetEnvironmentVariable("GAME_SERVER_HEARTS", null);
 		// A new process starts signed out of Facebook, with no friend list of an earlier run.
 		FacebookBinding.logout();
 		UserData.FriendListData = null;

@@ -6,7 +6,8 @@
 // whose "hash" is not the one NwBase signs it with is refused. The setting GAME_SERVER_RESULT
 // (e.g. 20 maintenance, 30 new client version) makes every command answer that result;
 // GAME_SERVER_PLAYERS ("facebookId:openStage,...", e.g. "1002:105") names players the server
-// already knows, as friends who have played on other phones.
+// already knows, as friends who have played on other phones; GAME_SERVER_HEARTS
+// ("sender:receiver,...", facebook ids, e.g. "1002:1001") the hearts that they have sent.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -86,6 +87,11 @@ namespace GameServer
 			{
 				string[] parts = player.Split(':');
 				AddUser(NewKey(), parts[0]).StageUnlock = int.Parse(parts[1]);
+			}
+			foreach (string heart in Split(Environment.GetEnvironmentVariable("GAME_SERVER_HEARTS")))
+			{
+				string[] parts = heart.Split(':');
+				AddHeart(parts[0], parts[1]);
 			}
 			LoadMasterTables();
 			listener.Prefixes.Add(url + "/");
@@ -410,12 +416,14 @@ namespace GameServer
 		{
 			string sender = form["senderfacebookid"];
 			if (string.IsNullOrEmpty(sender)) return Fail(ERROR_PARAM, "no senderfacebookid");
-			foreach (string receiver in Split(form["acceptfacebookids"]))
-			{
-				if (!hearts.ContainsKey(receiver)) hearts[receiver] = new List<string>();
-				if (!hearts[receiver].Contains(sender)) hearts[receiver].Add(sender);
-			}
+			foreach (string receiver in Split(form["acceptfacebookids"])) AddHeart(sender, receiver);
 			return Ok();
+		}
+
+		void AddHeart(string sender, string receiver)
+		{
+			if (!hearts.ContainsKey(receiver)) hearts[receiver] = new List<string>();
+			if (!hearts[receiver].Contains(sender)) hearts[receiver].Add(sender);
 		}
 
 		/// heart/accept: the hearts waiting for the caller, which are then cleared.
