@@ -89,13 +89,12 @@ public class TitleTests : GameMapTest
 	[Fact]
 	public void AnotherAccountsDataReplacesThisDevicesOnlyIfThePlayerAgrees() => SignedIn(() =>
 	{
-		// This device was last signed in with another account.
+		// This device was last signed in with another account; Me has played up to stage 1-5 on
+		// another phone.
+		Environment.SetEnvironmentVariable("GAME_SERVER_PLAYERS", "1001:105");
 		Boot();
 		UserData.FaceBookID = "1009";
 		Stage(1).openSubId = 4;
-		GameServer.User me = session.Server.AddUser("device-me", "1001");
-		me.StageUnlock = 102;
-		me.Stars = "2";
 		Ready("TopTwo");
 		Tap("btnStart");
 		Assert.True(Until(() => Find("PopupBig(Clone)/ButtonNo") != null && !UIManager.instance.IsLocked));
@@ -114,6 +113,8 @@ public class TitleTests : GameMapTest
 		Ready("GameMap");
 		Assert.Equal(new[] { "/login/token", "/login/restore", "/get/restore", "/get/friendingame" }, session.Server.Received);
 		Assert.Equal("1001", UserData.FaceBookID);
-		Assert.Equal(2, Stage(1).openSubId);
+		Assert.Equal(5, Stage(1).openSubId);
+		Assert.Equal(new[] { 3, 3, 3, 3, 0 }, Stage(1).getRank.Take(5));
+		Assert.NotNull(Find("Stage_5/StageFlash"));
 	});
 }

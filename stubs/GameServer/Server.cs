@@ -6,8 +6,9 @@
 // whose "hash" is not the one NwBase signs it with is refused. The setting GAME_SERVER_RESULT
 // (e.g. 20 maintenance, 30 new client version) makes every command answer that result;
 // GAME_SERVER_PLAYERS ("facebookId:openStage,...", e.g. "1002:105") names players the server
-// already knows, as friends who have played on other phones; GAME_SERVER_HEARTS
-// ("sender:receiver,...", facebook ids, e.g. "1002:1001") the hearts that they have sent.
+// already knows, as friends who have played on other phones (each has cleared every stage before
+// its open one); GAME_SERVER_HEARTS ("sender:receiver,...", facebook ids, e.g. "1002:1001") the
+// hearts that they have sent.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -86,7 +87,17 @@ namespace GameServer
 			foreach (string player in Split(Environment.GetEnvironmentVariable("GAME_SERVER_PLAYERS")))
 			{
 				string[] parts = player.Split(':');
-				AddUser(NewKey(), parts[0]).StageUnlock = int.Parse(parts[1]);
+				User user = AddUser(NewKey(), parts[0]);
+				user.StageUnlock = int.Parse(parts[1]);
+				// The player has cleared every stage of the stage master before its open one: 3 stars
+				// and a plain score each, one star digit a stage as UserData.GetLocalData uploads them.
+				foreach (string[] row in Rows("m_stage_sub"))
+				{
+					int stage = int.Parse(row[0]) * 100 + int.Parse(row[1]);
+					if (stage >= user.StageUnlock) continue;
+					user.Stars += "3";
+					user.Scores[stage] = 1000;
+				}
 			}
 			foreach (string heart in Split(Environment.GetEnvironmentVariable("GAME_SERVER_HEARTS")))
 			{
