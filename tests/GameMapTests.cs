@@ -260,22 +260,28 @@ public class GameMapTests : GameMapTest
 	}
 
 	[Fact]
-	public void PushNoticesTurnOffAndOnSavedAndSent()
+	public void PushNoticesTurnOffAndOnSavedAndSentWithThePhonesToken() => SignedIn(() =>
 	{
-		// The device's push token, which the phone's notification service gives.
-		OpenMap(() => UserData.pushToken = "device-token");
+		OpenMap();
+		// The token the phone handed the start went with the login.
+		string token = UserData.pushToken;
+		Assert.NotEmpty(token);
+		Assert.Equal(token, session.Server.Forms[session.Server.Received.ToList().IndexOf("/update/userdata")]["regid"]);
+		Func<string[]> pushes = () => session.Server.Received.Zip(session.Server.Forms, (path, form) => path == "/update/refreshpush" ? form["pushflag"] + " " + form["reg_id"] : null).Where(p => p != null).ToArray();
 		OpenOptions();
 		Tap("BtnNotification");
 		Assert.Null(Find("BtnOff"));
 
-		Tap("BtnOn");
-		Assert.True(Until(() => session.Server.Received.Contains("/update/refreshpush") && !UIManager.instance.IsLocked));
-		Assert.False(UserData.pushNotify);
-		Assert.False(session.Server.FindUser(UserData.userId).PushFlag);
-		Assert.NotNull(Session.Control("BtnOff"));
+		foreach (string button in new[] { "BtnOn", "BtnOff", "BtnOn" })
+		{
+			int sent = pushes().Length;
+			Tap(button);
+			Assert.True(Until(() => pushes().Length > sent && !UIManager.instance.IsLocked));
+		}
+		Assert.Equal(new[] { "True", "False", "True", "False" }.Select(flag => flag + " " + token), pushes());
 		Restart();
 		Assert.False(UserData.pushNotify);
-	}
+	});
 
 	[Fact]
 	public void AnInquiryMailIsCheckedForAMessageAndTheAddressThenSent()

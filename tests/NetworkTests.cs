@@ -41,9 +41,9 @@ public class NetworkTests : GameTest
 
 		Start(net, net.GetCoin());
 		Assert.True(session.FramesUntil(() => done));
-		Assert.Equal(new[] { "/login/token", "/login/nofacebook", "/get/coin" }, session.Server.Received);
+		Assert.Equal(new[] { "/login/token", "/login/nofacebook", "/update/refreshpush", "/get/coin" }, session.Server.Received);
 		Assert.Equal(NETWORK_STATUS.SUCCESS, NwBase.Status);
-		var form = session.Server.Forms[2];
+		var form = session.Server.Forms[3];
 		Assert.Equal(UserData.userId, form["uuid"]);
 		Assert.Equal("102", form["client_ver"]);
 		Assert.False(string.IsNullOrEmpty(form["token"]));

@@ -25,7 +25,7 @@ public class TitleTests : GameMapTest
 			session.Server.AddUser("device-ann", "1002").StageUnlock = 103;
 			session.Server.AddUser("device-bob", "1003");
 		});
-		Assert.Equal(new[] { "/login/token", "/login/new", "/update/userdata", "/get/friendingame" }, session.Server.Received);
+		Assert.Equal(new[] { "/login/token", "/login/new", "/update/refreshpush", "/update/userdata", "/get/friendingame" }, session.Server.Received);
 		GameServer.User me = session.Server.FindUser("1001");
 		Assert.Equal(UserData.userId, me.Uuid);
 		Assert.Equal("1001", UserData.FaceBookID);
@@ -41,7 +41,7 @@ public class TitleTests : GameMapTest
 		Ready("TopTwo");
 		Tap("btnStart");
 		Ready("GameMap");
-		Assert.Equal(new[] { "/login/token", "/login/old", "/update/userdata", "/get/friendingame" }, session.Server.Received.Skip(4));
+		Assert.Equal(new[] { "/login/token", "/login/old", "/update/refreshpush", "/update/userdata", "/get/friendingame" }, session.Server.Received.Skip(5));
 	});
 
 	[Fact]
@@ -111,7 +111,7 @@ public class TitleTests : GameMapTest
 		Assert.True(Until(() => Find("PopupBig(Clone)/ButtonYes") != null && !UIManager.instance.IsLocked));
 		Tap("PopupBig(Clone)/ButtonYes");
 		Ready("GameMap");
-		Assert.Equal(new[] { "/login/token", "/login/restore", "/get/restore", "/get/friendingame" }, session.Server.Received);
+		Assert.Equal(new[] { "/login/token", "/login/restore", "/update/refreshpush", "/get/restore", "/get/friendingame" }, session.Server.Received);
 		Assert.Equal("1001", UserData.FaceBookID);
 		Assert.Equal(5, Stage(1).openSubId);
 		Assert.Equal(new[] { 3, 3, 3, 3, 0 }, Stage(1).getRank.Take(5));

@@ -3,8 +3,9 @@ using System.Collections;
 
 /// <summary>
 /// The start. Sits on the boot object with the shared managers, which it keeps across scene loads:
-/// reads every master table, loads the saved player or registers a new one, creates the network
-/// managers, then changes to the title. It also owns the full-screen background board.
+/// reads every master table, loads the saved player or registers a new one, registers for push
+/// notices, creates the network managers, then changes to the title. It also owns the full-screen
+/// background board.
 /// </summary>
 public class GameManager : MonoBehaviour
 {
@@ -41,6 +42,9 @@ public class GameManager : MonoBehaviour
 			UserData.partyIndexes = new int[] { UserData.GetOrderUnit(Param.UnitId)[0] };
 			UserData.Register();
 		}
+		// Push notices: the phone hands its device token once registered.
+		NotificationServices.RegisterForRemoteNotificationTypes(RemoteNotificationType.Alert | RemoteNotificationType.Badge | RemoteNotificationType.Sound);
+		StartCoroutine(_waitForDeviceToken());
 		NwManager.CreateInstance(nwManager);
 		FlurryManager.Initialize();
 		// From here network failures are shown to the player (NwBase's error popups).
@@ -48,6 +52,18 @@ public class GameManager : MonoBehaviour
 
 		_isFinishLoading = true;
 		yield return StartCoroutine(SceneLoadManager.GetInstance().ChangeScene(firstSceneName));
+	}
+
+	/// <summary>
+	/// Keeps the device token, as hex text, for the push commands.
+	/// </summary>
+	IEnumerator _waitForDeviceToken()
+	{
+		while(NotificationServices.deviceToken == null)
+		{
+			yield return 0;
+		}
+		UserData.pushToken = System.BitConverter.ToString(NotificationServices.deviceToken).Replace("-", "");
 	}
 
 	/// <summary>

@@ -66,6 +66,7 @@ namespace UnityEngine
 			Application.loadedLevelName = "";
 			Time.time = 0;
 			Time.timeScale = 1;
+			NotificationServices.deviceToken = null;
 		}
 
 		internal static void Register(GameObject go) { objects.Add(go); }

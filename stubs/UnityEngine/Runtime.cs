@@ -1,10 +1,13 @@
 // Stand-in for the Unity engine's runtime services: Time, Input, Screen, Application, Debug,
-// PlayerPrefs, Resources, SystemInfo and the platform enums. Headless: Debug prints to standard
-// output, PlayerPrefs persist to one file, Resources reads text assets from the repository's
-// Resources/ folder and gives blank placeholders for art, input is what the host sets.
+// PlayerPrefs, Resources, SystemInfo, NotificationServices and the platform enums. Headless: Debug
+// prints to standard output, PlayerPrefs persist to one file, Resources reads text assets from the
+// repository's Resources/ folder and gives blank placeholders for art, input is what the host
+// sets, the phone's push device token is one made for the PlayerPrefs folder.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -81,14 +84,15 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, JsonElement> values;
-		static string File
+		internal static string Folder
 		{
 			get
 			{
 				string dir = Environment.GetEnvironmentVariable("GAME_PREFS_DIR");
-				return Path.Combine(string.IsNullOrEmpty(dir) ? "playerprefs" : dir, "playerprefs.json");
+				return string.IsNullOrEmpty(dir) ? "playerprefs" : dir;
 			}
 		}
+		static string File { get { return Path.Combine(Folder, "playerprefs.json"); } }
 		static string loadedFrom;
 
 		static Dictionary<string, JsonElement> Values
@@ -181,6 +185,20 @@ namespace UnityEngine
 		public static string operatingSystem { get { return "Headless OS 1.0"; } }
 		public static string processorType { get { return Environment.ProcessorCount + " cores"; } }
 		public static int systemMemorySize { get { return 1024; } }
+	}
+
+	[Flags]
+	public enum RemoteNotificationType { Badge = 1, Sound = 2, Alert = 4 }
+
+	/// <summary>The phone's push notices: once registered, the device token is there, one made for
+	/// the save's folder (SHA-256 of the PlayerPrefs folder's full path): each save is its own phone.</summary>
+	public static class NotificationServices
+	{
+		public static byte[] deviceToken { get; internal set; }
+		public static void RegisterForRemoteNotificationTypes(RemoteNotificationType notificationTypes)
+		{
+			deviceToken = SHA256.HashData(Encoding.UTF8.GetBytes(Path.GetFullPath(PlayerPrefs.Folder)));
+		}
 	}
 
 	public enum iPhoneGeneration { Unknown, iPhone5, iPodTouch5Gen, iPad1Gen, iPad2Gen, iPad3Gen, iPad4Gen, iPadMini1Gen, iPadUnknown }
