@@ -2,9 +2,6 @@
 // and drag, gifts, help pages, options and the way back to the title.
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Security.Cryptography;
-using System.Text;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -56,20 +53,6 @@ public abstract class GameMapTest : GameTest
 			UserData.FriendListData = null;
 			FaceBookData.PresentFriendID = null;
 			FaceBookData.FaceBookFriendInfo = null;
-		}
-	}
-
-	/// <summary>A command posted to the server as another player's device would, signed as NwBase
-	/// signs it (plain field values).</summary>
-	protected static void Post(GameServer.Server server, string command, params string[] fields)
-	{
-		string body = string.Join("&", Enumerable.Range(0, fields.Length / 2).Select(i => fields[2 * i] + "=" + fields[2 * i + 1]));
-		using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(server.SecretKey)))
-			body += "&hash=" + string.Concat(hmac.ComputeHash(Encoding.UTF8.GetBytes(body + command)).Select(b => b.ToString("x2")));
-		using (var client = new HttpClient())
-		{
-			string reply = client.PostAsync(server.Url + command, new StringContent(body, Encoding.UTF8, "application/x-www-form-urlencoded")).Result.Content.ReadAsStringAsync().Result;
-			Assert.Contains("\"result\":0", reply);
 		}
 	}
 }
@@ -228,15 +211,10 @@ public class GameMapTests : GameMapTest
 	[Fact]
 	public void StockAcceptsGiftedTicketsListsTheSendersAndSendsHeartsBack() => SignedIn(() =>
 	{
-		OpenMap(() =>
-		{
-			UserData.heartNum = 2;
-			foreach (string friend in new[] { "1002", "1003" })
-			{
-				session.Server.AddUser("device-" + friend, friend);
-				Post(session.Server, "/heart/sent", "uuid", "device-" + friend, "facebookid", friend, "senderfacebookid", friend, "acceptfacebookids", "1001");
-			}
-		});
+		// Ann and Bob, who play on other phones, have each sent Me a heart.
+		Environment.SetEnvironmentVariable("GAME_SERVER_PLAYERS", "1002:105,1003:103");
+		Environment.SetEnvironmentVariable("GAME_SERVER_HEARTS", "1002:1001,1003:1001");
+		OpenMap(() => UserData.heartNum = 2);
 		Assert.Equal("2", Text("ticketStock"));
 
 		Tap("btnStock");
@@ -254,6 +232,12 @@ public class GameMapTests : GameMapTest
 		Assert.Equal(new[] { "1001" }, session.Server.HeartsWaiting("1002"));
 		Assert.Equal(new[] { "1001" }, session.Server.HeartsWaiting("1003"));
 		Assert.False(Map.presentManager.gameObject.activeSelf);
+
+		Tap("btnBack");
+		Ready("TopTwo");
+		Tap("btnStart");
+		Ready("GameMap");
+		Assert.Equal("0", Text("ticketStock"));
 	});
 
 	[Fact]
@@ -294,22 +278,28 @@ public class GameMapTests : GameMapTest
 	}
 
 	[Fact]
-	public void PushNoticesTurnOffAndOnSavedAndSent()
+	public void PushNoticesTurnOffAndOnSavedAndSentWithThePhonesToken() => SignedIn(() =>
 	{
-		// The device's push token, which the phone's notification service gives.
-		OpenMap(() => UserData.pushToken = "device-token");
+		OpenMap();
+		// The token the phone handed the start went with the login.
+		string token = UserData.pushToken;
+		Assert.NotEmpty(token);
+		Assert.Equal(token, session.Server.Forms[session.Server.Received.ToList().IndexOf("/update/userdata")]["regid"]);
+		Func<string[]> pushes = () => session.Server.Received.Zip(session.Server.Forms, (path, form) => path == "/update/refreshpush" ? form["pushflag"] + " " + form["reg_id"] : null).Where(p => p != null).ToArray();
 		OpenOptions();
 		Tap("BtnNotification");
 		Assert.Null(Find("BtnOff"));
 
-		Tap("BtnOn");
-		Assert.True(Until(() => session.Server.Received.Contains("/update/refreshpush") && !UIManager.instance.IsLocked));
-		Assert.False(UserData.pushNotify);
-		Assert.False(session.Server.FindUser(UserData.userId).PushFlag);
-		Assert.NotNull(Session.Control("BtnOff"));
+		foreach (string button in new[] { "BtnOn", "BtnOff", "BtnOn" })
+		{
+			int sent = pushes().Length;
+			Tap(button);
+			Assert.True(Until(() => pushes().Length > sent && !UIManager.instance.IsLocked));
+		}
+		Assert.Equal(new[] { "True", "False", "True", "False" }.Select(flag => flag + " " + token), pushes());
 		Restart();
 		Assert.False(UserData.pushNotify);
-	}
+	});
 
 	[Fact]
 	public void AnInquiryMailIsCheckedForAMessageAndTheAddressThenSent()
