@@ -115,6 +115,7 @@ public class TitleTests : GameMapTest
 		Assert.Equal("1001", UserData.FaceBookID);
 		Assert.Equal(5, Stage(1).openSubId);
 		Assert.Equal(new[] { 3, 3, 3, 3, 0 }, Stage(1).getRank.Take(5));
+		Assert.Equal(new[] { 0 }, UserData.partyIndexes);
 		Assert.NotNull(Find("Stage_5/StageFlash"));
 	});
 }

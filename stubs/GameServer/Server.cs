@@ -89,6 +89,7 @@ namespace GameServer
 				string[] parts = player.Split(':');
 				User user = AddUser(NewKey(), parts[0]);
 				user.StageUnlock = int.Parse(parts[1]);
+				user.Grades[0] = 1;	// the first unit at grade 1, which every player's upload carries
 				// The player has cleared every stage of the stage master before its open one: 3 stars
 				// and a plain score each, one star digit a stage as UserData.GetLocalData uploads them.
 				foreach (string[] row in Rows("m_stage_sub"))
