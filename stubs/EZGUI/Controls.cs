@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public delegate void EZValueChangedDelegate(IUIObject obj);
-public delegate void EZInputDelegate(ref POINTER_INFO ptr);
 
 public struct POINTER_INFO
 {
@@ -38,7 +37,6 @@ public class AutoSpriteControlBase : AutoSpriteBase, IUIObject
 	public bool controlIsEnabled { get { return enabledControl; } set { enabledControl = value; } }
 
 	public void SetValueChangedDelegate(EZValueChangedDelegate del) { changed = del; }
-	public void AddValueChangedDelegate(EZValueChangedDelegate del) { changed += del; }
 	public void RemoveValueChangedDelegate(EZValueChangedDelegate del) { changed -= del; }
 
 	protected void InvokeChanged() { if (changed != null) changed(this); }

@@ -58,7 +58,6 @@ public class SpriteBase : SpriteRoot
 
 	/// <summary>The animation shown: its name (or index) and frame.</summary>
 	public string CurrentAnim { get { return animIndex < 0 && animName == null ? null : (animName ?? "#" + animIndex) + ":" + animFrame; } }
-	public bool IsAnimating() { return animPlaying; }
 
 	protected void StartAnim(string name, int index, int frame)
 	{
