@@ -1,45 +1,33 @@
 // Stand-in for the Prime31 StoreKit plugin's product type (StoreKitProduct, read by
 // ProductDataManager) and a small in-process store in its place. Billing is not rebuilt: the
-// store knows only the products put in its Catalog (none by default: every requested id comes
-// back unknown, so the game's own packs keep their master values), and answers every purchase as
-// failed, unpaid, unless a test sets Paid itself. Answers come on a later frame, through the
-// StoreKitManager object.
+// store holds no products (every requested id comes back unknown, so the game's own packs keep
+// their master values), and answers every purchase as failed, unpaid, unless a test sets Paid
+// itself. Answers come on a later frame, through the StoreKitManager object.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public class StoreKitProduct
 {
 	public string productIdentifier;
 	public string title;
-	public string description;
-	/// <summary>The price as a plain number text, such as "0.99".</summary>
-	public string price;
 	/// <summary>The price as the store shows it, such as "$0.99".</summary>
 	public string formattedPrice;
-	public string currencyCode;
-
-	public override string ToString() { return productIdentifier + " " + formattedPrice; }
 }
 
 public static class StoreKitBinding
 {
 	static int purchases;
 
-	/// <summary>The products the store sells, by productIdentifier. Empty unless a test or the host fills it.</summary>
-	public static readonly Dictionary<string, StoreKitProduct> Catalog = new Dictionary<string, StoreKitProduct>();
-
 	/// <summary>False: every purchase fails unpaid. Only a test's own code sets it, to make
 	/// purchases succeed with a receipt.</summary>
 	public static bool Paid;
 
-	/// <summary>On a later frame, productListReceivedEvent with the requested products the Catalog
-	/// holds (unknown ids are left out).</summary>
+	/// <summary>On a later frame, productListReceivedEvent with the requested products the store
+	/// holds: none, an empty list.</summary>
 	public static void requestProductData(string[] productIdentifiers)
 	{
-		List<StoreKitProduct> found = productIdentifiers.Where(Catalog.ContainsKey).Select(id => Catalog[id]).ToList();
-		StoreKitManager.Instance.Later(() => StoreKitManager.RaiseProductListReceived(found));
+		StoreKitManager.Instance.Later(() => StoreKitManager.RaiseProductListReceived(new List<StoreKitProduct>()));
 	}
 
 	/// <summary>On a later frame, purchaseFailedEvent; with Paid set, purchaseSuccessfulEvent with
