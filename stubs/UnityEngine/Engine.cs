@@ -142,16 +142,6 @@ namespace UnityEngine
 			if (m != null && m.GetParameters().Length == 0) Invoke(b, m, null);
 		}
 
-		/// <summary>Sends OnApplicationPause(paused) to every active behaviour (the host's pause).</summary>
-		public static void ApplicationPause(bool paused)
-		{
-			foreach (MonoBehaviour b in Behaviours().ToArray())
-			{
-				MethodInfo m = FindMessage(b.GetType(), "OnApplicationPause", paused);
-				if (Runs(b) && m != null && m.GetParameters().Length == 1) Invoke(b, m, new object[] { paused });
-			}
-		}
-
 		// ---- lifecycle ------------------------------------------------------------------------
 
 		internal static void Added(Component c)

@@ -171,7 +171,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
 	}
 
 	public class Component : Object
@@ -226,8 +225,6 @@ namespace UnityEngine
 			if (m == null) { Debug.LogError("Coroutine '" + method + "' couldn't be started!"); return null; }
 			return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new object[] { value }));
 		}
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }

@@ -9,7 +9,6 @@ namespace UnityEngine
 {
 	public class Material : Object
 	{
-		public Texture mainTexture;
 		public Color color = Color.white;
 	}
 
@@ -48,7 +47,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public Material material = new Material();
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -67,7 +65,6 @@ namespace UnityEngine
 		public bool loop;
 		public float volume = 1;
 		public float pitch = 1;
-		public bool playOnAwake;
 		bool playing;
 		float startedAt, startOffset;
 
@@ -148,7 +145,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 320;
-		public bool orthographic = true;
 
 		public static Camera main
 		{

@@ -119,7 +119,6 @@ namespace UnityEngine
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { JsonElement e; return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? (int)e.GetDouble() : defaultValue; }
 		public static float GetFloat(string key) { JsonElement e; return Values.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? (float)e.GetDouble() : 0; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteAll()
 		{
 			Values.Clear();

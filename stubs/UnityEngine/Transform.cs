@@ -41,7 +41,6 @@ namespace UnityEngine
 
 		public Transform root { get { return _parent == null ? this : _parent.root; } }
 		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int i) { return children[i]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		/// <summary>A direct child by name, or a path of names such as "Buttons/Tutorial"; inactive ones too.</summary>
