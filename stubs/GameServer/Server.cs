@@ -44,10 +44,9 @@ namespace GameServer
 		readonly List<NameValueCollection> forms = new List<NameValueCollection>();
 
 		public string Url { get; private set; }
-		/// When set, every command answers this result (e.g. 20 maintenance, 30 new client version).
+		/// When set, every command answers this result (e.g. 20 maintenance, 30 new client version),
+		/// with a maintenance text, or for 30 the update URL.
 		public int? ForcedResult { get; set; }
-		/// Message sent with ForcedResult; by default a maintenance text, or for 30 the update URL.
-		public string ForcedMessage { get; set; }
 		public int CoinMax { get; set; } = 9999;
 		/// The key NwBase signs its forms with (NwDefine.SECRET_KEY).
 		public string SecretKey { get; set; } = "YOUR_SECRET_KEY";
@@ -140,7 +139,6 @@ namespace GameServer
 
 		#region -- read access for tests
 
-		public IReadOnlyList<User> Users { get { lock (users) return users.ToList(); } }
 		public IReadOnlyList<Inquiry> Inquiries { get { lock (users) return inquiries.ToList(); } }
 		/// Command paths in the order they came in.
 		public IReadOnlyList<string> Received { get { lock (users) return received.ToList(); } }
@@ -208,7 +206,7 @@ namespace GameServer
 			{
 				received.Add(path);
 				forms.Add(form);
-				if (ForcedResult.HasValue) reply = Fail(ForcedResult.Value, ForcedMessage ?? DefaultMessage(ForcedResult.Value));
+				if (ForcedResult.HasValue) reply = Fail(ForcedResult.Value, DefaultMessage(ForcedResult.Value));
 				else if (!commands.TryGetValue(path, out var command)) reply = null;
 				else if (string.IsNullOrEmpty(form["uuid"])) reply = Fail(ERROR_PARAM, "no uuid");
 				else if (form["hash"] != Hash(body, context.Request.Url.AbsolutePath)) reply = Fail(ERROR_PARAM, "bad hash");
