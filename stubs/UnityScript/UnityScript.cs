@@ -24,7 +24,7 @@ namespace UnityScript.Lang
 	}
 
 	/// <summary>A script array: a read-only view of the elements of the System.Array it was made from.</summary>
-	public class Array : IEnumerable
+	public class Array
 	{
 		readonly object[] items;
 
@@ -40,7 +40,5 @@ namespace UnityScript.Lang
 
 		public int length { get { return items.Length; } }
 		public object this[int index] { get { return items[index]; } }
-		public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
-		public override string ToString() { return string.Join(",", items); }
 	}
 }
