@@ -1,6 +1,6 @@
 // Stand-in for the Noah reward-ad SDK (namespace NoahUnity) as NoahHandler and Option call it.
 // Off-device there is no ad service: Connect answers the handler's OnConnect on a later frame
-// with a failure result, ConvertResultState reads every code as Failure, GetBannerSize is zero,
+// with a failure result, ConvertResultState reads a code as its state, GetBannerSize is zero,
 // GetRewardNum -1, and every other call does nothing.
 using System;
 using System.Collections;
@@ -44,8 +44,8 @@ namespace NoahUnity
 
 		Noah() { }
 
-		/// <summary>Off-device every code reads as Failure.</summary>
-		public static ResultState ConvertResultState(int code) { return ResultState.Failure; }
+		/// <summary>The state whose number the code is, as the callbacks' results are written.</summary>
+		public static ResultState ConvertResultState(int code) { return (ResultState)code; }
 
 		/// <summary>No service to reach: on a later frame each active handler gets OnConnect with a
 		/// failure result.</summary>
