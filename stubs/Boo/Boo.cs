@@ -1,4 +1,4 @@
-// Stand-in for the Boo runtime library (Boo.Lang, Boo.Lang.Runtime) that the decompiled scripts
+// Stand-in for the Boo runtime library (Boo.Lang, Boo.Lang.Runtime) that the game's scripts
 // import. Boo.Lang only has to exist (its List and Hash types are left out on purpose: they would
 // clash with System.Collections); RuntimeServices.op_Equality compares as Boo does: arrays element
 // by element, both null equal, one null unequal.

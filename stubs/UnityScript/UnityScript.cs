@@ -1,4 +1,4 @@
-// Stand-in for the UnityScript runtime library (UnityScript.Lang) that the decompiled scripts
+// Stand-in for the UnityScript runtime library (UnityScript.Lang) that the game's scripts
 // still call: the parseInt / parseFloat builtins (CSV cells, culture-invariant, surrounding
 // whitespace such as a trailing '\r' allowed), the runtime's empty enumerator, and the script
 // Array type, kept to what a receiver of a converted System.Array needs to read it.
