@@ -20,7 +20,9 @@ public class FacebookController : MonoBehaviour
         MAP,
         CHALLENGE,
         NONE,
-        LARGE = MAP, MALL = CHALLENGE, STANDARD = NONE
+        LARGE = MAP,
+        MALL = CHALLENGE,
+        STANDARD = NONE
     }
 
     /// <summary>

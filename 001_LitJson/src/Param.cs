@@ -83,7 +83,13 @@ public class Param
 		BOMB5,
 		HEART,
 		MAX,
-		Item_Up_Atk1 = COST, Item_Up_Atk2 = ATTACK, HEAL_UP = COST, FREEZE = ATTACK, Bomb_1 = BOMB, Bomb_2 = BOMB5, STUMP = HEART,
+		Item_Up_Atk1 = COST,
+		Item_Up_Atk2 = ATTACK,
+		HEAL_UP = COST,
+		FREEZE = ATTACK,
+		Bomb_1 = BOMB,
+		Bomb_2 = BOMB5,
+		STUMP = HEART,
 	}
 	
 	public enum ItemsGPCoin
@@ -107,7 +113,12 @@ public class Param
 		OK,
 		ERR_EMPTY,
 		ERR_FORMAT,
-		NO_ERROR = OK, SEND_MESSAGE = OK, ERROR_EMPTY = ERR_EMPTY, NONE_TITLE_MESSAGE = ERR_EMPTY, ERROR_MAIL = ERR_FORMAT, MAIL_ADDRESS_ERROR = ERR_FORMAT,
+		NO_ERROR = OK,
+		SEND_MESSAGE = OK,
+		ERROR_EMPTY = ERR_EMPTY,
+		NONE_TITLE_MESSAGE = ERR_EMPTY,
+		ERROR_MAIL = ERR_FORMAT,
+		MAIL_ADDRESS_ERROR = ERR_FORMAT,
 	}
 	
 	public enum LoginAfterProcess
@@ -125,7 +136,9 @@ public class Param
 		CODEERROR,
 		CODEGETTED,
 		COINMAX,
-		ONLY_FRAME, NO_USED = OK, SUCCESS = OK,
+		ONLY_FRAME,
+		NO_USED = OK,
+		SUCCESS = OK,
 		}
 
         // ボムアイテムの上限

@@ -60,7 +60,16 @@ public class SoundManager : MonoBehaviour
 		LOSE,
 		
 		NONE,
-		Title = MENU, MAP = MENU, CHALLENGE = MENU, CATCH_LOOP = MENU, BOSS_BACK_1 = BATTLE_INTRO, BOSS_1 = BATTLE_LOOP, BOSS_BACK_2 = BATTLE_INTRO2, BOSS_2 = BATTLE_LOOP2, RESULT = WIN, GAMEOVER = LOSE,
+		Title = MENU,
+		MAP = MENU,
+		CHALLENGE = MENU,
+		CATCH_LOOP = MENU,
+		BOSS_BACK_1 = BATTLE_INTRO,
+		BOSS_1 = BATTLE_LOOP,
+		BOSS_BACK_2 = BATTLE_INTRO2,
+		BOSS_2 = BATTLE_LOOP2,
+		RESULT = WIN,
+		GAMEOVER = LOSE,
 	};
 	
 	public enum SE_ID {
@@ -85,7 +94,10 @@ public class SoundManager : MonoBehaviour
 		BOMB,
 
 		NUM,
-		COUNT = COUNTUP, SUCCESS = WIN, KYOKA = LEVELUP, BombUse = BOMB
+		COUNT = COUNTUP,
+		SUCCESS = WIN,
+		KYOKA = LEVELUP,
+		BombUse = BOMB
 	};
 
 	public enum VOICE_ID {

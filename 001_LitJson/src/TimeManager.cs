@@ -8,7 +8,9 @@ public class TimeManager {
         VERY_FAST = 3,
         DEBUG = 4,
         NUM,
-        OFF = STOP, Stop = STOP, MID = NORMAL
+        OFF = STOP,
+        Stop = STOP,
+        MID = NORMAL
     }
     /// <summary>
     /// Indexed by the TimeScale value, so the order must match the enum.
