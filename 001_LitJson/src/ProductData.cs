@@ -6,22 +6,22 @@ using System;
 /// </summary>
 public class ProductData
 {
-	public string productId { get; private set; }
-	public int num { get; private set; }
-	public string title { get; private set; }
-	public string price { get; private set; }
+    public string productId { get; private set; }
+    public int num { get; private set; }
+    public string title { get; private set; }
+    public string price { get; private set; }
 
-	public ProductData(CoinMaster inMaster)
-	{
-		productId = inMaster.product_id;
-		num = inMaster.effect_value;
-		title = inMaster.item_name;
-		price = inMaster.price.ToString();
-	}
+    public ProductData(CoinMaster inMaster)
+    {
+        productId = inMaster.product_id;
+        num = inMaster.effect_value;
+        title = inMaster.item_name;
+        price = inMaster.price.ToString();
+    }
 
-	public void Update(StoreKitProduct inProduct)
-	{
-		title = inProduct.title;
-		price = inProduct.formattedPrice;
-	}
+    public void Update(StoreKitProduct inProduct)
+    {
+        title = inProduct.title;
+        price = inProduct.formattedPrice;
+    }
 }
