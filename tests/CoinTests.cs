@@ -33,7 +33,7 @@ public class CoinTests : GameTest
 
 		session.Tap("coin_pack_100");
 		Assert.True(session.FramesUntil(() => PopupText() != null, 60));
-		Assert.Equal("購入できませんでした。(CANNOT_PAYMENT)", PopupText());
+		Assert.Equal("购买失败。(CANNOT_PAYMENT)", PopupText());
 		Assert.Equal(0, UserData.coin);
 		session.Frames(20);
 		session.Tap("PopupText(Clone)/ButtonYes");
@@ -53,7 +53,7 @@ public class CoinTests : GameTest
 			Assert.True(session.FramesUntil(() => PopupText() != null));
 		}
 		finally { StoreKitBinding.Paid = false; }
-		Assert.Equal("550枚のコインを購入しました。", PopupText());
+		Assert.Equal("已购买550枚硬币。", PopupText());
 		Assert.Contains("/payment/ios", session.Server.Received);
 		Assert.Equal(550, UserData.coin);
 		Assert.Equal("550 枚", GameObject.Find("Coin/CoinText").GetComponent<SpriteText>().Text);

@@ -56,9 +56,9 @@ public class CoinManager : MonoBehaviour
 			IndicatorManager.Instance.Release();
 			CoinText.Text = UserData.coinString;
 			if(error == PaymentError.NONE)
-				PopupManager.GetInstance().SetText(product.num + "枚のコインを購入しました。");
+				PopupManager.GetInstance().SetText("已购买" + product.num + "枚硬币。");
 			else
-				PopupManager.GetInstance().SetText("購入できませんでした。(" + error + ")");
+				PopupManager.GetInstance().SetText("购买失败。(" + error + ")");
 		});
 	}
 
