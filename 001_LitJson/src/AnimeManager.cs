@@ -38,7 +38,6 @@ public class AnimeManager
 	public IEnumerator SimpleMove(Transform inTrans, float inTime, Vector3 inFrom, Vector3 inTo)
 	{
 		return _play(inTime, delegate(float rate) {
-			if(inTrans == null) return;
 			inTrans.localPosition = (rate < 1f) ? Vector3.Lerp(inFrom, inTo, rate) : inTo;
 		});
 	}
@@ -99,7 +98,6 @@ public class AnimeManager
 	public IEnumerator SizeChange(SpriteRoot inSprite, float inTime, Vector2 inFrom, Vector2 inTo)
 	{
 		return _play(inTime, delegate(float rate) {
-			if(inSprite == null) return;
 			Vector2 size = (rate < 1f) ? inFrom + (inTo - inFrom) * rate : inTo;
 			inSprite.SetSize(size.x, size.y);
 		});
@@ -108,7 +106,6 @@ public class AnimeManager
 	public IEnumerator ColorChange(SpriteRoot inSprite, float inTime, Color inFrom, Color inTo)
 	{
 		return _play(inTime, delegate(float rate) {
-			if(inSprite == null) return;
 			inSprite.SetColor((rate < 1f) ? Color.Lerp(inFrom, inTo, rate) : inTo);
 		});
 	}
@@ -117,7 +114,8 @@ public class AnimeManager
 	#region 非Public メソッド
 	/// <summary>
 	/// Calls inStep with the progress 0..1: 0 at once, then once a frame, and exactly 1 on the last
-	/// frame. Objects destroyed meanwhile are skipped by the steps.
+	/// frame. DiffMove, ScaleChange and the fades' sprites skip objects destroyed meanwhile (a
+	/// popup or a scene can go while its tween runs).
 	/// </summary>
 	private IEnumerator _play(float inTime, TweenValueDelegate inStep)
 	{
@@ -143,7 +141,6 @@ public class AnimeManager
 				sprite.SetColor(c);
 			}
 			foreach(SpriteText text in inTexts) {
-				if(text == null) continue;
 				Color c = text.color;
 				c.a = alpha;
 				text.SetColor(c);

@@ -21,7 +21,7 @@ public class FrameEffectData
 	public FrameEffectData(FrameEffect fe, CharaFieldData self, CharaFieldData target) {
 		_frameEffect = fe;
 		// The sprite name is replaced by the animation's first frame on the first mesh update.
-		effectMesh = new LHMeshChild2D(fe.animName ?? "", Vector3.zero, fe.size);
+		effectMesh = new LHMeshChild2D(fe.animName, Vector3.zero, fe.size);
 
 		_animProgress = 0;
 		isEffect = true;

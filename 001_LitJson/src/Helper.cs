@@ -45,7 +45,7 @@ public static class Helper
 
 		int[] ret = new int[list.Count];
 		for(int i = 0; i < list.Count; i++) {
-			ret[i] = (list[i] == null) ? 0 : System.Convert.ToInt32(list[i], CultureInfo.InvariantCulture);
+			ret[i] = System.Convert.ToInt32(list[i], CultureInfo.InvariantCulture);
 		}
 		return ret;
 	}
@@ -57,7 +57,7 @@ public static class Helper
 
 		string[] ret = new string[list.Count];
 		for(int i = 0; i < list.Count; i++) {
-			ret[i] = (list[i] == null) ? null : list[i].ToString();
+			ret[i] = list[i].ToString();
 		}
 		return ret;
 	}
