@@ -76,8 +76,7 @@ public static class Helper
 	}
 
 	/// <summary>
-	/// A roll from 0 to inMax, both included (9999 gives one of 10000 values). UnityEngine.Random,
-	/// so a seeded run rolls the same.
+	/// A roll from 0 to inMax, both included (9999 gives one of 10000 values). UnityEngine.Random.
 	/// </summary>
 	public static int GetRandom(int inMax)
 	{
