@@ -45,7 +45,7 @@ public static class Helper
 
 		int[] ret = new int[list.Count];
 		for(int i = 0; i < list.Count; i++) {
-			ret[i] = (list[i] == null) ? 0 : System.Convert.ToInt32(list[i], CultureInfo.InvariantCulture);
+			ret[i] = System.Convert.ToInt32(list[i], CultureInfo.InvariantCulture);
 		}
 		return ret;
 	}
@@ -57,7 +57,7 @@ public static class Helper
 
 		string[] ret = new string[list.Count];
 		for(int i = 0; i < list.Count; i++) {
-			ret[i] = (list[i] == null) ? null : list[i].ToString();
+			ret[i] = list[i].ToString();
 		}
 		return ret;
 	}
@@ -76,8 +76,7 @@ public static class Helper
 	}
 
 	/// <summary>
-	/// A roll from 0 to inMax, both included (9999 gives one of 10000 values). UnityEngine.Random,
-	/// so a seeded run rolls the same.
+	/// A roll from 0 to inMax, both included (9999 gives one of 10000 values). UnityEngine.Random.
 	/// </summary>
 	public static int GetRandom(int inMax)
 	{

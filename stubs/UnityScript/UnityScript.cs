@@ -1,4 +1,4 @@
-// Stand-in for the UnityScript runtime library (UnityScript.Lang) that the decompiled scripts
+// Stand-in for the UnityScript runtime library (UnityScript.Lang) that the game's scripts
 // still call: the parseInt / parseFloat builtins (CSV cells, culture-invariant, surrounding
 // whitespace such as a trailing '\r' allowed), the runtime's empty enumerator, and the script
 // Array type, kept to what a receiver of a converted System.Array needs to read it.
@@ -24,7 +24,7 @@ namespace UnityScript.Lang
 	}
 
 	/// <summary>A script array: a read-only view of the elements of the System.Array it was made from.</summary>
-	public class Array : IEnumerable
+	public class Array
 	{
 		readonly object[] items;
 
@@ -40,7 +40,5 @@ namespace UnityScript.Lang
 
 		public int length { get { return items.Length; } }
 		public object this[int index] { get { return items[index]; } }
-		public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
-		public override string ToString() { return string.Join(",", items); }
 	}
 }
