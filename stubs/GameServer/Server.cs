@@ -7,8 +7,8 @@
 // (e.g. 20 maintenance, 30 new client version) makes every command answer that result;
 // GAME_SERVER_PLAYERS ("facebookId:openStage,...", e.g. "1002:105") names players the server
 // already knows, as friends who have played on other phones (each has cleared every stage before
-// its open one); GAME_SERVER_HEARTS ("sender:receiver,...", facebook ids, e.g. "1002:1001") the
-// hearts that they have sent.
+// its open one and holds the first unit); GAME_SERVER_HEARTS ("sender:receiver,...", facebook
+// ids, e.g. "1002:1001") the hearts that they have sent.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
