@@ -3,6 +3,7 @@
 // show are the screen.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -65,16 +66,24 @@ namespace Host
 			IEnumerable children = typeof(LHMeshMerge2D).GetProperty("_children", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(merger) as IEnumerable;
 			if (children == null) return "";
 			StringBuilder sb = new StringBuilder();
-			string last = null;
+			foreach (KeyValuePair<LHMeshChild2D, int> run in Runs(children.Cast<LHMeshChild2D>().Where(c => c.position.x > -1000), c => c.spriteName))
+				sb.Append(" " + run.Key.spriteName + (run.Value > 1 ? "x" + run.Value : ""));
+			return sb.Length == 0 ? "" : " sprites:" + sb;
+		}
+
+		/// <summary>Runs of neighbours with the same key: the first of each run and its length.</summary>
+		static IEnumerable<KeyValuePair<T, int>> Runs<T>(IEnumerable<T> items, Func<T, string> key)
+		{
+			T first = default(T);
 			int run = 0;
-			foreach (LHMeshChild2D c in children.Cast<LHMeshChild2D>().Where(c => c.position.x > -1000).Concat(new LHMeshChild2D[] { null }))
+			foreach (T item in items)
 			{
-				if (c != null && c.spriteName == last) { run++; continue; }
-				if (last != null) sb.Append(" " + last + (run > 1 ? "x" + run : ""));
-				last = c == null ? null : c.spriteName;
+				if (run > 0 && key(item) == key(first)) { run++; continue; }
+				if (run > 0) yield return new KeyValuePair<T, int>(first, run);
+				first = item;
 				run = 1;
 			}
-			return sb.Length == 0 ? "" : " sprites:" + sb;
+			if (run > 0) yield return new KeyValuePair<T, int>(first, run);
 		}
 
 		/// <summary>An object the game hides by moving it to -1000 (x or z), as the map's and cards'
@@ -99,18 +108,17 @@ namespace Host
 				if (c is IUIObject && !(c is UIListItemContainer) && !(c is UIScrollList)) parts.Append(((IUIObject)c).controlIsEnabled ? " [tap]" : " [off]");
 			}
 			if (parts.Length > 0 || drawn) sb.AppendLine("  " + path + parts);
-			string last = null, lastPath = null;
-			int run = 0;
-			foreach (Transform t in go.transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy && !Parked(t)).Concat(new Transform[] { null }))
+			IEnumerable<KeyValuePair<string, string>> children = go.transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy && !Parked(t)).Select(t =>
 			{
 				StringBuilder child = new StringBuilder();
-				if (t != null) Show(t.gameObject, path + "/" + t.name, child);
-				if (t != null && child.ToString() == last && last.Count(ch => ch == '\n') == 1) { run++; continue; }
-				if (run > 1) sb.Append("  " + lastPath + "x" + run + last.Substring(2 + lastPath.Length));
-				else if (last != null) sb.Append(last);
-				last = child.ToString();
-				lastPath = t == null ? null : path + "/" + t.name;
-				run = 1;
+				Show(t.gameObject, path + "/" + t.name, child);
+				return new KeyValuePair<string, string>(path + "/" + t.name, child.ToString());
+			});
+			foreach (KeyValuePair<KeyValuePair<string, string>, int> run in Runs(children, c => c.Value))
+			{
+				string childPath = run.Key.Key, lines = run.Key.Value;
+				if (run.Value > 1 && lines.Count(ch => ch == '\n') == 1) sb.Append("  " + childPath + "x" + run.Value + lines.Substring(2 + childPath.Length));
+				else sb.Append(string.Concat(Enumerable.Repeat(lines, run.Value)));
 			}
 		}
 	}
