@@ -70,12 +70,12 @@ public class AnimeManager
 	/// </summary>
 	public IEnumerator FadeIn(GameObject inObject, float inTime)
 	{
-		return _fade(_getSprites(inObject), _getTexts(inObject), inTime, 0f, 1f);
+		return _fade(_getAll<SpriteRoot>(inObject), _getAll<SpriteText>(inObject), inTime, 0f, 1f);
 	}
 
 	public IEnumerator FadeOut(GameObject inObject, float inTime)
 	{
-		return _fade(_getSprites(inObject), _getTexts(inObject), inTime, 1f, 0f);
+		return _fade(_getAll<SpriteRoot>(inObject), _getAll<SpriteText>(inObject), inTime, 1f, 0f);
 	}
 	#endregion
 
@@ -148,24 +148,14 @@ public class AnimeManager
 		});
 	}
 
-	private SpriteRoot[] _getSprites(GameObject inObject)
+	private T[] _getAll<T>(GameObject inObject) where T : Component
 	{
-		if(inObject == null) return new SpriteRoot[0];
+		if(inObject == null) return new T[0];
 
-		Component[] coms = inObject.GetComponentsInChildren(typeof(SpriteRoot));
-		SpriteRoot[] sprites = new SpriteRoot[coms.Length];
-		for(int i = 0; i < coms.Length; i++) sprites[i] = coms[i] as SpriteRoot;
-		return sprites;
-	}
-
-	private SpriteText[] _getTexts(GameObject inObject)
-	{
-		if(inObject == null) return new SpriteText[0];
-
-		Component[] coms = inObject.GetComponentsInChildren(typeof(SpriteText));
-		SpriteText[] texts = new SpriteText[coms.Length];
-		for(int i = 0; i < coms.Length; i++) texts[i] = coms[i] as SpriteText;
-		return texts;
+		Component[] coms = inObject.GetComponentsInChildren(typeof(T));
+		T[] all = new T[coms.Length];
+		for(int i = 0; i < coms.Length; i++) all[i] = coms[i] as T;
+		return all;
 	}
 	#endregion
 }
