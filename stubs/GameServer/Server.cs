@@ -83,6 +83,7 @@ namespace GameServer
 			Url = url;
 			int forced;
 			if (int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_RESULT"), out forced)) ForcedResult = forced;
+			int[] stages = Rows("m_stage_sub").Select(row => int.Parse(row[0]) * 100 + int.Parse(row[1])).ToArray();
 			foreach (string player in Split(Environment.GetEnvironmentVariable("GAME_SERVER_PLAYERS")))
 			{
 				string[] parts = player.Split(':');
@@ -91,10 +92,8 @@ namespace GameServer
 				user.Grades[0] = 1;	// the first unit at grade 1, which every player's upload carries
 				// The player has cleared every stage of the stage master before its open one: 3 stars
 				// and a plain score each, one star digit a stage as UserData.GetLocalData uploads them.
-				foreach (string[] row in Rows("m_stage_sub"))
+				foreach (int stage in stages.Where(id => id < user.StageUnlock))
 				{
-					int stage = int.Parse(row[0]) * 100 + int.Parse(row[1]);
-					if (stage >= user.StageUnlock) continue;
 					user.Stars += "3";
 					user.Scores[stage] = 1000;
 				}
