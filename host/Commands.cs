@@ -48,13 +48,13 @@ namespace Host
 		}
 
 		/// <summary>The screen: every active object of the scenes that draws a sprite or a text, holds a
-		/// control or a camera (the boot object's own parts left out), with its text, animation,
-		/// texture, camera position and whether it takes taps.</summary>
+		/// control or a camera, with its text, animation, texture, camera position and whether it
+		/// takes taps.</summary>
 		public static string Show()
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.AppendLine("== scene " + Application.loadedLevelName + (UIManager.instance.IsLocked ? " (input locked)" : ""));
-			foreach (GameObject root in Engine.Objects.Where(g => g.transform.parent == null && g.activeInHierarchy && g.name != "Boot"))
+			foreach (GameObject root in Engine.Objects.Where(g => g.transform.parent == null && g.activeInHierarchy))
 				Show(root, root.name, sb);
 			return sb.ToString();
 		}

@@ -46,7 +46,10 @@ namespace Host
 			sound._seData = Sounds((int)SoundManager.SE_ID.NUM);
 			sound._voiceData = Sounds((int)SoundManager.VOICE_ID.NUM);
 
-			boot.AddComponent<IndicatorManager>();
+			// The busy spinner starts hidden; the game's Create and Release turn it on and off.
+			SimpleSprite indicator = Scene.Child<SimpleSprite>(boot, "indicator");
+			indicator.renderer.enabled = false;
+			boot.AddComponent<IndicatorManager>().indicator = indicator;
 			boot.AddComponent<TapPointManager>().tapEffect = Scene.Child<PackedSpriteManager>(prefabs, "TapEffect");
 			boot.AddComponent<NoahHandler>();
 
