@@ -193,6 +193,8 @@ public class TDTests : GameTest
 		session.Frames(5);
 		Assert.Equal(new Vector3(224, -64, -500), TD.cameraObjects.transform.localPosition);
 		Assert.Null(GameObject.Find("SelectIcon(Clone)"));
+		// The refused block's free tiles are not left reserved.
+		Assert.DoesNotContain(Enumerable.Range(0, 18 * 16), i => Chara.mapManager.mapMaster.getHexData(new Vector2(i % 18, i / 18)).isAppointUnit);
 		UserData.cost = 99;
 		session.Touch(420, 388);
 		session.Frames(5);
@@ -217,6 +219,19 @@ public class TDTests : GameTest
 	}
 
 	[Fact]
+	public void TheRouteCutsDiagonallyPastTilesThatAnotherRouteReachedFirst()
+	{
+		ToTD(2, 1);
+		session.Tap("BtnOk");
+		session.Frames(1);
+		Place(516, 324);
+		MapMaster map = Chara.mapManager.mapMaster;
+		Assert.True(map.getHexData(new Vector2(9, 7)).isUnit);
+		// One diagonal step (14) in place of two straight ones (10 + 10): 128, not 134.
+		Assert.Equal(128, map.getHexData(new Vector2(6, 7)).currDist);
+	}
+
+	[Fact]
 	public void SellingDuringTheBattleRefundsHalfAfterTheSellTimeAndFreesTheInput()
 	{
 		ToTD(1, 1);
@@ -229,6 +244,7 @@ public class TDTests : GameTest
 		Assert.Equal(cost, UserData.cost);
 		Assert.True(session.FramesUntil(() => UserData.cost > cost, 100));
 		Assert.Equal(cost + 25, UserData.cost);
+		Assert.Empty(Chara.editorUnits);
 		Assert.False(Chara.mapManager.mapMaster.getHexData(new Vector2(4, 3)).isUnit);
 		Assert.True(session.FramesUntil(() => GameObject.Find("UnitMenu(Clone)") == null && !UIManager.instance.IsLocked, 30));
 		Assert.Equal("tapped btnStop", session.Tap("btnStop"));

@@ -270,9 +270,12 @@ public class CharaManager : MonoBehaviour {
 
 		// 売却されたユニットを削除
 		if (_releaseUnitId != -1) {
-			// ArrayList.Remove matches by Equals, so this removes an element only if it equals the
-			// boxed int id; getUnit also treats unit ids as list positions.
-			_units.Remove(_releaseUnitId);
+			foreach (UnitData unit in _units) {
+				if (unit.unitId == _releaseUnitId) {
+					_units.Remove(unit);
+					break;
+				}
+			}
 			_releaseUnitId = -1;
 		}
 	}

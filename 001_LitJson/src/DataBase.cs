@@ -237,10 +237,11 @@ public class DataBase
 	
 	public static void AddHexData(int index, HexMaster data)
 	{
-		// Only a warning. The lookup below then throws KeyNotFoundException, which the
-		// ArgumentException handler does not catch.
 		if (!_masterDatas[(int)DataBase.MasterNames.MASTER_MAP].ContainsKey(index))
+		{
 			Debug.LogWarning(String.Format("-- MapData is not existed:{0}--", index));
+			return;
+		}
 
 		try
 		{
@@ -303,9 +304,11 @@ public class DataBase
 	public static MonsterData GetEnemyData(int index)
 	{
 		if (!_enemyDatas.ContainsKey(index))
+		{
 			Debug.LogWarning(String.Format("-- EnemyData is not existed:{0} --", index));
+			return null;
+		}
 
-		// A missing index is only logged, then the indexer throws KeyNotFoundException.
 		return _enemyDatas[index];
 	}
 	public static void AddEmemyData(int index, MonsterData data)

@@ -249,6 +249,7 @@ public class ItemManager : MonoBehaviour
 
 			_stageMaster = DataBase.GetMasterData(DataBase.MasterNames.MASTER_STAGE, UserData.selectStageMainId) as StageMaster;
 			_oldSelectStageMainId = UserData.selectStageMainId;
+			_stageMaster.selectSubId = UserData.selectStageSubId;
 		}
 
 		// A change of sub stage alone only updates selectSubId on the cached master, without

@@ -69,7 +69,7 @@ public class LHUtil : MonoBehaviour
 			if(Debug.isDebugBuild)
 				return "http://203.0.113.10";
 			else 
-				return "http://api.example";
+				return "https://api.example";
 			
 		} 
 		else 

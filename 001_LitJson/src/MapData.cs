@@ -74,7 +74,7 @@ public class MapData {
 		bool isLeft  = _isSetDistance(left,  inSearchDist+_streetDist, MapManager.FloorDir.LEFT);
 		
 			
-		// A diagonal is only taken when both adjacent straight tiles were updated, so paths never
+		// A diagonal is only taken when both adjacent straight tiles can be entered, so paths never
 		// cut a corner past a wall.
 		if(isTop && isRight)   {_isSetDistance(new Vector2(mapPos.x+1, mapPos.y-1), inSearchDist+_slantDist, MapManager.FloorDir.TOP_RIGHT);}
 		if(isRight && isUnder) {_isSetDistance(new Vector2(mapPos.x+1, mapPos.y+1), inSearchDist+_slantDist, MapManager.FloorDir.UNDER_RIGHT);}
@@ -88,8 +88,8 @@ public class MapData {
 		// Values below -1 mark tiles that can never be entered; -1 means not yet reached.
 		if(nextDist < -1) {return false;}
 		// Keeps an existing shorter or equal distance; only a strictly shorter path overwrites it
-		// and re-queues the tile.
-		if(0 <= nextDist && nextDist <= inDistance) {return false;}
+		// and re-queues the tile. Either way the tile can be entered.
+		if(0 <= nextDist && nextDist <= inDistance) {return true;}
 		_mapMaster.getHexData(mapPos).nextDist = inDistance;
 		_mapMaster.getHexData(mapPos).nextDir = inDir;
 		_setCurrSearch(inDistance, mapPos);

@@ -474,6 +474,8 @@ public class MapMaster : MasterData
 			// 基準座標が指定座標に配置可能かどうか
 			if( getHexData(inMapPos[i]).isSetUnit() == false )
 			{
+				System.Array.Resize(ref appointPos, i);
+				resetAppointUnit();
 				return false;
 			}
 			
