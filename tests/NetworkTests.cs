@@ -3,6 +3,8 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -89,6 +91,43 @@ public class NetworkTests : GameTest
 		Assert.Equal(NETWORK_STATUS.ERROR_PARAM, NwBase.Status);
 		Assert.DoesNotContain("Exception", log.ToString());
 		Assert.Null(Popup());
+	}
+
+	[Fact]
+	public void AReplyThatIsNoJsonObjectEndsTheRequestAndTheNextOneGoesOut()
+	{
+		BootToTitle();
+		NetDataManager net = NetDataManager.Instance;
+		string url = session.Server.Url;
+		TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+		free.Start();
+		string page = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port;
+		free.Stop();
+		HttpListener listener = new HttpListener();
+		listener.Prefixes.Add(page + "/");
+		listener.Start();
+		listener.BeginGetContext(r =>
+		{
+			HttpListenerContext c = listener.EndGetContext(r);
+			byte[] body = System.Text.Encoding.UTF8.GetBytes("<html>Bad Gateway</html>");
+			c.Response.OutputStream.Write(body, 0, body.Length);
+			c.Response.Close();
+		}, null);
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", page);
+		try
+		{
+			Start(net, net.DoLoginConnect());
+			Assert.True(session.FramesUntil(() => done));
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", url);
+			listener.Close();
+		}
+		Assert.Equal(NETWORK_STATUS.NO_RESULT, NwBase.Status);
+		Start(net, net.DoLoginConnect());
+		Assert.True(session.FramesUntil(() => done));
+		Assert.Equal(NETWORK_STATUS.SUCCESS, NwBase.Status);
 	}
 
 	[Theory]

@@ -166,8 +166,12 @@ public class NwBase : MonoBehaviour
 		string text = inRequest.response.Text;
 		//responseをデコードして値取り出し
 		LHDebug.Log(string.Format("-- <{0}> Response: {1}", this.GetType().ToString(), text));
-		// A reply that is not a JSON object fails this cast.
-		_result = (Hashtable)JSON.JsonDecode( text );
+		// A reply that is not a JSON object has no result.
+		_result = JSON.JsonDecode( text ) as Hashtable;
+		if (_result == null) {
+			Status = NETWORK_STATUS.NO_RESULT;
+			return;
+		}
 		
 		//result取得
 		if (_result.ContainsKey( "result" )) {
