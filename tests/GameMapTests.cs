@@ -335,6 +335,19 @@ public class GameMapTests : GameMapTest
 		Assert.NotNull(Find("OptionSetting"));
 	}
 
+	[Fact]
+	public void TheMailConfirmationClosesOnHide()
+	{
+		OpenMap();
+		OpenOptions();
+		Tap("BtnInquiry");
+		session.Type("TextFieldAdress", "me@example.com");
+		session.Type("TextFieldMessage", "Hello");
+		Tap("BtnTransmission");
+		((Message)Find("Message(Clone)").GetComponent(typeof(Message))).Hide();
+		Assert.Null(Find("Message(Clone)"));
+	}
+
 	/// <summary>The options window, on its settings panel.</summary>
 	void OpenOptions()
 	{

@@ -181,9 +181,7 @@ public class Message : MonoBehaviour
 	/// </summary>
 	public virtual void Hide()
 	{
-		// Deactivating and reactivating runs the object's OnDisable/OnEnable and leaves it active.
 		gameObject.SetActive( false );
-		gameObject.SetActive( true );
 	}
 
 	/// <summary>
