@@ -241,6 +241,22 @@ public class GameMapTests : GameMapTest
 	});
 
 	[Fact]
+	public void SixGiftsListTheFirstFiveSendersAndHeartsGoBackToAll() => SignedIn(() =>
+	{
+		Environment.SetEnvironmentVariable("GAME_FACEBOOK_ACCOUNT", Account + ";1004:Cat;1005:Dan;1006:Eve;1007:Fay");
+		Environment.SetEnvironmentVariable("GAME_SERVER_PLAYERS", "1002:102,1003:102,1004:102,1005:102,1006:102,1007:102");
+		Environment.SetEnvironmentVariable("GAME_SERVER_HEARTS", "1002:1001,1003:1001,1004:1001,1005:1001,1006:1001,1007:1001");
+		OpenMap();
+		Tap("btnStock");
+		Assert.True(Until(() => Map.presentManager.gameObject.activeSelf, 300));
+		Assert.NotNull(Find("HeartInfo/UserText_4"));
+		Assert.Null(Find("HeartInfo/UserText_5"));
+		Tap("PresentWindow/BtnSend");
+		Assert.True(Until(() => FaceBookData.PresentFriendID == null && !UIManager.instance.IsLocked));
+		Assert.Equal(new[] { "1001" }, session.Server.HeartsWaiting("1007"));
+	});
+
+	[Fact]
 	public void WithoutGiftsOrSignInTheStockButtonDoesNothing()
 	{
 		OpenMap();

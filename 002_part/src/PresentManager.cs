@@ -120,9 +120,9 @@ public class PresentManager : MonoBehaviour
 		heartInfo.transform.localPosition = Vector3.zero;
 		heartInfo.name = "HeartInfo";
 
-		// One balloon, icon and name is built per friend, so the five-entry position arrays below
-		// cap the list at five friends.
-		for ( int loop = 0; loop < FaceBookData.PresentFriendID.Length; loop++ )
+		// One balloon, icon and name is built per friend, up to presentCount (five, the size of the
+		// position arrays); further friends are not listed.
+		for ( int loop = 0; loop < FaceBookData.PresentFriendID.Length && loop < presentCount; loop++ )
 		{
 			//----------------------------------------------
 			//	ガワの生成
