@@ -160,6 +160,10 @@ public class GameMapTests : GameMapTest
 		session.Frames(1);
 		Assert.Null(Find("NewTutorial(Clone)"));
 		Assert.Equal("GameMap", Application.loadedLevelName);
+		// Shown again for another unit, the notice holds that unit's name alone.
+		Map.unLockManager.Show(2);
+		Assert.Single(Children("UnlockWindow/unlockObject"), n => n == "UnitName");
+		Tap("UnlockWindow/BtnClose");
 		Tap("btnBack");
 		Ready("TopTwo");
 	}

@@ -101,6 +101,7 @@ public class UnLockManager : MonoBehaviour
 		//	ガワの生成
 		PackedSpriteManager unitname = (PackedSpriteManager)Instantiate( _UnitName[selectIndex], Vector3.zero, Quaternion.identity );
 		unitname.name = "UnitName";
+		unLockInfo = unitname.gameObject;
 		unitname.transform.parent = unlockObject.transform;
 		unitname.transform.localPosition = _arrUnitNamePos[selectIndex];
 
