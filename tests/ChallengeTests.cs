@@ -205,6 +205,7 @@ public class ChallengeTests : GameTest
 		Assert.Equal("Eve", Text("friendNameTitle_3"));
 		Assert.Equal("Bob", Text("friendNameTitle_4"));
 		Assert.Equal("ranking_6", Manager.rankMaxDatas[0].child.spriteName);
+		Assert.Equal(Manager.menuButton.transform, Manager.rankMaxDatas[0].child.atlas.transform.parent);
 		Assert.Null(GameObject.Find("BtnSend_4"));
 		Assert.Equal(0, Z("SendCheck0"));
 

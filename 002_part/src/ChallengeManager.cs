@@ -404,12 +404,13 @@ public class ChallengeManager : GameMainProcessBase {
 	}
 		
 	/// <summary>
-	/// Atlas for the rank digits. It goes under _UserMenuUI, not under this object.
+	/// Atlas for the rank digits. It goes under menuButton with the rest of the row, so the menu
+	/// slide moves it too.
 	/// </summary>
 	private void _createRankingChilds()
 	{
 			_uiAtlas = (LHSpriteAtlas)Instantiate(uiAtlas);
-			_uiAtlas.transform.parent = _UserMenuUI.transform;
+			_uiAtlas.transform.parent = menuButton.transform;
 			_uiAtlas.transform.localPosition = new Vector3(0, 0, -10);
 			_addChilds(rankMaxDatas);
 			_uiAtlas.isEnabled = true;
