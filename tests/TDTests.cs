@@ -240,6 +240,12 @@ public class TDTests : GameTest
 		ToTD(1, 1, () => UserData.bombNum = 2);
 		Assert.Equal("2", TD.uiManager.txtBombNum_.Text);
 		Assert.False(Ready("btnBomb"));
+		// A stop and play before the start leave it locked.
+		session.Tap("btnStop");
+		Assert.True(session.FramesUntil(() => !UIManager.instance.IsLocked, 30));
+		session.Tap("btnRestart");
+		Assert.True(session.FramesUntil(() => Ready("btnStart"), 30));
+		Assert.False(Ready("btnBomb"));
 		Start();
 		Assert.True(session.FramesUntil(() => Chara.getExistEnemy().Count == 2, 200));
 		session.Tap("btnBomb");

@@ -555,7 +555,10 @@ public class TDUIManager : MonoBehaviour
         btnStop.controlIsEnabled = true;
         
 		//Chaptercheckはプレイヤーが止める前にボムを使ったのかどうか本当はプレイヤースクリプトからやるのがいいが、手抜きのためUIスクリプトからチェック
-		if (ItemManager.IsItemTutorial(Param.Items.Bomb_1)) //チュートリアルが実行中なら
+		// Before the start button is pressed the bomb stays locked, as it was before the stop.
+		if (!tdManager.charaManager.isStart)
+			btnBomb.controlIsEnabled = false;
+		else if (ItemManager.IsItemTutorial(Param.Items.Bomb_1)) //チュートリアルが実行中なら
 			btnBomb.controlIsEnabled = true;                    //チュートリアルはプレイヤーが止める前に使うとボタンが普通に反応しないので、最初にtrueにしておく
 		else if (UserData.bombNum > 0 )
 			btnBomb.controlIsEnabled = true;	//個数が０以下なら爆弾使用出来ない
