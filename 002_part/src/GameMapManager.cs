@@ -290,11 +290,11 @@ public class GameMapManager : MonoBehaviour {
 				UserData.heartTime = UserData.GetCurrentTime();
 				UserData.Save ();
 			}
+		}
 
-			// While the user icon animates between stages, the camera follows it every frame.
-			if(isIconMove){
-				SetBaseCaremra();
-			}
+		// While the user icon animates between stages, the camera follows it every frame.
+		if(isIconMove){
+			SetBaseCaremra();
 		}
 	}
 	
@@ -927,8 +927,8 @@ public class GameMapManager : MonoBehaviour {
 		if(TutorialIndex == 1){
 			Destroy(newTutorialManager.gameObject);
 			TutorialIndex = 0;
-			_NewGpTutorial();
 			isShowDiaolog = false;
+			_NewGpTutorial();
 		}else{
 			StartCoroutine(_changeSelectScene("TopTwo" , true));
 		}

@@ -129,12 +129,15 @@ public class HelpTutorialManager : MonoBehaviour
 		index++;
 		// D2 pads to two digits: 9 gives "09", 10 gives "10".
 		status = string.Format("{0:D2}", index);
-		drawHelp();
 
-		// Pressing next past page 10 closes the help.
+		// Pressing next past page 10 closes the help instead of drawing a page.
 		if (index > 10)
 		{
 			_targetObject.SendMessage("_pushBtnClose");
+		}
+		else
+		{
+			drawHelp();
 		}
 	}
 
