@@ -160,6 +160,10 @@ public class GameMapTests : GameMapTest
 		session.Frames(1);
 		Assert.Null(Find("NewTutorial(Clone)"));
 		Assert.Equal("GameMap", Application.loadedLevelName);
+		// Shown again for another unit, the notice holds that unit's name alone.
+		Map.unLockManager.Show(2);
+		Assert.Single(Children("UnlockWindow/unlockObject"), n => n == "UnitName");
+		Tap("UnlockWindow/BtnClose");
 		Tap("btnBack");
 		Ready("TopTwo");
 	}
@@ -238,6 +242,22 @@ public class GameMapTests : GameMapTest
 		Tap("btnStart");
 		Ready("GameMap");
 		Assert.Equal("0", Text("ticketStock"));
+	});
+
+	[Fact]
+	public void SixGiftsListTheFirstFiveSendersAndHeartsGoBackToAll() => SignedIn(() =>
+	{
+		Environment.SetEnvironmentVariable("GAME_FACEBOOK_ACCOUNT", Account + ";1004:Cat;1005:Dan;1006:Eve;1007:Fay");
+		Environment.SetEnvironmentVariable("GAME_SERVER_PLAYERS", "1002:102,1003:102,1004:102,1005:102,1006:102,1007:102");
+		Environment.SetEnvironmentVariable("GAME_SERVER_HEARTS", "1002:1001,1003:1001,1004:1001,1005:1001,1006:1001,1007:1001");
+		OpenMap();
+		Tap("btnStock");
+		Assert.True(Until(() => Map.presentManager.gameObject.activeSelf, 300));
+		Assert.NotNull(Find("HeartInfo/UserText_4"));
+		Assert.Null(Find("HeartInfo/UserText_5"));
+		Tap("PresentWindow/BtnSend");
+		Assert.True(Until(() => FaceBookData.PresentFriendID == null && !UIManager.instance.IsLocked));
+		Assert.Equal(new[] { "1001" }, session.Server.HeartsWaiting("1007"));
 	});
 
 	[Fact]
@@ -333,6 +353,19 @@ public class GameMapTests : GameMapTest
 		Assert.Equal("me@example.com", mail.Address);
 		Assert.Equal("Two ＊stars＊", mail.Message);
 		Assert.NotNull(Find("OptionSetting"));
+	}
+
+	[Fact]
+	public void TheMailConfirmationClosesOnHide()
+	{
+		OpenMap();
+		OpenOptions();
+		Tap("BtnInquiry");
+		session.Type("TextFieldAdress", "me@example.com");
+		session.Type("TextFieldMessage", "Hello");
+		Tap("BtnTransmission");
+		((Message)Find("Message(Clone)").GetComponent(typeof(Message))).Hide();
+		Assert.Null(Find("Message(Clone)"));
 	}
 
 	/// <summary>The options window, on its settings panel.</summary>
