@@ -1,3 +1,4 @@
+using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +19,35 @@ public class SaveTests : GameTest
 		Assert.Equal(0, new CommonData().DeckA[0]);
 		Assert.NotNull(DataBase.GetMonsterData(0));
 		Assert.NotNull(DataBase.GetSaveData(DataBase.SaveNames.SAVE_STAGE, 1));
+	}
+
+	[Fact]
+	public void ANewPlayersStartingUnitsAreSavedUnderTheirMasterIds()
+	{
+		Boot();
+		// The start's path for a new player, with another first unit.
+		DataBase.ResetSaveDatas();
+		UserData.Init();
+		UserData.partyIndexes = new int[] { 1 };
+		UserData.Register();
+		Assert.Equal(1, DataBase.GetMonsterData(1).masterId);
+
+		Restart();
+		Assert.Equal(1, DataBase.GetMonsterData(1).masterId);
+	}
+
+	[Fact]
+	public void ASaveOfAnOlderVersionKeepsTheDefaultsOfTheKeysItLacks()
+	{
+		Boot();
+		JsonObject old = JsonNode.Parse(LocalSaveManager.LoadData(UserData.dataName, 0)).AsObject();
+		old.Remove("heartNum");
+		old.Remove("items");
+		LocalSaveManager.SaveData(UserData.dataName, old.ToJsonString(), 0);
+
+		Restart();
+		Assert.Equal(5, UserData.heartNum);
+		Assert.Equal(new int[] { 0, 0, 0, 0, 0 }, UserData.items);
 	}
 
 	[Fact]

@@ -116,8 +116,10 @@ public class TDTests : GameTest
 		ToTD(1, 1);
 		Place(356, 196);
 		UnitData zombie = (UnitData)Chara.editorUnits[0];
+		int total = zombie.destroyTotalNum;
 		Start();
 		Assert.True(session.FramesUntil(() => zombie.destroyNum >= 2, 600));
+		Assert.Equal(total + zombie.destroyNum, zombie.destroyTotalNum);
 	}
 
 	[Fact]

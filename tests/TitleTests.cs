@@ -87,6 +87,18 @@ public class TitleTests : GameMapTest
 	});
 
 	[Fact]
+	public void AMainStageOpenOnlyOnTheServerIsRestoredAndKeptForTheNextRun() => SignedIn(() =>
+	{
+		Environment.SetEnvironmentVariable("GAME_SERVER_PLAYERS", "1001:201");
+		OpenMap();
+		Assert.Equal(2, UserData.openMainStage);
+
+		Restart();
+		Assert.Equal(new[] { 1, 2 }, UserData.stageIndexes);
+		Assert.NotNull(Stage(2));
+	});
+
+	[Fact]
 	public void AnotherAccountsDataReplacesThisDevicesOnlyIfThePlayerAgrees() => SignedIn(() =>
 	{
 		// This device was last signed in with another account; Me has played up to stage 1-5 on

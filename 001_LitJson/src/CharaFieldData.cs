@@ -488,7 +488,12 @@ public class CharaFieldData {
 		// Filling the progress to move makes the next updateMove call take a tile step at once,
 		// because a non-slanted currMove equals move.
 		_moveProgress = unitData.move;
-		currDist = _mapManager.mapMaster.getHexData(inMapPos).currDist;
+		if(unitData.moveType == Param.MoveType.FLY) {
+			currDist = _mapManager.mapMaster.getHexData(inMapPos).skyDist;
+		}
+		else {
+			currDist = _mapManager.mapMaster.getHexData(inMapPos).currDist;
+		}
 	}
 
 	// ******

@@ -435,9 +435,7 @@ public class MapManager : MonoBehaviour
 	// トランスポジションのy値からマップポジションのy座標を取得する
 	public int getMapHeight(float transHeight)
 	{
-		// Divides by blockSize.x, not blockSize.y, so the result is only correct when tiles are
-		// square.
-		return (int)(transHeight * -1 / blockSize.x);
+		return (int)(transHeight * -1 / blockSize.y);
 	}
 	
 	/// <summary>

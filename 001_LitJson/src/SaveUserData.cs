@@ -82,10 +82,10 @@ public class SaveUserData {
     }
 
     /// <summary>
-    /// Defaults come from the field initialisers, not from the other constructor, so a missing key
-    /// leaves null, 0 or false, not the values set there.
+    /// Defaults come from the other constructor, so a key that an older save lacks keeps the value
+    /// set there.
     /// </summary>
-    public SaveUserData (Dictionary <string, object> data) {
+    public SaveUserData (Dictionary <string, object> data) : this () {
         // エンジニア用データ.
         clientVersion = data.ContainsKey ("clientVersion") ? data["clientVersion"].ToString () : clientVersion;
         // ユーザーデータ.

@@ -129,10 +129,7 @@ public class UnitData {
     public int destroyTotalNum
     {
         get { return monsterData.destroyNum; }
-        // The setter adds the assigned value rather than storing it, so "destroyTotalNum ++" reads
-        // the total, adds one and then adds that whole sum again to monsterData.destroyNum; with a
-        // total of 3, one increment makes it 7.
-        set { monsterData.destroyNum += value; }
+        set { monsterData.destroyNum = value; }
     }
 
     public int getCost { get; set; }

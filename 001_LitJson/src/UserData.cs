@@ -253,10 +253,8 @@ public class UserData
         {
             if (partyIndexes[i] < 0)
                 continue;
-            // The database key here is the array position i, while AddUnit and LoadMonsters key by
-            // master id.
-            MonsterData data = new MonsterData(partyIndexes[i], i);
-            DataBase.AddMonsterData(i, data);
+            MonsterData data = new MonsterData(partyIndexes[i], partyIndexes[i]);
+            DataBase.AddMonsterData(partyIndexes[i], data);
             data.Save();
         }
     }
@@ -301,8 +299,8 @@ public class UserData
             StageData stageData = DataBase.GetSaveData(DataBase.SaveNames.SAVE_STAGE, i) as StageData;
 			if(stageData == null)
             {
-				stageData = new StageData(i, stageMaster.stageNum); 
-				DataBase.AddSaveData(DataBase.SaveNames.SAVE_STAGE, i, stageData);
+				AddStage(i);
+				stageData = DataBase.GetSaveData(DataBase.SaveNames.SAVE_STAGE, i) as StageData;
             }
 
 			// Only the last unlocked main stage stops at subStageID; earlier ones use every sub
