@@ -48,13 +48,13 @@ public class ServicesTests : GameTest
 		session.Frames(1);
 		Assert.Null(Window("PopupBig"));
 
-		popup.SetSmall("Hello there", yes => answer = yes);
+		// A callback may open the next popup, which stays up.
+		popup.SetSmall("Hello there", yes => { answer = yes; popup.SetText("Data saved."); });
 		session.Frames(20);
 		Assert.Null(GameObject.Find("PopupSmall(Clone)/ButtonYes"));
 		session.Tap("PopupSmall(Clone)/ButtonReturn");
 		Assert.False(answer);
 
-		popup.SetText("Data saved.");
 		popup.SetText("Dropped while a popup is open.");
 		session.Frames(20);
 		Assert.Equal("Data saved.", Text(Window("PopupText")));
@@ -80,12 +80,14 @@ public class ServicesTests : GameTest
 		session.Frames(1);
 		Assert.Null(Window("_PopupUnitWindow"));
 		Assert.False(answer);
+		answer = null;
 
 		// The present code results: a wrong code closes with back, a success with OK.
 		popup.StartCoroutine(popup.Alert(string.Empty, Param.PresentStatus.CODEERROR));
 		Assert.Equal("コードが正しくありません。\nコードを確認してください。", Text(Window("PopupPresentAlert")));
 		Assert.Null(GameObject.Find("PresentOk/BtnOk"));
 		session.Tap("Back/BtnBack");
+		Assert.Null(answer);
 		popup.StartCoroutine(popup.Alert(string.Empty, Param.PresentStatus.SUCCESS));
 		session.Frames(1);
 		session.Tap("PresentOk/BtnOk");

@@ -230,16 +230,16 @@ public class PopupManager : MonoBehaviour {
   /// </summary>
   public void DeleteWindow()
   {
-    // コールバックを呼ぶため先にやる
-    if (_delegate != null)
-      _delegate(false);
-
     _releaseSprites();
     Destroy(_popupWindow);
     isActive = false;
     _isUpdate = false;
     // Ending _is_Loop lets a pending Alert coroutine finish.
     _is_Loop = false;
+
+    // Called once the window is closed, so a popup the callback opens stays up.
+    if (_delegate != null)
+      _delegate(false);
   }
   public void SetText(string inText, PopupDelegate del = null)
   {
@@ -278,11 +278,8 @@ public class PopupManager : MonoBehaviour {
       yield return 0;
     }
   }
-  /// <summary>
-  /// Leaves _delegate from the previous popup in place, so closing this window may call a stale
-  /// callback.
-  /// </summary>
   public IEnumerator Alert(string inText, Param.PresentStatus status){
+    _delegate = null;
     _presentstatus = status;
     _is_Loop = true;
 
@@ -700,28 +697,28 @@ public class PopupManager : MonoBehaviour {
     // mid-animation.
     if (!_is_ready) return;
 
-    // コールバックを呼ぶため先にやる
-    if (_delegate != null)
-      _delegate(false);
-
     _releaseSprites();
     Destroy(_popupWindow);
     isActive = false;
     _isUpdate = false;
     _is_Loop = false;
+
+    // Called once the window is closed, so a popup the callback opens stays up.
+    if (_delegate != null)
+      _delegate(false);
   }
 
   private void _push_btnSelect(IUIObject obj)
   {
-    // コールバックを呼ぶため先にやる
-    if (_delegate != null)
-      _delegate(obj.Data.ToString().CompareTo("YES") == 0 ? true : false);
-
     _releaseSprites();
     Destroy(_popupWindow);
     isActive = false;
     // Unlike the return button, this leaves _is_Loop as it is.
     _isUpdate = false;
+
+    // Called once the window is closed, so a popup the callback opens stays up.
+    if (_delegate != null)
+      _delegate(obj.Data.ToString().CompareTo("YES") == 0 ? true : false);
   }
 
   private void _push_btnBgm(IUIObject obj)
