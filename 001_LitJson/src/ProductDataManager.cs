@@ -50,7 +50,7 @@ public class ProductDataManager
         {
             if (dataA.num < dataB.num)
                 return -1;
-            return 1;
+            return dataA.num > dataB.num ? 1 : 0;
         }
     }
 }
