@@ -76,6 +76,7 @@ public class TDTests : GameTest
 		Assert.Null(GameObject.Find("SelectIcon(Clone)"));
 		session.Tap("BtnOk");
 		Assert.False(tutorial.IsLoop);
+		Assert.Equal(new[] { "BtnOk" }, tutorial.turorialManager.transform.Cast<Transform>().Select(t => t.name));
 		Place(356, 196);
 		Assert.Single(Chara.editorUnits);
 	}

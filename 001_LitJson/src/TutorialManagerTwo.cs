@@ -20,6 +20,8 @@ public class TutorialManagerTwo : MonoBehaviour {
 	/// </summary>
 	public bool IsLoop = true;				// チュートリアル中はTitleが見えなくなるのでそれを防ぐためのフラグ
 
+	private PackedSpriteManager _tutorialSprite;	// The shown image; the OK button destroys it.
+
 	public TutorialManagerTwo()
 	{
 	}
@@ -29,6 +31,7 @@ public class TutorialManagerTwo : MonoBehaviour {
 		IsLoop = true;
 		string fileName = string.Format("Tutorial/{0}", inImageName);
 		PackedSpriteManager sp = (PackedSpriteManager)Instantiate(tutorialPrefab);
+		_tutorialSprite = sp;
 		
 		_tutorialTex  = (Texture2D)Resources.Load(fileName, typeof(Texture2D));
 		sp.transform.localScale	= new Vector2(1f,1f);
@@ -62,6 +65,7 @@ public class TutorialManagerTwo : MonoBehaviour {
 	{
 		// []OKボタンを押した時の処理を書いておく
 		turorialManager.transform.localPosition = new Vector3(0, 0, -1000);
+		Destroy(_tutorialSprite.gameObject);
 
 		// []ループを外す
 		IsLoop = false;
