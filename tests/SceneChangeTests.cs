@@ -25,6 +25,7 @@ public class SceneChangeTests : GameTest
 		Assert.Equal("tapped StageOn_1", session.Tap("StageOn_1"));
 		Assert.True(session.FramesUntil(() => Application.loadedLevelName == "Challenge" && !UIManager.instance.IsLocked));
 		Assert.Equal("tapped btnPlay", session.Tap("btnPlay"));
+		Assert.Equal("input is locked", session.Tap("btnSetFormation"));
 		Assert.True(session.FramesUntil(() => Commands.Show().Contains("Boot/LoadingRight/Curtain(Clone)/NowLoading(Clone)")));
 		Assert.True(session.FramesUntil(() => Application.loadedLevelName == "TD" && !UIManager.instance.IsLocked));
 		Assert.DoesNotContain("Curtain", Commands.Show());

@@ -62,7 +62,7 @@ public class CurtainManager : MonoBehaviour {
 	}
 
 	public IEnumerator closeCurtain() {
-		UIManager.instance.UnlockInput();
+		UIManager.instance.LockInput();
 
 		// カーテンが用意されていなかったら待つ
 		while (!_isSetCurtain) { yield return 0; }
