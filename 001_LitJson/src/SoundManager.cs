@@ -446,15 +446,16 @@ public class SoundManager : MonoBehaviour
 		float playVolume = this._voiceData[(int)vid].volume;
 		
 		int playChennelId = -1;
-		// Every voice channel is overwritten with the same clip, so this returns the last index,
-		// VOICE_CHANNEL_MAX - 1.
+		// Plays on the first idle voice channel and returns its index; -1 when every channel is busy.
 		for(int i = 0; i < VOICE_CHANNEL_MAX; ++i)
 		{
+			if(_voiceChannel[i].isPlaying) continue;
 			_voiceChannel[i].clip = playSound;
 			_voiceChannel[i].volume = this._voiceVolume * playVolume;
 			_voiceChannel[i].loop = false;
 			_voiceChannel[i].Play();
 			playChennelId = i;
+			break;
 		}
 		return playChennelId;
 	}
