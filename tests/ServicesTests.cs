@@ -247,4 +247,26 @@ public class ServicesTests : GameTest
 			Assert.All(seen.Zip(seen.Skip(1), (a, b) => b - a), step => Assert.True(step >= -1e-3f));
 		}
 	}
+
+	[Fact]
+	public void TweensPlayAgainAfterClearLoopFromTheirEndCallbackAndStartOthersThere()
+	{
+		Boot();
+		new GameObject("Tweens").AddComponent<TweenManager>();
+		TweenManager tweens = TweenManager.Instance;
+		int cleared = 0, loops = 0;
+		float other = 0;
+		TweenData replayed = tweens.Create(TweenType.LinearIn, 0.01f, 0, 1, v => { });
+		replayed.Play();
+		tweens.Clear();
+		replayed.Play(d => cleared++);
+		TweenData second = tweens.Create(TweenType.LinearIn, 0.01f, 0, 1, v => other = v);
+		TweenEndCallback again = null;
+		again = d => { if (++loops < 3) d.Play(again); else second.Play(); };
+		tweens.Create(TweenType.LinearIn, 0.01f, 0, 1, v => { }).Play(again);
+		bool done = false;
+		string[] log = Log(() => done = session.FramesUntil(() => { Thread.Sleep(2); return cleared == 1 && loops == 3 && other == 1; }, 300));
+		Assert.True(done);
+		Assert.DoesNotContain(log, l => l.StartsWith("Exception"));
+	}
 }

@@ -21,12 +21,12 @@ public class TweenManager : MonoBehaviour
 	
 	void Update () 
 	{
-		foreach(TweenData tweenData in playingDatas.Values)
+		// A copy is looped over because a value delegate or end callback may play or stop tweens.
+		foreach(TweenData tweenData in new List<TweenData>(playingDatas.Values))
 		{
 			if(!tweenData.IsPlaying || tweenData.ValueDelegate == null)
 			{
-				// Ids are gathered and removed in LateUpdate because the dictionary cannot change
-				// while it is being looped over.
+				// Ids are gathered and removed in LateUpdate, after every tween of this frame has run.
 				releaseIds.Add(tweenData.TweenId);
 				continue;
 			}
@@ -42,13 +42,13 @@ public class TweenManager : MonoBehaviour
 				// Sends exactly the end value so the target never stops short because of frame
 				// timing.
 				tweenData.ValueDelegate(tweenData.EndValue);
+				// Reset clears the id, so the release list must already hold the id before this
+				// runs; it comes before the end callback so the callback can play the tween again.
+				tweenData.Reset();
 				if(tweenData.EndCallback != null)
 				{
 					tweenData.EndCallback(tweenData);
 				}
-				// Reset clears the id, so the release list must already hold the id before this
-				// runs.
-				tweenData.Reset();
 				continue;
 			}
 			
@@ -70,12 +70,13 @@ public class TweenManager : MonoBehaviour
 
 	public void Clear()
 	{
-		// A copy is looped over because Stop removes entries from the dictionary.
+		// A copy is looped over because Stop removes entries from the dictionary; the tween's own
+		// Stop also resets it, so it can be played again.
 		foreach(TweenData tweenData in new List<TweenData>(playingDatas.Values))
 		{
 			if(tweenData.IsPlaying)
 			{
-				Stop(tweenData);
+				tweenData.Stop();
 			}
 		}
 		playingDatas.Clear();
