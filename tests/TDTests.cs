@@ -313,4 +313,30 @@ public class TDTests : GameTest
 		session.Tap("btnRestart");
 		Assert.False(Everyplay.SharedInstance.IsPaused());
 	}
+
+	[Fact]
+	public void ASineEffectAddsUpItsWavesAndRemoveAllDestroysTheEffectAtlasesOnly()
+	{
+		ToTD(1, 1);
+		Place(356, 196);
+		CharaFieldData field = ((UnitData)Chara.editorUnits[0]).charaField;
+		EffectManager effects = EffectManager.GetInstance();
+		EffectData sine = new EffectData { moveType = EffectData.MoveType.SIN_CURVE, sinWavePower = new[] { 10f, 5f },
+			sinWaveHalfRotateNum = new[] { 1, 1 }, frameEffect = new FrameEffect { isLoop = true, moveFrame = 2 } };
+		sine.init(effects, 99, field, field, 0);
+		sine.update(1);
+		sine.update(1);	// halfway, where both waves are at their crest
+		effects.frontEffectAtlas.onUpdate(0);
+		Vector3[] quad = effects.frontEffectAtlas.GetComponent<MeshFilter>().sharedMesh.vertices.Take(4).ToArray();
+		Assert.Equal(field.targetPos.y + 15, quad.Average(v => v.y), 3);
+
+		Transform root = GameObject.Find("Effects").transform;
+		int objects = root.childCount;
+		effects.Set("Smoke", field, field, 0);
+		effects.RemoveAll();
+		session.Frames(1);
+		Assert.Equal(objects - effects.effectAtlas.Length, root.childCount);
+		Assert.DoesNotContain(root.Cast<Transform>(), t => t.GetComponent<LHSpriteAtlas>() != null);
+	}
+
 }

@@ -373,11 +373,11 @@ public class EffectData
 		float sinPower = 0.0f;
 		for(int i = 0; i < sinWavePower.Length; i++){
 			const float PI = Mathf.PI;
-			// Each entry covers its own half turn count; sinWaveHalfRotateNum must be at least as
-			// long as sinWavePower.
+			// Each entry adds a wave of its own half turn count; sinWaveHalfRotateNum must be at
+			// least as long as sinWavePower.
 			float rad = PI * sinWaveHalfRotateNum[i] * inProgress;
 
-			sinPower = sinWavePower[i] * Mathf.Sin(rad);
+			sinPower += sinWavePower[i] * Mathf.Sin(rad);
 		}
 
 		//y軸移動の場合
@@ -572,7 +572,7 @@ public class EffectManager : MonoBehaviour {
 	
 	/// <summary>
 	/// Queues every effect and runs update with a frame count of 0 so the batch is removed at once,
-	/// then destroys what remains under the effects root.
+	/// then destroys the effect atlases under the effects root (the tap sparkles there stay).
 	/// </summary>
 	public void RemoveAll() {
 		if(_effectingDatas.Count <= 0) return;
@@ -584,7 +584,7 @@ public class EffectManager : MonoBehaviour {
 
 		if(_effectObject == null)	return;
 
-		foreach(Component com in _effectObject.GetComponentsInChildren(typeof(GameObject))) {
+		foreach(Component com in _effectObject.GetComponentsInChildren(typeof(LHSpriteAtlas))) {
 			Destroy(com.gameObject);
 		}
 	}
