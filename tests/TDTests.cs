@@ -339,4 +339,48 @@ public class TDTests : GameTest
 		Assert.DoesNotContain(root.Cast<Transform>(), t => t.GetComponent<LHSpriteAtlas>() != null);
 	}
 
+	/// <summary>An atlas sorting its sprites by depth with the comparer, built as its template would be.</summary>
+	static LHSpriteAtlas SortingAtlas()
+	{
+		GameObject go = new GameObject("atlas");
+		go.SetActive(false);
+		LHSpriteAtlas atlas = go.AddComponent<LHSpriteAtlas>();
+		atlas.spriteDatas = new LHSpriteAtlas.Sprite[0];
+		atlas.animDatas = new LHSpriteAtlas.Anim[0];
+		atlas.mergeNum = 4;
+		atlas.isSort = atlas.dontUseSortedList = true;
+		go.SetActive(true);
+		return atlas;
+	}
+
+	[Fact]
+	public void MergedSpritesKeepDepthOrderAndPivotAndFaceTheCameraAfterTheAtlasIsEnabled()
+	{
+		Boot();
+		LHSpriteAtlas atlas = SortingAtlas();
+		atlas.onUpdate(0);
+		atlas.isEnabled = true;
+		Vector2 size = new Vector2(64, 64);
+		LHMeshChild2D moved = new LHMeshChild2D("b", new Vector3(100, -100, 0), size);
+		LHMeshChild2D turned = new LHMeshChild2D("c", new Vector3(0, 0, 1.2f), size);
+		turned.rotate = 90;
+		atlas.setChild(new LHMeshChild2D("a", new Vector3(0, 0, 0.6f), size));
+		atlas.setChild(moved);
+		atlas.setChild(turned);
+		atlas.onUpdate(0);
+		moved.pivot = LHMeshChild2D.PivotPoint.UPPER_LEFT;
+		atlas.onUpdate(0);
+		Assert.Equal(new Vector3(100, -100, 0), moved.vertices[0]);
+		Assert.All(turned.vertices, v => Assert.Equal(1.2f, v.z, 3));
+
+		Mesh mesh = atlas.GetComponent<MeshFilter>().sharedMesh;
+		Assert.Equal(new[] { 1.2f, 0.6f, 0f }, new[] { 0, 4, 8 }.Select(i => (float)Math.Round(mesh.vertices[i].z, 3)));
+		// Each triangle winds clockwise as the camera (looking along +z) sees it.
+		for (int t = 0; t < 18; t += 3)
+		{
+			Vector3 a = mesh.vertices[mesh.triangles[t]], b = mesh.vertices[mesh.triangles[t + 1]], c = mesh.vertices[mesh.triangles[t + 2]];
+			Assert.True((b.x - a.x) * (c.y - a.y) - (b.y - a.y) * (c.x - a.x) < 0);
+		}
+	}
+
 }

@@ -145,6 +145,8 @@ public class LHMeshChild2D{
 	    set{
 	        _pivot = value;
 	        isChangedUVs = true;
+	        isChangedFigure = true;
+	        isChangedTrans = true;
 	    }
 	}
 	
@@ -443,12 +445,11 @@ public class LHMeshChild2D{
 			Quaternion tmpAngle = Quaternion.identity;
 			tmpAngle.eulerAngles = new Vector3(0, 0, rotate);
 			
-			// The rotation also turns the depth z, which is zero-rotation-free only because
-			// rotation is around z; depth stays unchanged.
-			_figure[0] = Matrix4x4.TRS(Vector3.zero, tmpAngle, new Vector3(scale.x, scale.y)).MultiplyPoint3x4(tmpFigure[0]);
-			_figure[1] = Matrix4x4.TRS(Vector3.zero, tmpAngle, new Vector3(scale.x, scale.y)).MultiplyPoint3x4(tmpFigure[1]);
-			_figure[2] = Matrix4x4.TRS(Vector3.zero, tmpAngle, new Vector3(scale.x, scale.y)).MultiplyPoint3x4(tmpFigure[2]);
-			_figure[3] = Matrix4x4.TRS(Vector3.zero, tmpAngle, new Vector3(scale.x, scale.y)).MultiplyPoint3x4(tmpFigure[3]);
+			// The rotation is around z and the z scale is 1, so depth stays unchanged.
+			_figure[0] = Matrix4x4.TRS(Vector3.zero, tmpAngle, new Vector3(scale.x, scale.y, 1)).MultiplyPoint3x4(tmpFigure[0]);
+			_figure[1] = Matrix4x4.TRS(Vector3.zero, tmpAngle, new Vector3(scale.x, scale.y, 1)).MultiplyPoint3x4(tmpFigure[1]);
+			_figure[2] = Matrix4x4.TRS(Vector3.zero, tmpAngle, new Vector3(scale.x, scale.y, 1)).MultiplyPoint3x4(tmpFigure[2]);
+			_figure[3] = Matrix4x4.TRS(Vector3.zero, tmpAngle, new Vector3(scale.x, scale.y, 1)).MultiplyPoint3x4(tmpFigure[3]);
 		}
 
 		// Figure更新が済んだのでOFFにする

@@ -15,9 +15,8 @@ public class LHMeshMerge2D : MonoBehaviour{
 		int IComparer.Compare( System.Object x, System.Object y ) {
 			LHMeshChild2D _x = (LHMeshChild2D)x;
 			LHMeshChild2D _y = (LHMeshChild2D)y;
-			// The float difference is truncated, so depths less than 1 apart compare equal; larger
-			// depth sorts first.
-			return (int)(_y.depth - _x.depth);
+			// Larger depth sorts first.
+			return _y.depth.CompareTo(_x.depth);
 		}
 	}
 
@@ -93,11 +92,12 @@ public class LHMeshMerge2D : MonoBehaviour{
 	public void OnUpdate(int inFrame){
 
 		if(!isEnabled){
-			// While disabled the mesh reference is dropped, so later merges need _initializeMesh
-			// again before enabling.
+			// While disabled the mesh reference is dropped; the first update after enabling builds
+			// it again.
 			_mesh = null;
 			return;
 		}
+		if(_mesh == null){_initializeMesh();}
 
 		foreach(LHMeshChild2D child in _children){
 			child.OnUpdate(inFrame);
@@ -235,13 +235,13 @@ public class LHMeshMerge2D : MonoBehaviour{
 	}
 	
 	/// <summary>
-	/// Two triangles per quad over corners 0-1-2 and 1-2-3, matching the corner order built by each
-	/// child.
+	/// Two triangles per quad over corners 0-2-1 and 1-2-3, matching the corner order built by each
+	/// child; both wind clockwise as seen by the camera, so both face it.
 	/// </summary>
 	private void _setIndex(int[] inTris, int inChildNum){
 		inTris[inChildNum * 6]     = inChildNum * 4;
-		inTris[inChildNum * 6 + 1] = inChildNum * 4 + 1;
-		inTris[inChildNum * 6 + 2] = inChildNum * 4 + 2;
+		inTris[inChildNum * 6 + 1] = inChildNum * 4 + 2;
+		inTris[inChildNum * 6 + 2] = inChildNum * 4 + 1;
 		inTris[inChildNum * 6 + 3] = inChildNum * 4 + 1;
 		inTris[inChildNum * 6 + 4] = inChildNum * 4 + 2;
 		inTris[inChildNum * 6 + 5] = inChildNum * 4 + 3;
