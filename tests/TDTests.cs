@@ -383,4 +383,16 @@ public class TDTests : GameTest
 		}
 	}
 
+	[Fact]
+	public void ASpriteShownByIdThenByNameShowsTheIdAgain()
+	{
+		Boot();
+		PackedSpriteManager sprite = new GameObject("sprite").AddComponent<PackedSpriteManager>();
+		sprite.SetAnim(0, 1);
+		sprite.SetAnim("open", 1);
+		sprite.SetAnim(0, 1);
+		Assert.Equal("#0:1", sprite.CurrentAnim);
+		sprite.SetAnim("open", 1);
+		Assert.Equal("open:1", sprite.CurrentAnim);
+	}
 }

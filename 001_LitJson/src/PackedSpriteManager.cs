@@ -19,18 +19,20 @@ public class PackedSpriteManager : PackedSprite
 		PauseAnim(); // animation 再生開始から、アニメを止める方法
 		// ---> 次の状態データから、止るフレームの状態へ突然切り替わる....
 		_currAnimNameId = inAnimNameId;
+		_currAnimName = "-NONAME-";
 		_currAnimId = inAnimId;
 	}
 
 	public void SetAnim(string inAnimName, int inAnimId)
 	{
-		// Keyed by name, separately from the id overload, so changing between the two overloads
-		// does not dedupe across them.
+		// Keyed by name; each overload forgets the other's key, so changing between the two
+		// overloads always plays the pair asked for.
 		if(_currAnimName == inAnimName && _currAnimId == inAnimId) return;
 
 		PlayAnim(inAnimName, inAnimId);
 		PauseAnim();
 		_currAnimName = inAnimName;
+		_currAnimNameId = -1;
 		_currAnimId = inAnimId;
 	}
 
