@@ -242,9 +242,8 @@ public class DrawMap : MonoBehaviour {
 		_allowSprites[allowIndex][allowId].gameObject.SetActive(true);
 		_allowSprites[allowIndex][allowId].transform.localPosition = inAllowPos;
 		
-		// An all-zero quaternion is set before Rotate, so the final rotation depends on how Unity
-		// normalises it rather than on a real identity.
-		_allowSprites[allowIndex][allowId].transform.rotation = new Quaternion(0f,0f,0f,0f);
+		// The rotation is reset to identity before Rotate turns it to the route direction.
+		_allowSprites[allowIndex][allowId].transform.rotation = Quaternion.identity;
 		_allowSprites[allowIndex][allowId].transform.Rotate(new Vector3(0f,0f,_getRotateFromDir(inDir)));
 		
 		// Even pool slots are mirrored on X, so neighbouring arrows alternate facing.

@@ -98,8 +98,8 @@ public class PackedSlice : MonoBehaviour
 	private void SetScaledSize()
 	{
 		// Clamps the fixed border so it never exceeds the drawn size. Example: atlas region 100 px
-		// wide drawn at 50 px gives a scale of 0.5, halving the borders. The height check runs
-		// last, so when both axes shrink the height ratio wins.
+		// wide drawn at 50 px gives a scale of 0.5, halving the borders. When both axes shrink the
+		// smaller ratio wins.
 		Vector2 spriteSize = new Vector2(sprite.width, sprite.height);
 		// un-cut区域不能超过贴图本来的大小
 		float unCutScale = 1f;
@@ -114,7 +114,7 @@ public class PackedSlice : MonoBehaviour
 		{
 			if(spriteSize.y < sprite.ImageSize.y*uvRect.height)
 			{
-				unCutScale = spriteSize.y / (sprite.ImageSize.y*uvRect.height);
+				unCutScale = Mathf.Min(unCutScale, spriteSize.y / (sprite.ImageSize.y*uvRect.height));
 			}
 		}
 		
@@ -200,19 +200,20 @@ public class PackedSlice : MonoBehaviour
 
 	/// <summary>
 	/// Nine quads of two triangles each, so 54 indices. Each quad pairs its top two grid vertices
-	/// with its bottom two, using the indices laid out in GetVertices.
+	/// with its bottom two, using the indices laid out in GetVertices; both triangles of a quad
+	/// wind clockwise as seen by the camera, so both face it.
 	/// </summary>
 	private int[] GetTriangles()
 	{
-		int[] triangles = new int[]{  0,  1,  2,  1,  2 , 3,
-									  1,  4,  3,  4,  3,  6,
-									  4,  5,  6,  5,  6,  7,
-									  2,  3,  8,  3,  8,  9,
-									  3,  6,  9,  6,  9, 12,
-									  6,  7, 12,  7, 12, 13,
-									  8,  9, 10,  9, 10, 11,
-									  9, 12, 11, 12, 11, 14,
-									 12, 13, 14, 13, 14, 15
+		int[] triangles = new int[]{  0,  2,  1,  1,  2 , 3,
+									  1,  3,  4,  4,  3,  6,
+									  4,  6,  5,  5,  6,  7,
+									  2,  8,  3,  3,  8,  9,
+									  3,  9,  6,  6,  9, 12,
+									  6, 12,  7,  7, 12, 13,
+									  8, 10,  9,  9, 10, 11,
+									  9, 11, 12, 12, 11, 14,
+									 12, 14, 13, 13, 14, 15
 									};
 		return triangles;
 	}

@@ -17,6 +17,7 @@ public class TillingSprite : MonoBehaviour
 
 	int tillingNum;
 	Rect uvRect;
+	Mesh tillingMesh;
 
 	public float verticeRate = 1.0f;
 	void Awake()
@@ -53,7 +54,12 @@ public class TillingSprite : MonoBehaviour
 
 		CalcTillingRate();
 
-		Mesh mesh = new Mesh();
+		// The mesh of an earlier call is destroyed, so resizing does not pile up meshes.
+		if(tillingMesh != null)
+		{
+			Destroy(tillingMesh);
+		}
+		Mesh mesh = tillingMesh = new Mesh();
 		mesh.vertices = GetVertices();
 		mesh.triangles = GetTriangles();
 		mesh.uv = GetUVs();
