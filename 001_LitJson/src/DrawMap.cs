@@ -106,10 +106,12 @@ public class DrawMap : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Only the background texture is unloaded; the door and stage textures stay loaded.
+	/// Unloads the background, door and stage textures.
 	/// </summary>
 	public void releaseBg() {
 		Resources.UnloadAsset( _bgTex );
+		Resources.UnloadAsset( _bgTex_Door );
+		Resources.UnloadAsset( _bgTex_Stage );
 	}
 	
 	/// <summary>

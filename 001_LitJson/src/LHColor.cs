@@ -99,11 +99,11 @@ public class LHColor{
 	//文字から色に変換
 	private static Color _convertColor(string inValue)
 	{
-		// Each two-digit pair is read as base 16 and divided by 256, e.g. "CC" gives 204/256,
-		// about 0.797.
-		float r = (float)_convert16(inValue.Substring(0, 2)) / (float)256;
-		float g = (float)_convert16(inValue.Substring(2, 2)) / (float)256;
-		float b = (float)_convert16(inValue.Substring(4, 2)) / (float)256;
+		// Each two-digit pair is read as base 16 and divided by 255, e.g. "CC" gives 204/255,
+		// 0.8.
+		float r = (float)_convert16(inValue.Substring(0, 2)) / (float)255;
+		float g = (float)_convert16(inValue.Substring(2, 2)) / (float)255;
+		float b = (float)_convert16(inValue.Substring(4, 2)) / (float)255;
 		
 		return new Color(r, g, b, 1.0f);
 	}	

@@ -118,6 +118,7 @@ public class LHMeshMerge2D : MonoBehaviour{
 		}
 
 		_meshFilter = gameObject.GetComponent<MeshFilter>();
+		if(_meshFilter.sharedMesh != null){Destroy(_meshFilter.sharedMesh);}
 		_mesh = new Mesh();
 		_meshFilter.mesh = _mesh;
 

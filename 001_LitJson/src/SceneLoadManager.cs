@@ -51,10 +51,13 @@ public class SceneLoadManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Records the target scene and its sub-scenes in SceneManager before the fade begins.
+	/// Records the target scene and its sub-scenes in SceneManager before the fade begins; a
+	/// request made while another load is running is dropped without touching them.
 	/// </summary>
 	public IEnumerator ChangeScene(string next_scene, Color boardColor, string[] sub_names)
 	{
+		if(_loadStatus != SCENE_STAGE.WAITING)
+			yield break;
 		SceneManager.ChangeScene(next_scene, sub_names);
 		yield return StartCoroutine(ChangeScene(boardColor));
 	}
