@@ -251,6 +251,12 @@ public class TDTests : GameTest
 		Assert.False(Chara.mapManager.mapMaster.getHexData(new Vector2(4, 3)).isUnit);
 		Assert.True(session.FramesUntil(() => GameObject.Find("UnitMenu(Clone)") == null && !UIManager.instance.IsLocked, 30));
 		Assert.Equal("tapped btnStop", session.Tap("btnStop"));
+		Assert.True(session.FramesUntil(() => Ready("btnRestart"), 30));
+		session.Tap("btnRestart");
+		// A unit placed after the sale is found by its id, not by its place in the list.
+		Place(480, 320);
+		UnitData zombie = (UnitData)Chara.editorUnits[0];
+		Assert.True(session.FramesUntil(() => zombie.destroyNum > 0, 600));
 	}
 
 	[Fact]

@@ -402,7 +402,12 @@ public class CharaManager : MonoBehaviour {
 	 * 直接参照防止
 	 */
 	public UnitData getUnit(int inUnitId) {
-		return (UnitData)_units[inUnitId];
+		foreach (UnitData unit in _units) {
+			if (unit.unitId == inUnitId) {
+				return unit;
+			}
+		}
+		return null;
 	}
 	
 	/**
