@@ -104,8 +104,6 @@ public class CharaFieldData {
 		}
 	}
 
-	private static Dictionary<string, int> jt;
-
 	// 色
 	public Color unitColor
 	{
@@ -156,10 +154,10 @@ public class CharaFieldData {
 			switch(unitData.moveType)
 			{
 			case Param.MoveType.WALK:
-				_currAtlas = _charaManager.fieldAtlas[2];
+				_currAtlas = _charaManager.fieldAtlas[(int)CharaManager.AtlasType.ENEMY];
 				break;
 			case Param.MoveType.FLY:
-				_currAtlas = _charaManager.fieldAtlas[3];
+				_currAtlas = _charaManager.fieldAtlas[(int)CharaManager.AtlasType.ENEMY_FLY];
 				break;
 			}
 			shadowMesh = new LHMeshChild2D(_shadowName, Vector3.zero, new Vector2(19.5f, 5f));
@@ -577,9 +575,9 @@ public class CharaFieldData {
 		keepOutMesh.position = _currPos + new Vector3(spritePos.x, _keepOutHeight);
 
 		// The gauge and its frame go on the same atlas that fadeIn uses for enemy gauges.
-		_charaManager.fieldAtlas[5].setChild(gaugeMesh);
-		_charaManager.fieldAtlas[5].setChild(wakuGaugeMesh);
-		_charaManager.fieldAtlas[8].setChild(keepOutMesh);
+		_charaManager.fieldAtlas[(int)CharaManager.AtlasType.BAR].setChild(gaugeMesh);
+		_charaManager.fieldAtlas[(int)CharaManager.AtlasType.BAR].setChild(wakuGaugeMesh);
+		_charaManager.fieldAtlas[(int)CharaManager.AtlasType.KEEPOUT].setChild(keepOutMesh);
 	}
 
 	public void _updateMoveAnimAction(int frame) {
@@ -633,14 +631,14 @@ public class CharaFieldData {
 		_currAtlas.setChild(charaMesh);
 
 		if(unitData.charaType == Param.CharaType.UNIT) {
-			_charaManager.fieldAtlas[7].setChild(floorMesh);
+			_charaManager.fieldAtlas[(int)CharaManager.AtlasType.FLOOR].setChild(floorMesh);
 
 			_charaManager.appearUnitEffect(this);
 		}
 		else {
-			_charaManager.fieldAtlas[5].setChild(gaugeMesh);
-			_charaManager.fieldAtlas[5].setChild(wakuGaugeMesh);
-			_charaManager.fieldAtlas[6].setChild(shadowMesh);
+			_charaManager.fieldAtlas[(int)CharaManager.AtlasType.BAR].setChild(gaugeMesh);
+			_charaManager.fieldAtlas[(int)CharaManager.AtlasType.BAR].setChild(wakuGaugeMesh);
+			_charaManager.fieldAtlas[(int)CharaManager.AtlasType.SHADOW].setChild(shadowMesh);
 		}
 	}
 

@@ -545,9 +545,7 @@ public class CharaManager : MonoBehaviour {
 
 	public void _enemySort() {
 		sortEnemys = getExistEnemy();
-		distSortClass inst = new distSortClass();
-		System.Collections.IComparer sorter = inst;
-		sortEnemys.Sort(sorter);
+		sortEnemys.Sort(new distSortClass());
 	}
 
 	/**
@@ -711,7 +709,6 @@ public class CharaManager : MonoBehaviour {
 
 	// 万が一enumを追加、移動した場合処理が壊れる
 	public int AtlasIndex(int inMasterId) {
-		int atlasId = 0;
 		AtlasType type = AtlasType.UNIT;
 
 		// Master ids other than 0 to 5 fall back to the UNIT atlas.
@@ -736,8 +733,6 @@ public class CharaManager : MonoBehaviour {
 				break;
 		}
 
-		atlasId = (int)type;
-
-		return atlasId;
+		return (int)type;
 	}
 }

@@ -136,17 +136,17 @@ public class ElementMaster : MasterData
 	//--------------
 	public float attackRate(Param.Element atkElementId)
 	{
-		float	temp = 0.0f;
+		float	percent = 0.0f;
 		switch (atkElementId)
 		{
-			case Param.Element.NORMAL:	temp = normalAtkElement;	break;	/**通常攻撃属性	*/
-			case Param.Element.FLY:		temp = flyAtkElement;		break;	/**飛行攻撃属性	*/
-			case Param.Element.MAGIC:	temp = magicAtkElement;		break;	/**魔法攻撃属性	*/
+			case Param.Element.NORMAL:	percent = normalAtkElement;	break;	/**通常攻撃属性	*/
+			case Param.Element.FLY:		percent = flyAtkElement;		break;	/**飛行攻撃属性	*/
+			case Param.Element.MAGIC:	percent = magicAtkElement;		break;	/**魔法攻撃属性	*/
 		}
 		
 		// Master values are percentages, so 150 becomes a 1.5x rate. An element with no case gives
 		// 0.
-		return temp / 100;
+		return percent / 100;
 	}
 }
 
@@ -204,12 +204,12 @@ public class HexMaster : MasterData
 	/* 矩形チップのタイプ*/
 	public int type {
 		set {
-			floorId = (int)((int)value % 10);
+			floorId = value % 10;
 			
 			switch (value / 10)
 			{
 				case 0:
-					switch ((int)floorId)
+					switch (floorId)
 					{
 					case 0:
 						floorType = MapManager.FloorType.KEEP_OUT;
@@ -749,38 +749,38 @@ public class PowerUpMaster : MasterData
 	/// <param name="level">Level.</param>
 	public int GetPowerUpScore(int level)
 	{
-		int is_score = 0;
+		int score = 0;
 		switch(level)
 		{
 			case 1:
-				is_score = level_1;
+				score = level_1;
 				break;
 			case 2:
-				is_score = level_2;
+				score = level_2;
 				break;
 			case 3:
-				is_score = level_3;
+				score = level_3;
 				break;
 			case 4:
-				is_score = level_4;
+				score = level_4;
 				break;
 			case 5:
-				is_score = level_5;
+				score = level_5;
 				break;
 			case 6:
-				is_score = level_6;
+				score = level_6;
 				break;
 			case 7:
-				is_score = level_7;
+				score = level_7;
 				break;
 			case 8:
-				is_score = level_8;
+				score = level_8;
 				break;
 			case 9:
-				is_score = level_9;
+				score = level_9;
 				break;
 		}
-		return is_score;
+		return score;
 	}
 }
 
@@ -844,23 +844,23 @@ public class SkillMaster : MasterData
 	/**	[public] ユニットスキルが攻撃スキルなら、	*/
 	public bool isAttack()
 	{
-		bool	flag = true;
+		bool	isAttackSkill = true;
 		switch (target) {
-		case SkillTarget.SUPPORT: flag = false; break;
+		case SkillTarget.SUPPORT: isAttackSkill = false; break;
 		}
-		return flag;
+		return isAttackSkill;
 	}
 	
 	/**	[public] 複数攻撃可能なスキルか	*/
 	public bool isMultiAttack()
 	{
 		// SUPPORT counts as a multi-target skill here as well as CIRCLE.
-		bool	flag = false;
+		bool	isMultiTarget = false;
 		switch (target) {
-		case SkillTarget.CIRCLE: flag = true; break;
-		case SkillTarget.SUPPORT:flag = true; break;
+		case SkillTarget.CIRCLE: isMultiTarget = true; break;
+		case SkillTarget.SUPPORT:isMultiTarget = true; break;
 		}
-		return flag;
+		return isMultiTarget;
 	}
 
 	/** [public] ステータス計算 */

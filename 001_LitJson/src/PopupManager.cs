@@ -208,13 +208,13 @@ public class PopupManager : MonoBehaviour {
     _animId = inAnimId;
     _setWindow(PopupType.UNIT_TIPS);
   }
-  public void SetHelpWindow(int inStartHelpId, int num, PopupDelegate del = null)
+  public void SetHelpWindow(int inStartHelpId, int inHelpNum, PopupDelegate del = null)
   {
     _isSelect = false;
     _delegate = del;
 
     _startHelpId = inStartHelpId;
-    _helpNum = num;
+    _helpNum = inHelpNum;
     _setWindow(PopupType.HELP);
   }
   public void SetUnitWindow(PopupDelegate del = null)
@@ -360,12 +360,10 @@ public class PopupManager : MonoBehaviour {
       break;
     case PopupType.ALERT:
       // ALERT and PRESENTALERT prefabs must carry an ErrorWindow component, or this returns null.
-      ErrorWindow errorwindow = _popupWindow.transform.gameObject.GetComponent<ErrorWindow> ();
-      errorwindow.Show (_status,inTextName);
+      _popupWindow.transform.gameObject.GetComponent<ErrorWindow> ().Show (_status,inTextName);
       break;
     case PopupType.PRESENTALERT:
-      ErrorWindow errorwindow2 = _popupWindow.transform.gameObject.GetComponent<ErrorWindow> ();
-      errorwindow2.PresentShow (_presentstatus);
+      _popupWindow.transform.gameObject.GetComponent<ErrorWindow> ().PresentShow (_presentstatus);
       break;
     }
   }
@@ -676,18 +674,18 @@ public class PopupManager : MonoBehaviour {
 
   private IEnumerator _blinkNewGhost()
   {
-    var obj = _popupWindow.transform.Find("NewGhost").gameObject;
+    var newGhost = _popupWindow.transform.Find("NewGhost").gameObject;
 
     while (true)
     {
       yield return new WaitForSeconds(0.3f);
       // Destroying the window ends the blink loop on the next tick.
-      if (obj == null) yield break;
-      obj.SetActive(false);
+      if (newGhost == null) yield break;
+      newGhost.SetActive(false);
 
       yield return new WaitForSeconds(0.3f);
-      if (obj == null) yield break;
-      obj.SetActive(true);
+      if (newGhost == null) yield break;
+      newGhost.SetActive(true);
     }
   }
 

@@ -395,9 +395,9 @@ public class UnitData {
 
         // Only units registered in the boxes around this enemy's position are tested, not every
         // unit on the field.
-        List<int> unitId = charaManager.boxCellData.getUnitRangeFromBoxes(charaField.collisionPos);
+        List<int> unitIds = charaManager.boxCellData.getUnitRangeFromBoxes(charaField.collisionPos);
         
-        foreach (int id in unitId) {
+        foreach (int id in unitIds) {
             UnitData data = charaManager.getUnit (id);
             
             // An attacker that already took a target this cycle has isAttack cleared and is
@@ -479,7 +479,7 @@ public class UnitData {
                 continue;
             }
             // Splash hits suppress the attacker's hit effect and scale attack by splashDamageRate,
-            // which is always 1 in the shown code.
+            // which is always 1.
             data.actionSkill (data.defaultSkillData, this, true, splashDamageRate);
         }
     }
@@ -715,7 +715,7 @@ public class UnitData {
     private void _attackEnemy (int effect, UnitData inEnemyData, SkillMaster inSkillData) {
 
         // 属性倍率を加味したダメージ
-        float rate = inEnemyData.elementData.attackRate((Param.Element) inSkillData.element);
+        float rate = inEnemyData.elementData.attackRate(inSkillData.element);
         // Element rate scales the skill effect before defence is taken off, and the result is
         // floored at 0: an effect of 40 at rate 1.5 against def 70 deals 0, not -10.
         int attack = Mathf.Max ((int) (inSkillData.getEffect(level, effect) * rate) - inEnemyData.def, 0);
@@ -880,9 +880,7 @@ public class UnitData {
      */
     private void receiveDamage (int damage, UnitData inEnemyData) {
 
-        int afterHp = getAfterHp (- damage);
-        
-        hp = afterHp;
+        hp = getAfterHp (- damage);
         
         // maxHp of 0 would yield an infinite or NaN gauge value.
         charaField.gaugeMesh.progress = (float) hp / maxHp;

@@ -277,8 +277,8 @@ public class UserData
 	/// lists of packed ids and scores.
 	/// </summary>
 	public static void SetStageDatas(int unlockStage , string starNumStr ,string stageListStr ,string scoreListStr ) {
-		int maxStageID = (int)unlockStage/100;
-		int subStageID = (int)unlockStage%100;
+		int maxStageID = unlockStage/100;
+		int subStageID = unlockStage%100;
         Dictionary<int ,int > stageMap = new Dictionary<int ,int >();
         if(!string.IsNullOrEmpty (stageListStr))
         {
@@ -349,22 +349,22 @@ public class UserData
 	}
 
 	/// <summary>
-	/// unitDatas and unitLevels are parallel lists of equal length; each non-zero unit id deducts
+	/// unitIds and unitLevels are parallel lists of equal length; each non-zero unit id deducts
 	/// its ticket price, and only units with a level above zero are added and given that level.
 	/// </summary>
-	public static void SetUnitDatas(List<int> unitDatas ,List<int> unitLevels)
+	public static void SetUnitDatas(List<int> unitIds ,List<int> unitLevels)
     {
-        for (int i = 0; i < unitDatas.Count; i++)
+        for (int i = 0; i < unitIds.Count; i++)
         {
-			if(unitDatas[i] != 0)
+			if(unitIds[i] != 0)
             {
-				MonsterMaster monsterMaster = DataBase.GetMasterData(DataBase.MasterNames.MASTER_MONSTER, unitDatas[i]) as MonsterMaster;
+				MonsterMaster monsterMaster = DataBase.GetMasterData(DataBase.MasterNames.MASTER_MONSTER, unitIds[i]) as MonsterMaster;
 				perfectTicketNum -= monsterMaster.ticket_price;
 			}
             if(unitLevels[i] > 0)
             {
-                AddUnit(unitDatas[i]);
-                MonsterData monsterData = DataBase.GetMonsterData(unitDatas[i]);
+                AddUnit(unitIds[i]);
+                MonsterData monsterData = DataBase.GetMonsterData(unitIds[i]);
                 monsterData.gradeLevel = unitLevels[i];
                 monsterData.Save();
             }
@@ -531,16 +531,16 @@ public class UserData
 
     public static bool IsOpenStage(int inStageMainId)
     {
-        bool value = false;
+        bool isOpen = false;
         foreach (int id in stageIndexes)
         {
             if (id == inStageMainId)
             {
-                value = true;
+                isOpen = true;
                 break;
             }
         }
-        return value;
+        return isOpen;
     }
 
     public static bool OpenStage(int mainStageId, int subStageId, bool isSaved= true)
@@ -606,62 +606,62 @@ public class UserData
         if (tutorialProgress > 0)
         {
             string keyVersion = string.Format ("{0}_{1}_{2}", "d_version", 0, "dataOfHash");
-            string rawHashLocalSaveVersionName = PlayerPrefs.GetString (keyVersion);
+            string versionHash = PlayerPrefs.GetString (keyVersion);
             string keyNameVersion = string.Format ("{0}_{1}", "d_version", 0);
-            string rawHashLocalSaveVersionValueStr = PlayerPrefs.GetString (keyNameVersion);
+            string versionJson = PlayerPrefs.GetString (keyNameVersion);
 
             string key = string.Format ("{0}_{1}_{2}", "d_user", 0, "dataOfHash");
-            string rawHashLocalSaveKeyName = PlayerPrefs.GetString (key);
+            string userHash = PlayerPrefs.GetString (key);
             string keyName = string.Format ("{0}_{1}", "d_user", 0);
-            string rawHashLocalSaveKeyValueStr = PlayerPrefs.GetString (keyName);
+            string userJson = PlayerPrefs.GetString (keyName);
 
             string[] keyMonsters = new string[partyIndexes.Length];
             string[] keyNameMonsters = new string[partyIndexes.Length];
-            string[] rawHashLocalSaveKeyMonsters = new string[partyIndexes.Length];
-            string[] rawHashLocalSaveKeyMstrNames = new string[partyIndexes.Length];
+            string[] monsterHashes = new string[partyIndexes.Length];
+            string[] monsterJsons = new string[partyIndexes.Length];
             for (int i = 0; i < partyIndexes.Length; i++)
             {
                 keyMonsters[i] = string.Format ("{0}_{1}_{2}", "d_monster", partyIndexes[i], "dataOfHash");
-                rawHashLocalSaveKeyMonsters[i] = PlayerPrefs.GetString (keyMonsters[i]);
+                monsterHashes[i] = PlayerPrefs.GetString (keyMonsters[i]);
 
                 keyNameMonsters[i] = string.Format ("{0}_{1}", "d_monster", partyIndexes[i]);
-                rawHashLocalSaveKeyMstrNames[i] = PlayerPrefs.GetString (string.Format ("{0}_{1}", "d_monster", partyIndexes[i]));
+                monsterJsons[i] = PlayerPrefs.GetString (string.Format ("{0}_{1}", "d_monster", partyIndexes[i]));
             }
 
             // Stage keys are assumed to run from 1 to openMainStage with no gaps.
             string[] keyStages = new string[openMainStage];
             string[] keyNameStages = new string[openMainStage];
-            string[] rawHashLocalSaveKeyStages = new string[openMainStage];
-            string[] rawHashLocalSaveKeyStageNames = new string[openMainStage];
+            string[] stageHashes = new string[openMainStage];
+            string[] stageJsons = new string[openMainStage];
             for (int i = 0; i < openMainStage; i++)
             {
                 keyStages[i] = string.Format ("{0}_{1}_{2}", "d_stage", (i + 1), "dataOfHash");
-                rawHashLocalSaveKeyStages[i] = PlayerPrefs.GetString (keyStages[i]);
+                stageHashes[i] = PlayerPrefs.GetString (keyStages[i]);
 
                 keyNameStages[i] = string.Format ("{0}_{1}", "d_stage", (i + 1));
-                rawHashLocalSaveKeyStageNames[i] = PlayerPrefs.GetString (string.Format ("{0}_{1}", "d_stage", (i + 1)));
+                stageJsons[i] = PlayerPrefs.GetString (string.Format ("{0}_{1}", "d_stage", (i + 1)));
             }
             
             PlayerPrefs.DeleteAll ();
             
             // Untuk Versi
-            PlayerPrefs.SetString (keyVersion, rawHashLocalSaveVersionName);
-            PlayerPrefs.SetString (keyNameVersion, rawHashLocalSaveVersionValueStr);
+            PlayerPrefs.SetString (keyVersion, versionHash);
+            PlayerPrefs.SetString (keyNameVersion, versionJson);
             // Untuk User
-            PlayerPrefs.SetString (key, rawHashLocalSaveKeyName);
-            PlayerPrefs.SetString (keyName, rawHashLocalSaveKeyValueStr);
+            PlayerPrefs.SetString (key, userHash);
+            PlayerPrefs.SetString (keyName, userJson);
 
 
-            for (int i = 0; i < rawHashLocalSaveKeyMonsters.Length; i++)
+            for (int i = 0; i < monsterHashes.Length; i++)
             {
-                PlayerPrefs.SetString (keyMonsters[i], rawHashLocalSaveKeyMonsters[i]);
-                PlayerPrefs.SetString (keyNameMonsters[i], rawHashLocalSaveKeyMstrNames[i]);
+                PlayerPrefs.SetString (keyMonsters[i], monsterHashes[i]);
+                PlayerPrefs.SetString (keyNameMonsters[i], monsterJsons[i]);
             }
 
-            for (int i = 0; i < rawHashLocalSaveKeyStages.Length; i++)
+            for (int i = 0; i < stageHashes.Length; i++)
             {
-                PlayerPrefs.SetString (keyStages[i], rawHashLocalSaveKeyStages[i]);
-                PlayerPrefs.SetString (keyNameStages[i], rawHashLocalSaveKeyStageNames[i]);
+                PlayerPrefs.SetString (keyStages[i], stageHashes[i]);
+                PlayerPrefs.SetString (keyNameStages[i], stageJsons[i]);
             }
         }
     }
@@ -785,10 +785,10 @@ public class UserData
 
         for (int i = 1; i <= openMainStage; i++)
         {
-            int num = (i == openMainStage) ? subStageId : GetStageNum(i);
-            for (int j = 1; j <= num; j++)
+            int stageNum = (i == openMainStage) ? subStageId : GetStageNum(i);
+            for (int j = 1; j <= stageNum; j++)
             {
-                if (i == openMainStage && j == num)
+                if (i == openMainStage && j == stageNum)
                 {
                     if (clearMainStageID == i && clearMainStageSubID == j)
                     {
@@ -816,16 +816,16 @@ public class UserData
         string symbol = string.Empty;
         for (int i = 1; i <= openMainStage; i++)
         {
-            int num;
+            int stageNum;
             if (i == openMainStage)
             {
-                num = subStageId;
+                stageNum = subStageId;
             }
             else
             {
-                num = GetStageNum(i);
+                stageNum = GetStageNum(i);
             }
-            for (int j = 1; j <= num; j++)
+            for (int j = 1; j <= stageNum; j++)
             {
                 if (i == 1 && j == 1)
                 {
@@ -835,7 +835,7 @@ public class UserData
                 {
                     symbol = ",";
                 }
-                if (i == openMainStage && j == num)
+                if (i == openMainStage && j == stageNum)
                 {
                     if (clearMainStageID == i && clearMainStageSubID == j)
                     {
@@ -928,8 +928,8 @@ public class UserData
 		
 		DateTime now = System.DateTime.Now;
 		
-		TimeSpan ts1 = now - targetDate;
-		return ts1.TotalSeconds;
+		TimeSpan elapsed = now - targetDate;
+		return elapsed.TotalSeconds;
 	}
 	/// <summary>
 	/// Returns heartTime moved by sec seconds in the same fourteen-digit layout.
