@@ -246,7 +246,7 @@ public class ChallengeManager : GameMainProcessBase {
 					for(int i = 0; i < UserData.FriendListScoreSort.Length; i++)
 					{
 							//Image
-							PackedSpriteManager _Ball = (PackedSpriteManager)(PackedSprite)Instantiate(balloon, Vector3.zero, Quaternion.identity);
+							PackedSpriteManager _Ball = (PackedSpriteManager)Instantiate(balloon, Vector3.zero, Quaternion.identity);
 							_Ball.transform.parent = menuButton.transform;
 							_Ball.transform.localPosition = new Vector3((123 + 164* i),-468,-5);
 							_Ball.name = string.Format("Balloon_{0}", i);
@@ -261,7 +261,7 @@ public class ChallengeManager : GameMainProcessBase {
 							//排行(>3使用x定rankMaxDatas{rankMaxDatas[0]代表一位,}
 							if(i < 4)
 							{
-								PackedSpriteManager _userRanking= (PackedSpriteManager)(PackedSprite)Instantiate(ranking, Vector3.zero, Quaternion.identity);
+								PackedSpriteManager _userRanking= (PackedSpriteManager)Instantiate(ranking, Vector3.zero, Quaternion.identity);
 								_userRanking.transform.parent = menuButton.transform;
 								if(i > 0)
 									_userRanking.transform.localPosition = new Vector3((189+ 164* i),-453, -10);
@@ -290,7 +290,7 @@ public class ChallengeManager : GameMainProcessBase {
 									// object.
 									_btnSend.data = i;
 									
-									PackedSpriteManager _sendCheck = (PackedSpriteManager)(PackedSprite)Instantiate(send_check, Vector3.zero, Quaternion.identity);
+									PackedSpriteManager _sendCheck = (PackedSpriteManager)Instantiate(send_check, Vector3.zero, Quaternion.identity);
 									_sendCheck.transform.parent = menuButton.transform;
 									_sendCheck.transform.localPosition = new Vector3((203 + 164* i),-529, -15);
 									_sendCheck.name = string.Format("SendCheck{0}", i);
@@ -321,8 +321,7 @@ public class ChallengeManager : GameMainProcessBase {
 							_friendNameTitle.color = Color.black;
 							_friendNameTitle.name = string.Format("friendNameTitle_{0}",i);
 							_friendNameTitle.SetCharacterSize(32);
-							var name = FaceBookData.GetFaceBookName(UserData.FriendListScoreSort[i].FBID);
-							_friendNameTitle.Text = name;
+							_friendNameTitle.Text = FaceBookData.GetFaceBookName(UserData.FriendListScoreSort[i].FBID);
 							_friendNameTitle.transform.parent = menuButton.transform;
 							_friendNameTitle.transform.localPosition = new Vector3((202+164* i),-483,-10);
 							//分
@@ -348,7 +347,7 @@ public class ChallengeManager : GameMainProcessBase {
 	private void _createDefaultData()
 	{
 				//Image
-				PackedSpriteManager _Ball = (PackedSpriteManager)(PackedSprite)Instantiate(balloon, Vector3.zero, Quaternion.identity);
+				PackedSpriteManager _Ball = (PackedSpriteManager)Instantiate(balloon, Vector3.zero, Quaternion.identity);
 				_Ball.transform.parent = menuButton.transform;
 				_Ball.transform.localPosition = new Vector3((123),-468,-5);
 				_Ball.name = "BalloonDefault";
@@ -361,7 +360,7 @@ public class ChallengeManager : GameMainProcessBase {
 				
 				//排行(>3使用x定rankMaxDatas{rankMaxDatas[0]代表一位,}
 				{
-						PackedSpriteManager _userRanking= (PackedSpriteManager)(PackedSprite)Instantiate(ranking, Vector3.zero, Quaternion.identity);
+						PackedSpriteManager _userRanking= (PackedSpriteManager)Instantiate(ranking, Vector3.zero, Quaternion.identity);
 						_userRanking.transform.parent = menuButton.transform;
 						_userRanking.transform.localPosition = new Vector3((187),-453, -10);
 						_userRanking.name = "UserRankingDefault";
@@ -488,11 +487,10 @@ public class ChallengeManager : GameMainProcessBase {
 	/// </summary>
 	private void _changeItem(int ItemIndex, bool changeResult)
 	{
-			bool bChangeSuccess = true;
 			
-			if(ItemIndex == int.Parse("0"))
+			if(ItemIndex == 0)
 			{
-					if(changeResult == bChangeSuccess)
+					if(changeResult)
 					{
 							BtnUse_off_1.transform.localPosition = BtnUse_off_1.transform.localPosition.SetZ(50);
 							BtnUse_on_1.transform.localPosition = BtnUse_on_1.transform.localPosition.SetZ(-10);
@@ -507,9 +505,9 @@ public class ChallengeManager : GameMainProcessBase {
 							Item_on_1.transform.localPosition = Item_on_1.transform.localPosition.SetZ(0);
 							itemMoneyText_1.transform.localPosition = itemMoneyText_1.transform.localPosition.SetZ(-25);
 					}
-			}else if(ItemIndex == int.Parse("1"))
+			}else if(ItemIndex == 1)
 			{
-					if(changeResult == bChangeSuccess)
+					if(changeResult)
 					{
 							BtnUse_off_2.transform.localPosition = BtnUse_off_2.transform.localPosition.SetZ(50);
 							BtnUse_on_2.transform.localPosition = BtnUse_on_2.transform.localPosition.SetZ(-10);
@@ -524,9 +522,9 @@ public class ChallengeManager : GameMainProcessBase {
 							Item_on_2.transform.localPosition = Item_on_2.transform.localPosition.SetZ(0);
 							itemMoneyText_2.transform.localPosition = itemMoneyText_2.transform.localPosition.SetZ(-25);
 					}
-			}else if(ItemIndex == int.Parse("2"))
+			}else if(ItemIndex == 2)
 			{
-					if(changeResult == bChangeSuccess)
+					if(changeResult)
 					{
 							BtnUse_off_3.transform.localPosition = BtnUse_off_3.transform.localPosition.SetZ(50);
 							BtnUse_on_3.transform.localPosition = BtnUse_on_3.transform.localPosition.SetZ(-10);
@@ -541,9 +539,9 @@ public class ChallengeManager : GameMainProcessBase {
 							Item_on_3.transform.localPosition = Item_on_3.transform.localPosition.SetZ(0);
 							itemMoneyText_3.transform.localPosition = itemMoneyText_3.transform.localPosition.SetZ(-25);
 					}
-			}else if(ItemIndex == int.Parse("3"))
+			}else if(ItemIndex == 3)
 			{
-					if(changeResult == bChangeSuccess)
+					if(changeResult)
 					{
 							BtnUse_off_4.transform.localPosition = BtnUse_off_4.transform.localPosition.SetZ(0);
 							BtnUse_on_4.transform.localPosition = BtnUse_on_4.transform.localPosition.SetZ(-10);
@@ -566,19 +564,18 @@ public class ChallengeManager : GameMainProcessBase {
 	/// </summary>
 	private void SetDefaultItem()
 	{
-			bool bCanUse = true;
-			if(ItemManager.HasItem(Items.HEAL_UP) == bCanUse)
+			if(ItemManager.HasItem(Items.HEAL_UP))
 			{
-				_changeItem(int.Parse("0"), true);
+				_changeItem(0, true);
 			}
-			if(ItemManager.HasItem(Items.FREEZE) == bCanUse)
+			if(ItemManager.HasItem(Items.FREEZE))
 			{
-				_changeItem(int.Parse("1"), true);
+				_changeItem(1, true);
 			}
 			if(UserData.bombNum > 0)
 			{
-					_changeItem(int.Parse("2"), true);
-					_changeItem(int.Parse("3"), true);
+					_changeItem(2, true);
+					_changeItem(3, true);
 			}
 	}
 	
@@ -590,7 +587,7 @@ public class ChallengeManager : GameMainProcessBase {
 	{
 			if(ItemManager.HasItem(Items.HEAL_UP) != true)
 			{
-					challengeItemManager.setItemIcon(int.Parse("0"));
+					challengeItemManager.setItemIcon(0);
 			}
 	}
 	
@@ -598,17 +595,17 @@ public class ChallengeManager : GameMainProcessBase {
 	{
 			if(ItemManager.HasItem(Items.FREEZE) != true)
 			{
-					challengeItemManager.setItemIcon(int.Parse("1"));
+					challengeItemManager.setItemIcon(1);
 			}
 	}
 	
 	private void _changeItem_3()
 	{
-			challengeItemManager.setItemIcon(int.Parse("2"));
+			challengeItemManager.setItemIcon(2);
 	}
 	private void _changeItem_4()
 	{
-			challengeItemManager.setItemIcon(int.Parse("3"));
+			challengeItemManager.setItemIcon(3);
 	}
 	
 	private void _pushBtnPlay()
@@ -626,7 +623,7 @@ public class ChallengeManager : GameMainProcessBase {
 	{
 			if(UserData.heartNum <= 0)
 			{
-					challengeItemManager.setItemIcon(int.Parse("4"));
+					challengeItemManager.setItemIcon(4);
 					UIManager.instance.UnlockInput();
 					yield break;
 			}
@@ -670,10 +667,10 @@ public class ChallengeManager : GameMainProcessBase {
 			rankMaxDatas[1].child.position = new Vector3(848f, -473f, -10f);
 		}
 
-		int firstCount = int.Parse((rankMaxNum/10).ToString());
-		int secondCount = rankMaxNum - firstCount * 10;
-		rankMaxDatas[0].child.spriteName = string.Format("ranking_{0}", secondCount);
-		rankMaxDatas[1].child.spriteName = string.Format("ranking_{0}", firstCount);
+		int tensDigit = rankMaxNum/10;
+		int onesDigit = rankMaxNum - tensDigit * 10;
+		rankMaxDatas[0].child.spriteName = string.Format("ranking_{0}", onesDigit);
+		rankMaxDatas[1].child.spriteName = string.Format("ranking_{0}", tensDigit);
 	}
 	
 	void updateWaveNumSprite(int stageMaxNum, int waveMaxNum)
@@ -685,18 +682,18 @@ public class ChallengeManager : GameMainProcessBase {
 		//寒(Stage######)
 		{
 			//handle digit.
-		    int firstCount = int.Parse((stageMaxNum/100).ToString());
-		    int secondCount = int.Parse((stageMaxNum/10).ToString()) - firstCount * 10;
-		    int thirdCount = stageMaxNum - firstCount * 100 - secondCount * 10;	
+		    int hundredsDigit = stageMaxNum/100;
+		    int tensDigit = stageMaxNum/10 - hundredsDigit * 10;
+		    int onesDigit = stageMaxNum - hundredsDigit * 100 - tensDigit * 10;	
 			
 			// The wave count comes from the STAGE_MAIN master, keyed by the selected main id.
-			int stageSubId = UserData.selectStageMainId;
+			int stageMainId = UserData.selectStageMainId;
 			
-			StageMaster var_stageMaster = null;
+			StageMaster stageMaster = null;
 			
-			var_stageMaster = DataBase.GetMasterData(DataBase.MasterNames.STAGE_MAIN,stageSubId) as StageMaster;
+			stageMaster = DataBase.GetMasterData(DataBase.MasterNames.STAGE_MAIN,stageMainId) as StageMaster;
 			
-			waveMaxNum = var_stageMaster.waveNum;
+			waveMaxNum = stageMaster.waveNum;
 			
 			// Unused digit sprites are moved off screen to (-1000, 1000), and the "stage" title
 			// shifts left as the number of digits grows.
@@ -724,9 +721,9 @@ public class ChallengeManager : GameMainProcessBase {
 				stageTitle.transform.localPosition = stageTitle.transform.localPosition.SetZ(-5);
 			}
 			
-			stageDatas[0].child.spriteName = string.Format("stage_{0}", thirdCount);
-			stageDatas[1].child.spriteName = string.Format("stage_{0}", secondCount);
-			stageDatas[2].child.spriteName = string.Format("stage_{0}", firstCount);
+			stageDatas[0].child.spriteName = string.Format("stage_{0}", onesDigit);
+			stageDatas[1].child.spriteName = string.Format("stage_{0}", tensDigit);
+			stageDatas[2].child.spriteName = string.Format("stage_{0}", hundredsDigit);
 		}
 		//wave(2Digit)
 		{
@@ -747,10 +744,10 @@ public class ChallengeManager : GameMainProcessBase {
 				wavaTitle.transform.localPosition = wavaTitle.transform.localPosition.SetZ(-5);
 			}
 		}
-		int firstCount1 = int.Parse((waveMaxNum/10).ToString());
-		int secondCount1 = waveMaxNum - firstCount1 * 10;
-		wavaDatas[0].child.spriteName = string.Format("stage_{0}", secondCount1);
-		wavaDatas[1].child.spriteName = string.Format("stage_{0}", firstCount1);
+		int waveTensDigit = waveMaxNum/10;
+		int waveOnesDigit = waveMaxNum - waveTensDigit * 10;
+		wavaDatas[0].child.spriteName = string.Format("stage_{0}", waveOnesDigit);
+		wavaDatas[1].child.spriteName = string.Format("stage_{0}", waveTensDigit);
 	}
 	
 	

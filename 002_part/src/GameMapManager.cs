@@ -345,11 +345,11 @@ public class GameMapManager : MonoBehaviour {
 			deadEndManager.transform.localPosition = _arrNextPos[mapIndex-1];
 			deadEndManager.gameObject.layer = _Bg.layer;
 		}else{
-			UIButton nextMapManager = (UIButton)Instantiate(_BtnNext, Vector3.zero, Quaternion.identity);
-			nextMapManager.transform.parent = listContainer.transform;
-			nextMapManager.transform.localPosition = _arrNextPos[mapIndex-1];
-			nextMapManager.SetValueChangedDelegate(obj => DelegateNext());
-			nextMapManager.gameObject.layer = _Bg.layer;
+			UIButton btnNextMap = (UIButton)Instantiate(_BtnNext, Vector3.zero, Quaternion.identity);
+			btnNextMap.transform.parent = listContainer.transform;
+			btnNextMap.transform.localPosition = _arrNextPos[mapIndex-1];
+			btnNextMap.SetValueChangedDelegate(obj => DelegateNext());
+			btnNextMap.gameObject.layer = _Bg.layer;
 		}
 
 
@@ -403,10 +403,10 @@ public class GameMapManager : MonoBehaviour {
 				// enabled
 				if( stageRealCount < userStage || (stageRealCount==userStage && UserData.clearMainStageID>0 )) {
 					//背景
-					PackedSpriteManager yosa = (PackedSpriteManager)Instantiate(_StarBallon, Vector3.zero, Quaternion.identity);
-					yosa.transform.parent = stagePos.transform;
-					yosa.transform.localPosition = new Vector3(55,-1,-5);
-					yosa.gameObject.layer = _Bg.layer;
+					PackedSpriteManager starBallon = (PackedSpriteManager)Instantiate(_StarBallon, Vector3.zero, Quaternion.identity);
+					starBallon.transform.parent = stagePos.transform;
+					starBallon.transform.localPosition = new Vector3(55,-1,-5);
+					starBallon.gameObject.layer = _Bg.layer;
 
 					// ランクしたがってスターをたてる
 					int rank = getStageData(mapIndex).getRank[i-1];
@@ -429,13 +429,13 @@ public class GameMapManager : MonoBehaviour {
 					stageManager.transform.parent = stagePos.transform;
 					stageManager.transform.localPosition = new Vector3(44 , -30 , 0);
 
-					PackedSpriteManager backGround = (PackedSpriteManager)Instantiate(blinkStage, Vector3.zero, Quaternion.identity);
-					backGround.name = string.Format("StageFlash");
-					backGround.transform.parent = stagePos.transform;
-					backGround.transform.localPosition = new Vector3(95 , -80 , -10);
-                    backGround.gameObject.layer = _Bg.layer;
+					PackedSpriteManager stageFlash = (PackedSpriteManager)Instantiate(blinkStage, Vector3.zero, Quaternion.identity);
+					stageFlash.name = string.Format("StageFlash");
+					stageFlash.transform.parent = stagePos.transform;
+					stageFlash.transform.localPosition = new Vector3(95 , -80 , -10);
+                    stageFlash.gameObject.layer = _Bg.layer;
 
-					StartCoroutine(_blinkStage(backGround));
+					StartCoroutine(_blinkStage(stageFlash));
 				}
 
 				// set
@@ -445,9 +445,9 @@ public class GameMapManager : MonoBehaviour {
 				stageManager.data = i;
 				stageManager.gameObject.layer = _Bg.layer;
 
-				PackedSpriteManager stageNum2 = null;
+				PackedSpriteManager stageNumTens = null;
 				PackedSpriteManager stageNum = null;
-				PackedSpriteManager stageNum0 = null;
+				PackedSpriteManager stageNumHundreds = null;
 				// draw number
 				if(stageRealCount < 10){
 					stageNum = (PackedSpriteManager)Instantiate(_StageNumber , Vector3.zero, Quaternion.identity);
@@ -462,11 +462,11 @@ public class GameMapManager : MonoBehaviour {
 					stageNum.SetAnim(0, stageRealCount%(10));
 					stageNum.gameObject.layer = _Bg.layer;
 
-					stageNum2 = (PackedSpriteManager)Instantiate(_StageNumber , Vector3.zero, Quaternion.identity);
-					stageNum2.transform.parent = stagePos.transform;
-					stageNum2.transform.localPosition = new Vector3(71,-60,-5);
-					stageNum2.SetAnim(0, (stageRealCount/(10))%10);
-					stageNum2.gameObject.layer = _Bg.layer;
+					stageNumTens = (PackedSpriteManager)Instantiate(_StageNumber , Vector3.zero, Quaternion.identity);
+					stageNumTens.transform.parent = stagePos.transform;
+					stageNumTens.transform.localPosition = new Vector3(71,-60,-5);
+					stageNumTens.SetAnim(0, (stageRealCount/(10))%10);
+					stageNumTens.gameObject.layer = _Bg.layer;
 				}else{
 					stageNum = (PackedSpriteManager)Instantiate(_StageNumber , Vector3.zero, Quaternion.identity);
 					stageNum.transform.parent = stagePos.transform;
@@ -477,17 +477,17 @@ public class GameMapManager : MonoBehaviour {
 					stageNum.SetAnim(0, stageRealCount%(100));
 					stageNum.gameObject.layer = _Bg.layer;
 
-					stageNum2 = (PackedSpriteManager)Instantiate(_StageNumber , Vector3.zero, Quaternion.identity);
-					stageNum2.transform.parent = stagePos.transform;
-					stageNum2.transform.localPosition = new Vector3(83,-60,-5);
-					stageNum2.SetAnim(0, (stageRealCount/(10))%10);
-					stageNum2.gameObject.layer = _Bg.layer;
+					stageNumTens = (PackedSpriteManager)Instantiate(_StageNumber , Vector3.zero, Quaternion.identity);
+					stageNumTens.transform.parent = stagePos.transform;
+					stageNumTens.transform.localPosition = new Vector3(83,-60,-5);
+					stageNumTens.SetAnim(0, (stageRealCount/(10))%10);
+					stageNumTens.gameObject.layer = _Bg.layer;
 
-					stageNum0 = (PackedSpriteManager)Instantiate(_StageNumber , Vector3.zero, Quaternion.identity);
-					stageNum0.transform.parent = stagePos.transform;
-					stageNum0.transform.localPosition = new Vector3(58,-60,-5);
-					stageNum0.SetAnim(0, (stageRealCount)/(100));
-					stageNum0.gameObject.layer = _Bg.layer;
+					stageNumHundreds = (PackedSpriteManager)Instantiate(_StageNumber , Vector3.zero, Quaternion.identity);
+					stageNumHundreds.transform.parent = stagePos.transform;
+					stageNumHundreds.transform.localPosition = new Vector3(58,-60,-5);
+					stageNumHundreds.SetAnim(0, (stageRealCount)/(100));
+					stageNumHundreds.gameObject.layer = _Bg.layer;
 				}
 
 			}else{
@@ -499,11 +499,11 @@ public class GameMapManager : MonoBehaviour {
 			}
 			//友だちアイコン表示
 			if(UserData.FriendListData != null){
-				int isOneClear = 0;
+				int friendFrameCount = 0;
 				for(int j = 0; j < UserData.FriendListData.Length; j++){
 					// At most five friend frames are stacked per stage, each offset by 4 units,
 					// and only the first gets a profile picture.
-					if(isOneClear > 4){
+					if(friendFrameCount > 4){
 						break;
 					}
 					int[] stageId = _splitStageId(UserData.FriendListData[j].Stage_Unlock);
@@ -512,20 +512,20 @@ public class GameMapManager : MonoBehaviour {
 					if(stageRealCount == stageNo){
 						PackedSpriteManager ffm = (PackedSpriteManager)Instantiate(_FriendFrame, Vector3.zero, Quaternion.identity);
 						ffm.transform.parent = stagePos.transform;
-						ffm.transform.localPosition = new Vector3(1-(4*isOneClear),-68-(4*isOneClear), -15);
-						if(isOneClear>0)ffm.transform.localPosition = new Vector3(ffm.transform.localPosition.x, ffm.transform.localPosition.y, -5);
+						ffm.transform.localPosition = new Vector3(1-(4*friendFrameCount),-68-(4*friendFrameCount), -15);
+						if(friendFrameCount>0)ffm.transform.localPosition = new Vector3(ffm.transform.localPosition.x, ffm.transform.localPosition.y, -5);
 						ffm.gameObject.layer = _Bg.layer;
 						
 						//友達アイコン表示
-						if(isOneClear == 0){
+						if(friendFrameCount == 0){
 							SimpleSprite fi = (SimpleSprite)Instantiate(_FriendIcon, Vector3.zero, Quaternion.identity);
 							fi.transform.parent = stagePos.transform;
-							fi.transform.localPosition = new Vector3(5-(4*isOneClear),-72-(4*isOneClear),-10);
+							fi.transform.localPosition = new Vector3(5-(4*friendFrameCount),-72-(4*friendFrameCount),-10);
 							fi.SetUVs (new Rect (0, 0, 1f, 1f));
 							FacebookController.SetPic(UserData.FriendListData[j].FBID, fi, FacebookController.PICTYPE.LARGE);
 							fi.gameObject.layer = _Bg.layer;
 						}
-						isOneClear ++;
+						friendFrameCount ++;
 					}
 				}
 			}
@@ -615,12 +615,12 @@ public class GameMapManager : MonoBehaviour {
 	private void DelegateStage(IUIObject inObj)
 	{
 		UIButton btn = (UIButton)inObj;
-		int inWord = int.Parse(btn.data.ToString());
+		int subStageId = int.Parse(btn.data.ToString());
 		StageMaster stageMasterData = (StageMaster)DataBase.GetMasterData(DataBase.MasterNames.StageMain, mapIndex);
-		stageMasterData.selectSubId = inWord;
+		stageMasterData.selectSubId = subStageId;
 
 		UserData.selectStageMainId = mapIndex;
-		UserData.selectStageSubId = inWord;
+		UserData.selectStageSubId = subStageId;
 		StartCoroutine(_changeSelectScene("Challenge"));
 	}
 
@@ -946,8 +946,7 @@ public class GameMapManager : MonoBehaviour {
 	public void setCameraPos( Vector2 inDiffWindowPos )
 	{
 		// Dragging is ignored while a popup is active.
-		bool popupActive = true;
-		if(popupActive == PopupManager.GetInstance().isActive){
+		if(PopupManager.GetInstance().isActive){
 			return;
 		}
 		float diffRatio = 1;

@@ -76,7 +76,6 @@ public class PopUpUnitManager : MonoBehaviour {
 		_updateMoveHands();
 		
 		RaycastHit hit;
-		hit = new RaycastHit();
 		Ray ray  =        Camera.main.ScreenPointToRay (Input.mousePosition);
 		if (Input.GetMouseButtonDown(0))
 		{
@@ -84,7 +83,7 @@ public class PopUpUnitManager : MonoBehaviour {
 			{
 				// Hit objects are named "<kind>_<id>", e.g. "UnitGo_3" gives {"UnitGo","3"}; index
 				// 1 is the unit id used for the "Character_<id>" lookup.
-				string[] itemname=hit.transform.name.Split("_"[0]);
+				string[] itemname=hit.transform.name.Split('_');
 				if(itemname[0] == "UnitGo")
 					GoOnMouseDown(itemname[1]);
 				else if(itemname[0] == "Character")
@@ -133,20 +132,19 @@ public class PopUpUnitManager : MonoBehaviour {
 		
 		_currentid=Convert.ToInt32(hitGoNum);
 		
-		float tmpByPos = Camera.main.ScreenToWorldPoint(Input.mousePosition).x;
+		float mouseWorldCoord = Camera.main.ScreenToWorldPoint(Input.mousePosition).x;
 		Vector3 tmpPos = formation_chara.transform.position;
-		tmpPos.x = tmpByPos;
+		tmpPos.x = mouseWorldCoord;
 		formation_chara.transform.position = tmpPos;
-		tmpByPos = Camera.main.ScreenToWorldPoint(Input.mousePosition).y;
+		mouseWorldCoord = Camera.main.ScreenToWorldPoint(Input.mousePosition).y;
 		tmpPos = formation_chara.transform.position;
-		tmpPos.y = tmpByPos;
+		tmpPos.y = mouseWorldCoord;
 		formation_chara.transform.position = tmpPos;
 		
 		// Only x and y follow the cursor; z is reset locally to -40 so the dragged character stays
 		// at the character layer.
-		int tmpzLayer = -40;
 		tmpPos = formation_chara.transform.localPosition;
-		tmpPos.z = tmpzLayer;
+		tmpPos.z = -40;
 		formation_chara.transform.localPosition = tmpPos;
 		
 		StartCoroutine(CharaOnMouseDown());
@@ -174,27 +172,23 @@ public class PopUpUnitManager : MonoBehaviour {
 	// ---------------------------------
 	public void CharaOnMouseUp(int CharaNum)
 	{
-		float tmpx = formation_chara.transform.localPosition.x;
-		float tmpy = formation_chara.transform.localPosition.y;
+		float dropX = formation_chara.transform.localPosition.x;
+		float dropY = formation_chara.transform.localPosition.y;
 
 		for(int deck=0;deck<4;deck++)
 		{
 			// Deck A slot boxes are 128 wide and 120 tall around the snap point, e.g. slot 2
 			// accepts x 100..228, y 154..274 and snaps to x 164, y 214.
-			if(tmpx>=-200+deck*150 && tmpx<=-72+deck*150 && tmpy>=154 && tmpy<=274)
+			if(dropX>=-200+deck*150 && dropX<=-72+deck*150 && dropY>=154 && dropY<=274)
 			{
-				int posx;
-				posx = -136+deck*150;
 				Vector3 currentPos;
 				currentPos = formation_chara.transform.localPosition;
-				currentPos.x = posx;
+				currentPos.x = -136+deck*150;
 				formation_chara.transform.localPosition = currentPos;
 				
-				int posyDeckA;
-				posyDeckA = 214;
 				Vector3 currentPosDeckA;
 				currentPosDeckA = formation_chara.transform.localPosition;
-				currentPosDeckA.y = posyDeckA;
+				currentPosDeckA.y = 214;
 				formation_chara.transform.localPosition = currentPosDeckA;
 				
 				// Must run before the slot is written: it clears the unit's old slot and reads the
@@ -205,54 +199,46 @@ public class PopUpUnitManager : MonoBehaviour {
 				GameObject DeckColGo;
 				DeckColGo = GameObject.Find("DeckA_" + deck);
 				
-				int posy;
-				posy = -30;
-				Vector3 currentPos2;
-				currentPos2 = DeckColGo.transform.localPosition;
-				currentPos2.z = posy;
+				Vector3 deckColPos;
+				deckColPos = DeckColGo.transform.localPosition;
+				deckColPos.z = -30;
 				// z -30 brings the slot marker forward for a filled slot; -1000 is the value used
 				// when a slot is emptied.
-				DeckColGo.transform.localPosition = currentPos2;
+				DeckColGo.transform.localPosition = deckColPos;
 					
 		        _DeckANum[deck] = CharaNum;
 				return;	
 			}
 		}
 
-		for(int deck2=0;deck2<4;deck2++)
+		for(int deck=0;deck<4;deck++)
 		{
 			// Deck B boxes use the same x ranges as deck A, with y 17..137 around the snap height
 			// of 77.
-			if(tmpx>=-200+deck2*150 && tmpx<=-72+deck2*150 && tmpy>=17 && tmpy<=137)
+			if(dropX>=-200+deck*150 && dropX<=-72+deck*150 && dropY>=17 && dropY<=137)
 			{
-				int posx2;
-				posx2 = -136+deck2*150;
-				Vector3 currentPos3;
-				currentPos3 = formation_chara.transform.localPosition;
-				currentPos3.x = posx2;
-				formation_chara.transform.localPosition = currentPos3;
+				Vector3 currentPos;
+				currentPos = formation_chara.transform.localPosition;
+				currentPos.x = -136+deck*150;
+				formation_chara.transform.localPosition = currentPos;
 				
-				int posyDeckB;
-				posyDeckB = 77;
 				Vector3 currentPosDeckB;
 				currentPosDeckB = formation_chara.transform.localPosition;
-				currentPosDeckB.y = posyDeckB;
+				currentPosDeckB.y = 77;
 				formation_chara.transform.localPosition = currentPosDeckB;
 				
-				CheckHasDeck(deck2, 2, CharaNum);
+				CheckHasDeck(deck, 2, CharaNum);
 				
 				// ---------------------------------
-				GameObject DeckColGo1;
-				DeckColGo1 = GameObject.Find("DeckB_" + deck2);
+				GameObject DeckColGo;
+				DeckColGo = GameObject.Find("DeckB_" + deck);
 				
-				int posy2;
-				posy2 = -30;
-				Vector3 currentPos4;
-				currentPos4 = DeckColGo1.transform.localPosition;
-				currentPos4.z = posy2;
-				DeckColGo1.transform.localPosition = currentPos4;
+				Vector3 deckColPos;
+				deckColPos = DeckColGo.transform.localPosition;
+				deckColPos.z = -30;
+				DeckColGo.transform.localPosition = deckColPos;
 					
-		        _DeckBNum[deck2] = CharaNum;
+		        _DeckBNum[deck] = CharaNum;
 				return;	
 			}
 		}
@@ -266,8 +252,8 @@ public class PopUpUnitManager : MonoBehaviour {
 	// ---------------------------------
 	private void CheckHasDeck(int deck, int deckType, int CharaNum)
 	{
-		string DeckGo = null;
-		// DeckNum is meaningful only when DeckGo was set; if the unit sat in several slots, the
+		string fromDeck = null;
+		// DeckNum is meaningful only when fromDeck was set; if the unit sat in several slots, the
 		// last one found wins.
 		int DeckNum = 0;//0-3
 		GameObject chara = null;
@@ -278,31 +264,27 @@ public class PopUpUnitManager : MonoBehaviour {
      	{
      		if(_DeckANum[i]==CharaNum)
      		{
-     			DeckGo="DeckA";
+     			fromDeck="DeckA";
      			DeckNum=i;
 				_DeckANum[i]=-1;
 				
 				DeckColGo = GameObject.Find("DeckA_" + i);
-				int posy;
-				posy= -1000;
 				Vector3 currentPos;
 				currentPos = DeckColGo.transform.localPosition;
-				currentPos.z = posy;
+				currentPos.z = -1000;
 				DeckColGo.transform.localPosition = currentPos;
      		}
      		else if(_DeckBNum[i]==CharaNum)
      		{
-     			DeckGo="DeckB";
+     			fromDeck="DeckB";
      			DeckNum=i;
      			_DeckBNum[i]=-1;
      			
      			DeckColGo = GameObject.Find("DeckB_" + i);
-				int posy2;
-				posy2= -1000;
-				Vector3 currentPos2;
-				currentPos2 = DeckColGo.transform.localPosition;
-				currentPos2.z = posy2;
-				DeckColGo.transform.localPosition = currentPos2;
+				Vector3 currentPos;
+				currentPos = DeckColGo.transform.localPosition;
+				currentPos.z = -1000;
+				DeckColGo.transform.localPosition = currentPos;
      		}
     	}	
     	// ---------------------------------
@@ -315,57 +297,45 @@ public class PopUpUnitManager : MonoBehaviour {
 
 				chara = GameObject.Find("Character_" + _DeckANum[deck]);
 				Debug.Log(_DeckANum[deck]);
-				if(DeckGo=="DeckA")
+				if(fromDeck=="DeckA")
 				{
-					int posx;
-					posx= -136 + DeckNum * 150;
-					Vector3 currentPos2;
-					currentPos2 = chara.transform.localPosition;
-					currentPos2.x = posx;
-					chara.transform.localPosition = currentPos2;
+					Vector3 currentPos;
+					currentPos = chara.transform.localPosition;
+					currentPos.x = -136 + DeckNum * 150;
+					chara.transform.localPosition = currentPos;
 					
-					int posyDeckA;
-					posyDeckA = 214;
 					Vector3 currentPosDeckA;
 					currentPosDeckA = chara.transform.localPosition;
-					currentPosDeckA.y = posyDeckA;
+					currentPosDeckA.y = 214;
 					chara.transform.localPosition = currentPosDeckA;
 					
 					_DeckANum[DeckNum] = _DeckANum[deck];
 					
-					int posy;
-					posy= -30;
-					Vector3 currentPos3;
+					Vector3 deckColPos;
 					// DeckColGo is the marker of the slot the dragged unit left, brought forward
 					// again because the swapped-in unit now fills it.
-					currentPos3 = DeckColGo.transform.localPosition;
-					currentPos3.z = posy;
-					DeckColGo.transform.localPosition = currentPos3;
+					deckColPos = DeckColGo.transform.localPosition;
+					deckColPos.z = -30;
+					DeckColGo.transform.localPosition = deckColPos;
 				}
-				else if(DeckGo=="DeckB")
+				else if(fromDeck=="DeckB")
 				{
-					int posx2; 
-					posx2= -136 + DeckNum * 150;
-					Vector3 currentPos4;
-					currentPos4 = chara.transform.localPosition;
-					currentPos4.x = posx2;
-					chara.transform.localPosition = currentPos4;
+					Vector3 currentPos;
+					currentPos = chara.transform.localPosition;
+					currentPos.x = -136 + DeckNum * 150;
+					chara.transform.localPosition = currentPos;
 					
-					int posyDeckB;
-					posyDeckB = 77;
 					Vector3 currentPosDeckB;
 					currentPosDeckB = chara.transform.localPosition;
-					currentPosDeckB.y = posyDeckB;
+					currentPosDeckB.y = 77;
 					chara.transform.localPosition = currentPosDeckB;
 
 					_DeckBNum[DeckNum] = _DeckANum[deck];
 					
-					int posy2; 
-					posy2= -30;
-					Vector3 currentPos5;
-					currentPos5 = DeckColGo.transform.localPosition;
-					currentPos5.z = posy2;
-					DeckColGo.transform.localPosition = currentPos5;
+					Vector3 deckColPos;
+					deckColPos = DeckColGo.transform.localPosition;
+					deckColPos.z = -30;
+					DeckColGo.transform.localPosition = deckColPos;
 				}
 				else
 					Destroy(chara);
@@ -377,55 +347,43 @@ public class PopUpUnitManager : MonoBehaviour {
 			{
 				chara = GameObject.Find("Character_" + _DeckBNum[deck]);
 				Debug.Log(_DeckBNum[deck]);
-				if(DeckGo=="DeckA")
+				if(fromDeck=="DeckA")
 				{
-					int posx3; 
-					posx3 = -136 + DeckNum * 150;
-					Vector3 currentPos6;
-					currentPos6 = chara.transform.localPosition;
-					currentPos6.x = posx3;
-					chara.transform.localPosition = currentPos6;
+					Vector3 currentPos;
+					currentPos = chara.transform.localPosition;
+					currentPos.x = -136 + DeckNum * 150;
+					chara.transform.localPosition = currentPos;
 					
-					int posyDeckA;
-					posyDeckA = 214;
 					Vector3 currentPosDeckA;
 					currentPosDeckA = chara.transform.localPosition;
-					currentPosDeckA.y = posyDeckA;
+					currentPosDeckA.y = 214;
 					chara.transform.localPosition = currentPosDeckA;
 
 					_DeckANum[DeckNum] = _DeckBNum[deck];
 					
-					int posy3; 
-					posy3= -30;
-					Vector3 currentPos7;
-					currentPos7 = DeckColGo.transform.localPosition;
-					currentPos7.z = posy3;
-					DeckColGo.transform.localPosition = currentPos7;
+					Vector3 deckColPos;
+					deckColPos = DeckColGo.transform.localPosition;
+					deckColPos.z = -30;
+					DeckColGo.transform.localPosition = deckColPos;
 				}
-				else if(DeckGo=="DeckB")
+				else if(fromDeck=="DeckB")
 				{
-					int posx4;
-					posx4= -136 + DeckNum * 150;
-					Vector3 currentPos8;
-					currentPos8 = chara.transform.localPosition;
-					currentPos8.x = posx4;
-					chara.transform.localPosition = currentPos8;
+					Vector3 currentPos;
+					currentPos = chara.transform.localPosition;
+					currentPos.x = -136 + DeckNum * 150;
+					chara.transform.localPosition = currentPos;
 					
-					int posyDeckB;
-					posyDeckB = 77;
 					Vector3 currentPosDeckB;
 					currentPosDeckB = chara.transform.localPosition;
-					currentPosDeckB.y = posyDeckB;
+					currentPosDeckB.y = 77;
 					chara.transform.localPosition = currentPosDeckB;
 
 					_DeckBNum[DeckNum] = _DeckBNum[deck];
 					
-					int posy4;
-					posy4= -30;
-					Vector3 currentPos9;
-					currentPos9 = DeckColGo.transform.localPosition;
-					currentPos9.z = posy4;
-					DeckColGo.transform.localPosition = currentPos9;
+					Vector3 deckColPos;
+					deckColPos = DeckColGo.transform.localPosition;
+					deckColPos.z = -30;
+					DeckColGo.transform.localPosition = deckColPos;
 				}
 				else
 					Destroy(chara);
@@ -439,29 +397,24 @@ public class PopUpUnitManager : MonoBehaviour {
 		int i = 0;
 		GameObject DeckColGo;
 
-		i = 0;
 		while(i<4)
 		{
 			if(_DeckANum[i]==CharaNum)
 			{
 				DeckColGo = GameObject.Find("DeckA_" + i);
-				int posy;
-				posy= -1000;
 				Vector3 currentPos;
 				currentPos = DeckColGo.transform.localPosition;
-				currentPos.z = posy;
+				currentPos.z = -1000;
 				DeckColGo.transform.localPosition = currentPos;
 				_DeckANum[i]=-1;
 			}
 			if(_DeckBNum[i]==CharaNum)
 			{
 				DeckColGo = GameObject.Find("DeckB_" + i);
-				int posy2;
-				posy2= -1000;
-				Vector3 currentPos2;
-				currentPos2 = DeckColGo.transform.localPosition;
-				currentPos2.z = posy2;
-				DeckColGo.transform.localPosition = currentPos2;
+				Vector3 currentPos;
+				currentPos = DeckColGo.transform.localPosition;
+				currentPos.z = -1000;
+				DeckColGo.transform.localPosition = currentPos;
 				_DeckBNum[i]=-1;
 			}
 			i++;
@@ -499,33 +452,30 @@ public class PopUpUnitManager : MonoBehaviour {
 		popup =GameObject.Find("_PopupUnitWindow(Clone)");
 		
 		int i = 0;
-		i = 0;
 		while(i<4)
 		{
 			if(_DeckANum[i]>=0)
 			{
-				GameObject inChara;
+				GameObject chara;
 				
-				inChara = (GameObject)Instantiate(Formation_chara_, Vector3.zero, Quaternion.identity);
-				inChara.name = "Character_" + _DeckANum[i];
-				inChara.transform.parent = popup.transform;
+				chara = (GameObject)Instantiate(Formation_chara_, Vector3.zero, Quaternion.identity);
+				chara.name = "Character_" + _DeckANum[i];
+				chara.transform.parent = popup.transform;
 				// Same snap points as CharaOnMouseUp: x = -136 + slot*150, y 214 for deck A and 77
 				// for deck B.
-				inChara.transform.localPosition = new Vector3(-136 + i*150, 214, -40);
-				inChara.gameObject.layer = this.gameObject.layer;
+				chara.transform.localPosition = new Vector3(-136 + i*150, 214, -40);
+				chara.gameObject.layer = this.gameObject.layer;
 				
-				PackedSpriteManager tmpPackedSpriteManager;
-				tmpPackedSpriteManager = (PackedSpriteManager)inChara.GetComponent("PackedSpriteManager");
-				tmpPackedSpriteManager.SetAnim(0, Convert.ToInt32(_DeckANum[i]));
+				PackedSpriteManager packedSpriteManager;
+				packedSpriteManager = (PackedSpriteManager)chara.GetComponent("PackedSpriteManager");
+				packedSpriteManager.SetAnim(0, _DeckANum[i]);
 				
-				GameObject ZDeckColGo;
-				ZDeckColGo = GameObject.Find("DeckA_" + i);
-				int posy;
-				posy= -30;
+				GameObject DeckColGo;
+				DeckColGo = GameObject.Find("DeckA_" + i);
 				Vector3 currentPos;
-				currentPos = ZDeckColGo.transform.localPosition;
-				currentPos.z = posy;
-				ZDeckColGo.transform.localPosition = currentPos;
+				currentPos = DeckColGo.transform.localPosition;
+				currentPos.z = -30;
+				DeckColGo.transform.localPosition = currentPos;
 			}
 			i++;
 		}
@@ -535,26 +485,24 @@ public class PopUpUnitManager : MonoBehaviour {
 		{
 			if(_DeckBNum[i]>=0)
 			{
-				GameObject inChara2;
+				GameObject chara;
 				
-				inChara2 = (GameObject)Instantiate(Formation_chara_, Vector3.zero, Quaternion.identity);
-				inChara2.name = "Character_" + _DeckBNum[i];
-				inChara2.transform.parent = popup.transform;
-				inChara2.transform.localPosition = new Vector3(-136 + i*150, 77, -40);
-				inChara2.gameObject.layer = this.gameObject.layer;
+				chara = (GameObject)Instantiate(Formation_chara_, Vector3.zero, Quaternion.identity);
+				chara.name = "Character_" + _DeckBNum[i];
+				chara.transform.parent = popup.transform;
+				chara.transform.localPosition = new Vector3(-136 + i*150, 77, -40);
+				chara.gameObject.layer = this.gameObject.layer;
 				
-				PackedSpriteManager tmpPackedSpriteManager2;
-				tmpPackedSpriteManager2 = (PackedSpriteManager)inChara2.GetComponent("PackedSpriteManager");
-				tmpPackedSpriteManager2.SetAnim(0, Convert.ToInt32(_DeckBNum[i]));
+				PackedSpriteManager packedSpriteManager;
+				packedSpriteManager = (PackedSpriteManager)chara.GetComponent("PackedSpriteManager");
+				packedSpriteManager.SetAnim(0, _DeckBNum[i]);
 
-				GameObject ZDeckColGo2;
-				ZDeckColGo2 = GameObject.Find("DeckB_" + i);
-				int posy2;
-				posy2= -30;
-				Vector3 currentPos2;
-				currentPos2 = ZDeckColGo2.transform.localPosition;
-				currentPos2.z = posy2;
-				ZDeckColGo2.transform.localPosition = currentPos2;
+				GameObject DeckColGo;
+				DeckColGo = GameObject.Find("DeckB_" + i);
+				Vector3 currentPos;
+				currentPos = DeckColGo.transform.localPosition;
+				currentPos.z = -30;
+				DeckColGo.transform.localPosition = currentPos;
 			}
 			i++;
 		}
@@ -581,11 +529,9 @@ public class PopUpUnitManager : MonoBehaviour {
 			DeckA.transform.localPosition = new Vector3(-121+deckA*150, 200, -30);
 			DeckA.gameObject.layer = this.gameObject.layer;
 			
-			int posz;
-			posz= -1000;
 			Vector3 currentPos;
 			currentPos = DeckA.transform.localPosition;
-			currentPos.z = posz;
+			currentPos.z = -1000;
 			DeckA.transform.localPosition = currentPos;
 			
 			deckA++;
@@ -601,12 +547,10 @@ public class PopUpUnitManager : MonoBehaviour {
 			DeckB.transform.localPosition = new Vector3(-121+deckB*150, 83-20, -30);
 			DeckB.gameObject.layer = this.gameObject.layer;
 			
-			int posz2;
-			posz2= -1000;
-			Vector3 currentPos2;
-			currentPos2 = DeckB.transform.localPosition;
-			currentPos2.z = posz2;
-			DeckB.transform.localPosition = currentPos2;
+			Vector3 currentPos;
+			currentPos = DeckB.transform.localPosition;
+			currentPos.z = -1000;
+			DeckB.transform.localPosition = currentPos;
 
 			deckB++;
 		}
@@ -635,11 +579,9 @@ public class PopUpUnitManager : MonoBehaviour {
 			UnitBase = (PackedSpriteManager)Instantiate(UnitBase_, Vector3.zero, Quaternion.identity);
 			UnitBase.name = "UnitBase_" + i;
 			UnitBase.transform.parent = _listItemContainer[i].transform;
-			int posz;
-			posz= -20;
 			Vector3 currentPos;
 			currentPos = UnitBase.transform.localPosition;
-			currentPos.z = posz;
+			currentPos.z = -20;
 			UnitBase.transform.localPosition = currentPos;
 			UnitBase.gameObject.layer = this.gameObject.layer;
 			// Card backgrounds alternate between two frames by even and odd index.
@@ -728,11 +670,9 @@ public class PopUpUnitManager : MonoBehaviour {
 		// in the same frame.
 		yield return new WaitForSeconds(0.05f);
 		
-		int movePosY;
-		movePosY = 0;
 		Vector3 currentPosMove;
 		currentPosMove = UIList_.gameObject.transform.localPosition;
-		currentPosMove.z = movePosY;
+		currentPosMove.z = 0;
 		UIList_.gameObject.transform.localPosition = currentPosMove;
 		
 		// Recorded so ChangePicPosScale does nothing until the list has actually moved.
@@ -804,11 +744,9 @@ public class PopUpUnitManager : MonoBehaviour {
 					if(_listItemContainer[i].transform.position.x<=611.5f && _listItemContainer[i].transform.position.x>346.5f)
 					{
 						_listItemContainer[i].transform.localScale = new Vector3(0.8f,0.8f,0.8f);
-						int posy;
-						posy= 0;
 						Vector3 currentPos;
 						currentPos = _listItemContainer[i].transform.localPosition;
-						currentPos.y = posy;
+						currentPos.y = 0;
 						_listItemContainer[i].transform.localPosition = currentPos;
 						
 						UnitNumCurrent_.transform.localPosition = new Vector3(-107+ 35 *i, -37, -5);
@@ -816,11 +754,9 @@ public class PopUpUnitManager : MonoBehaviour {
 					else
 					{
 						_listItemContainer[i].transform.localScale = new Vector3(0.45f,0.45f,0.45f);
-				        int  posyS;
-				        posyS= -25;
 						Vector3 currentPosS;
 						currentPosS = _listItemContainer[i].transform.localPosition;
-						currentPosS.y = posyS;
+						currentPosS.y = -25;
 						_listItemContainer[i].transform.localPosition = currentPosS;
 					}
 				}
@@ -829,24 +765,20 @@ public class PopUpUnitManager : MonoBehaviour {
 					if(_listItemContainer[i].transform.position.x<=611.5f && _listItemContainer[i].transform.position.x>342.5f)
 			        {
 						_listItemContainer[i].transform.localScale = new Vector3(0.8f,0.8f,0.8f);
-						int posy2;
-						posy2= 0;
-						Vector3 currentPos2;
-						currentPos2 = _listItemContainer[i].transform.localPosition;
-						currentPos2.y = posy2;
-						_listItemContainer[i].transform.localPosition = currentPos2;
+						Vector3 currentPos;
+						currentPos = _listItemContainer[i].transform.localPosition;
+						currentPos.y = 0;
+						_listItemContainer[i].transform.localPosition = currentPos;
 							
 						UnitNumCurrent_.transform.localPosition =new Vector3(-107+ 35 *i, -37, -5);
 					}
 					else
 					{
 						_listItemContainer[i].transform.localScale = new Vector3(0.45f,0.45f,0.45f);
-				        int  posyS2;
-				        posyS2= -25;
-						Vector3 currentPosS2;
-						currentPosS2 = _listItemContainer[i].transform.localPosition;
-						currentPosS2.y = posyS2;
-						_listItemContainer[i].transform.localPosition = currentPosS2;
+						Vector3 currentPosS;
+						currentPosS = _listItemContainer[i].transform.localPosition;
+						currentPosS.y = -25;
+						_listItemContainer[i].transform.localPosition = currentPosS;
 					}
 				}			
 			}

@@ -161,11 +161,10 @@ public class TDUIManager : MonoBehaviour
 	{
 		ItemManager.UseItem ();
 		int ItemNum = 0;
-		int BomNum = 0;
 
 		// Only the first five item indices are checked. Attack items are laid out left to right,
 		// and the bomb indices share the single bomb button.
-		for(int i = 0; i < 5; i++)
+		for(int i = 0; i < (int)Param.Items.MAX; i++)
 		{
 			if(i == (int)Param.Items.Item_Up_Atk1 || i == (int)Param.Items.Item_Up_Atk2)
 			{
@@ -226,10 +225,10 @@ public class TDUIManager : MonoBehaviour
     //z順表示データの作成
     void _addChilds(TDUIAtlasData[] inSpriteDatas)
     {
-        foreach (TDUIAtlasData uaa in inSpriteDatas)
+        foreach (TDUIAtlasData spriteData in inSpriteDatas)
         {
-            uaa.CreateChild();
-            _uiAtlas.setChild(uaa.child);
+            spriteData.CreateChild();
+            _uiAtlas.setChild(spriteData.child);
         }
     }
 
@@ -457,11 +456,11 @@ public class TDUIManager : MonoBehaviour
 
 		_isPushStartButton = true;
 
-        foreach (TDUIAtlasData d in scoreSpriteDatas)
+        foreach (TDUIAtlasData scoreData in scoreSpriteDatas)
         {
             // The score digits move up by 100 units when the game starts.
-            float y = d.child.position.y + 100;
-            d.child.position = new Vector3(d.child.position.x, y, d.child.position.z);
+            float y = scoreData.child.position.y + 100;
+            scoreData.child.position = new Vector3(scoreData.child.position.x, y, scoreData.child.position.z);
         }
 
         StartCoroutine(_deleteBtnStart());
@@ -568,12 +567,11 @@ public class TDUIManager : MonoBehaviour
     //ストップメニューを出現
     IEnumerator _appearStopMenu()
     {
-        bool flag = true;
         stopMenu.SetActive(true);
 
         // The on/off pair is chosen from the current SoundManager state each time the menu opens,
         // so it reflects changes made elsewhere.
-        if(SoundManager.GetInstance().isBgmEnabled == flag)
+        if(SoundManager.GetInstance().isBgmEnabled)
         {
             btnBGM_Off.gameObject.SetActive(false);
             btnBGM.gameObject.SetActive(true);
@@ -584,7 +582,7 @@ public class TDUIManager : MonoBehaviour
             btnBGM.gameObject.SetActive(false);
         }
 
-        if (SoundManager.GetInstance().isSeEnabled == flag)
+        if (SoundManager.GetInstance().isSeEnabled)
         {
             btnSE.gameObject.SetActive(true);
             btnSE_Off.gameObject.SetActive(false);
