@@ -79,7 +79,7 @@ public class AsyncLoadManager : MonoBehaviour
 
 		_asyncDatas.Add (scene_name, asyncData);
 
-		yield return StartCoroutine((asyncData as AsyncLoadData).load());
+		yield return StartCoroutine(asyncData.load());
 	}
 
 	public IEnumerator WaitForFinishLoading(string scene_name) {

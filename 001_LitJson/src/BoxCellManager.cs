@@ -105,11 +105,11 @@ public class BoxCellManager
         _boxUnitIds[_unitBoxIds[inUnitId]].Remove(inUnitId);
         _unitBoxIds.Remove(inUnitId);
 
-        foreach (Vector2 vec in _unitRangeBoxIds[inUnitId])
+        foreach (Vector2 boxId in _unitRangeBoxIds[inUnitId])
         {
-            if (_boxUnitRangeIds[vec].Contains(inUnitId))
+            if (_boxUnitRangeIds[boxId].Contains(inUnitId))
             {
-                _boxUnitRangeIds[vec].Remove(inUnitId);
+                _boxUnitRangeIds[boxId].Remove(inUnitId);
             }
         }
         _unitRangeBoxIds.Remove(inUnitId);
@@ -139,9 +139,9 @@ public class BoxCellManager
     public void removeExtraRanges()
     {
         // Lists are emptied, not removed, so later lookups for any box still find a list.
-        foreach (Vector2 vec in _extraRangeIds.Keys)
+        foreach (Vector2 boxId in _extraRangeIds.Keys)
         {
-            _extraRangeIds[vec].Clear();
+            _extraRangeIds[boxId].Clear();
         }
     }
 

@@ -90,17 +90,17 @@ public class DrawMap : MonoBehaviour {
 		
 		
 		/// ステージ画像
-		PackedSpriteManager prefab2 = Instantiate( backGround_Stage_Prefab ) as PackedSpriteManager;
-        prefab2.SetUVs(new Rect(0,0,1,1)) ;
+		PackedSpriteManager prefab_s = Instantiate( backGround_Stage_Prefab ) as PackedSpriteManager;
+        prefab_s.SetUVs(new Rect(0,0,1,1)) ;
 		_bgTex_Stage = (Texture2D)Resources.Load( bgBlockName, typeof(Texture2D));
         if( _bgTex_Stage != null ) {
-			prefab2.SetTexture(_bgTex_Stage);
+			prefab_s.SetTexture(_bgTex_Stage);
 		} else {
 			LHDebug.LogWarning("Texture stage not found...");
 			PopupManager.GetInstance().Assert("ERROR");
 		}
 		
-		prefab2.gameObject.transform.localPosition = new Vector3(_blockImg_BasePos.x, _blockImg_BasePos.y , 300);
+		prefab_s.gameObject.transform.localPosition = new Vector3(_blockImg_BasePos.x, _blockImg_BasePos.y , 300);
 		
 
 	}
@@ -237,26 +237,26 @@ public class DrawMap : MonoBehaviour {
 		_endAllows++;
 	}
 	
-	public IEnumerator _actionAllow(int allowIndex, int allowId, Vector3 inAllowPos, MapManager.FloorDir inDir) {
+	public IEnumerator _actionAllow(int rootIndex, int allowId, Vector3 inAllowPos, MapManager.FloorDir inDir) {
 		
 		// Several coroutines may drive the same sprite at once when the pool wraps, and the last
 		// writer wins.
-		_allowSprites[allowIndex][allowId].gameObject.SetActive(true);
-		_allowSprites[allowIndex][allowId].transform.localPosition = inAllowPos;
+		_allowSprites[rootIndex][allowId].gameObject.SetActive(true);
+		_allowSprites[rootIndex][allowId].transform.localPosition = inAllowPos;
 		
 		// The rotation is reset to identity before Rotate turns it to the route direction.
-		_allowSprites[allowIndex][allowId].transform.rotation = Quaternion.identity;
-		_allowSprites[allowIndex][allowId].transform.Rotate(new Vector3(0f,0f,_getRotateFromDir(inDir)));
+		_allowSprites[rootIndex][allowId].transform.rotation = Quaternion.identity;
+		_allowSprites[rootIndex][allowId].transform.Rotate(new Vector3(0f,0f,_getRotateFromDir(inDir)));
 		
 		// Even pool slots are mirrored on X, so neighbouring arrows alternate facing.
-		_allowSprites[allowIndex][allowId].transform.localScale = new Vector3((allowId %2 == 0) ? -1 : 1,1,1);
+		_allowSprites[rootIndex][allowId].transform.localScale = new Vector3((allowId %2 == 0) ? -1 : 1,1,1);
 		
-		yield return StartCoroutine(_fadeColor(_allowSprites[allowIndex][allowId], allowFadeFrame, new Color(1,1,1,0), new Color(1,1,1,1)));
+		yield return StartCoroutine(_fadeColor(_allowSprites[rootIndex][allowId], allowFadeFrame, new Color(1,1,1,0), new Color(1,1,1,1)));
 		yield return StartCoroutine(_waitForFrame(allowDeleteFrame));
-		yield return StartCoroutine(_fadeColor(_allowSprites[allowIndex][allowId], allowFadeFrame, new Color(1,1,1,1), new Color(1,1,1,0)));
+		yield return StartCoroutine(_fadeColor(_allowSprites[rootIndex][allowId], allowFadeFrame, new Color(1,1,1,1), new Color(1,1,1,0)));
 		// Guard against the sprite having been destroyed during the fades.
-		if(_allowSprites[allowIndex][allowId] != null) {
-			_allowSprites[allowIndex][allowId].gameObject.SetActive(false);
+		if(_allowSprites[rootIndex][allowId] != null) {
+			_allowSprites[rootIndex][allowId].gameObject.SetActive(false);
 		}
 	}
 	

@@ -225,9 +225,9 @@ public class EffectData
 	private void _createFrameSprite(int frame) {
 		if(!frameEffect.isCreate(frame)) return;
 		
-		int num = frameEffect.effectNum;
+		int effectNum = frameEffect.effectNum;
 		
-		for(int i = 0; i < num; i++) {
+		for(int i = 0; i < effectNum; i++) {
 			FrameEffectData data = new FrameEffectData(frameEffect, _selfField, _targetField);
 			effectManager.setChildEffect(frameEffect.effectPrefabs, data.effectMesh);
 			
@@ -484,7 +484,7 @@ public class EffectManager : MonoBehaviour {
 
 	public LHSpriteAtlas frontEffectAtlas	{
 		get {
-			return _effectAtlas[0];
+			return _effectAtlas[(int)EffectPrefab.FRONT];
 		}
 	}
 	

@@ -56,33 +56,33 @@ public static class Extensions {
 	
 	//スケールのセット
 	public static void SetScaleX(this Transform transform, float x) {
-		Vector3 pos = new Vector3(x, transform.localScale.y, transform.localScale.z);
-		transform.localScale = pos;
+		Vector3 scale = new Vector3(x, transform.localScale.y, transform.localScale.z);
+		transform.localScale = scale;
 	}
 	
 	public static void SetScaleY(this Transform transform, float y) {
-		Vector3 pos = new Vector3(transform.localScale.x, y, transform.localScale.z);
-		transform.localScale = pos;
+		Vector3 scale = new Vector3(transform.localScale.x, y, transform.localScale.z);
+		transform.localScale = scale;
 	}
 	
 	public static void SetScaleZ(this Transform transform, float z) {
-		Vector3 pos = new Vector3(transform.localScale.x, transform.localScale.y, z);
-		transform.localScale = pos;
+		Vector3 scale = new Vector3(transform.localScale.x, transform.localScale.y, z);
+		transform.localScale = scale;
 	}
 	
 	//回転のセット
 	public static void SetRotationX(this Transform transform, float x) {
-		Vector3 pos = new Vector3(x, transform.localEulerAngles.y, transform.localEulerAngles.z);
-		transform.localEulerAngles = pos;
+		Vector3 angles = new Vector3(x, transform.localEulerAngles.y, transform.localEulerAngles.z);
+		transform.localEulerAngles = angles;
 	}
 	
 	public static void SetRotationY(this Transform transform, float y) {
-		Vector3 pos = new Vector3(transform.localEulerAngles.x, y, transform.localEulerAngles.z);
-		transform.localEulerAngles = pos;
+		Vector3 angles = new Vector3(transform.localEulerAngles.x, y, transform.localEulerAngles.z);
+		transform.localEulerAngles = angles;
 	}
 	
 	public static void SetRotationZ(this Transform transform, float z) {
-		Vector3 pos = new Vector3(transform.localEulerAngles.x, transform.localEulerAngles.y, z);
-		transform.localEulerAngles = pos;
+		Vector3 angles = new Vector3(transform.localEulerAngles.x, transform.localEulerAngles.y, z);
+		transform.localEulerAngles = angles;
 	}
 }

@@ -148,13 +148,13 @@ public class FacebookController : MonoBehaviour
             // Your own id and name go into the table too, so the score lists can show your own
             // name.
             nameDic.Add(userid, username);
-            foreach (IDictionary id in data)
+            foreach (IDictionary friend in data)
             {
-                friendIdList.Add(id["id"].ToString());
+                friendIdList.Add(friend["id"].ToString());
                 // A friend id that appears twice throws here, as Dictionary.Add does not allow
                 // duplicate keys.
-                nameDic.Add(id["id"].ToString(), id["name"].ToString());
-                LHDebug.Log("---------------------Find Friend:" + id["name"].ToString());
+                nameDic.Add(friend["id"].ToString(), friend["name"].ToString());
+                LHDebug.Log("---------------------Find Friend:" + friend["name"].ToString());
             }
             
 			UserData.FriendIDList = friendIdList.ToArray();

@@ -28,7 +28,7 @@ public class FlurryManager
 		if (!string.IsNullOrEmpty(_apiKey)) 
         {
             FlurryPlugin.Singleton().onStartSession(_apiKey);
-            FlurryPlugin.Singleton().setVersionName("102");
+            FlurryPlugin.Singleton().setVersionName(Config.CLIENT_VERSION);
 			FlurryPlugin.Singleton().onPageView();
 			_isInitialize = true;
 		}

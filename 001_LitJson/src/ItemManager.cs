@@ -25,20 +25,20 @@ public class ItemManager : MonoBehaviour
 		// Captures which boosts were held for this play before the stock is cleared; IsUsedItem
 		// reads this snapshot.
 		_useItemIndexes = new bool[2];
-		if (UserData.items[0] > 0) {
-			_useItemIndexes[0] = true;
+		if (UserData.items[(int)Param.Items.COST] > 0) {
+			_useItemIndexes[(int)Param.Items.COST] = true;
 		}
-		if (UserData.items[1] > 0) {
-			_useItemIndexes[1] = true;
+		if (UserData.items[(int)Param.Items.ATTACK] > 0) {
+			_useItemIndexes[(int)Param.Items.ATTACK] = true;
 		}
 
 		// Held cost and attack items are used up on entering the stage, except the one an item
 		// tutorial stage is teaching.
 		if (_stageMaster.tutorial == "-1" || _stageMaster.item_tutorial != 1) {
-			UserData.items[0] = 0;
+			UserData.items[(int)Param.Items.COST] = 0;
 		}
 		if (_stageMaster.tutorial == "-1" || _stageMaster.item_tutorial != 2) {
-			UserData.items[1] = 0;
+			UserData.items[(int)Param.Items.ATTACK] = 0;
 		}
 
 		// セーブ
@@ -86,13 +86,13 @@ public class ItemManager : MonoBehaviour
 	public static bool IsOverNumBomb(Param.Items inItemsEum)
 	{
 		bool result = false;
-		int num = 0;
+		int haveBombNum = 0;
 		int getNum = 0;
 		
-		num =  UserData.bombNum;
+		haveBombNum =  UserData.bombNum;
 		getNum =  (int)GetItemEffectValue(inItemsEum);
 
-		if (num + getNum > Param.ITEM_BOMB_MAX) {
+		if (haveBombNum + getNum > Param.ITEM_BOMB_MAX) {
 			result = true;
 		}
 		return result;
@@ -107,7 +107,7 @@ public class ItemManager : MonoBehaviour
 	{
 		bool result	= false;
 		int itemEumInt = (int)inItemsEum;
-		if ((int)inItemsEum == (int)Param.Items.COST ||
+		if (inItemsEum == Param.Items.COST ||
 			inItemsEum == Param.Items.ATTACK) {
 			result = UserData.items[itemEumInt] > 0;
 		} else if (inItemsEum == Param.Items.BOMB || inItemsEum == Param.Items.BOMB5) {
@@ -135,7 +135,7 @@ public class ItemManager : MonoBehaviour
 
 		bool result	= false;
 		int itemEumInt = (int)inItemsEum;
-		if ((int)inItemsEum == (int)Param.Items.COST ||
+		if (inItemsEum == Param.Items.COST ||
 			inItemsEum == Param.Items.ATTACK) {
 			// Assumes the COST and ATTACK enum values are 0 and 1, matching the two-slot array
 			// built in UseItem.

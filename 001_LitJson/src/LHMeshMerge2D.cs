@@ -239,13 +239,13 @@ public class LHMeshMerge2D : MonoBehaviour{
 	/// Two triangles per quad over corners 0-2-1 and 1-2-3, matching the corner order built by each
 	/// child; both wind clockwise as seen by the camera, so both face it.
 	/// </summary>
-	private void _setIndex(int[] inTris, int inChildNum){
-		inTris[inChildNum * 6]     = inChildNum * 4;
-		inTris[inChildNum * 6 + 1] = inChildNum * 4 + 2;
-		inTris[inChildNum * 6 + 2] = inChildNum * 4 + 1;
-		inTris[inChildNum * 6 + 3] = inChildNum * 4 + 1;
-		inTris[inChildNum * 6 + 4] = inChildNum * 4 + 2;
-		inTris[inChildNum * 6 + 5] = inChildNum * 4 + 3;
+	private void _setIndex(int[] inTris, int inChildIndex){
+		inTris[inChildIndex * 6]     = inChildIndex * 4;
+		inTris[inChildIndex * 6 + 1] = inChildIndex * 4 + 2;
+		inTris[inChildIndex * 6 + 2] = inChildIndex * 4 + 1;
+		inTris[inChildIndex * 6 + 3] = inChildIndex * 4 + 1;
+		inTris[inChildIndex * 6 + 4] = inChildIndex * 4 + 2;
+		inTris[inChildIndex * 6 + 5] = inChildIndex * 4 + 3;
 	}
 	#endregion
 }

@@ -125,7 +125,7 @@ public class LHSpriteAtlas : MonoBehaviour
 	{
 		// Sorting moves sprites, so indices in searchTexNames are stale until createSearchData
 		// runs again.
-		IComparer comp = (IComparer)(new spriteStringSortClass());
+		IComparer comp = new spriteStringSortClass();
 		Array.Sort(spriteDatas,comp);
 	}
 	
@@ -138,17 +138,17 @@ public class LHSpriteAtlas : MonoBehaviour
 			// name wins.
 			for(int i=0; i<datum.spriteNames.Length; i++)
 			{
-				bool check = false;
+				bool isFound = false;
 				for(int j=0;j<spriteDatas.Length;j++)
 				{
 					if(datum.spriteNames[i].CompareTo(spriteDatas[j].spriteName) == 0)
 					{
 						datum.uniqueIds[i] = spriteDatas[j].uniqueId;
-						check = true;
+						isFound = true;
 						break;
 					}
 				}
-				if(check == false)
+				if(isFound == false)
 				{
 					// Names with no sprite in this atlas get a null id rather than keeping an old
 					// one.
@@ -198,7 +198,7 @@ public class LHSpriteAtlas : MonoBehaviour
 		animDatas = (Anim[])array.ToArray(typeof(Anim));
 		
 		//sort
-		IComparer comp = (IComparer)(new animStringSortClass());
+		IComparer comp = new animStringSortClass();
 		// The new entry's position depends on its name, so callers cannot assume it sits at the
 		// end.
 		Array.Sort(animDatas,comp);
@@ -227,7 +227,7 @@ public class LHSpriteAtlas : MonoBehaviour
 		animDatas[index].totalFrame = LHAtlasHelper.GetAnimTotalFrame(inFrames);
 		
 		//sort
-		IComparer comp = (IComparer)(new animStringSortClass());
+		IComparer comp = new animStringSortClass();
 		// Sorting again after a rename can move the entry, so index may point elsewhere
 		// afterwards.
 		Array.Sort(animDatas,comp);

@@ -54,9 +54,9 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 		Noah.Instance.Connect(consumer_key, secret_key, action_id);
 	}
 		
-	public void OnApplicationPause(bool flag)
+	public void OnApplicationPause(bool inPause)
 	{
-		if(flag) 
+		if(inPause) 
 		{
 			// The banner is closed before suspending.
 			Noah.Instance.CloseBanner();
@@ -97,7 +97,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	}
 
 	public void OnCommit(string arg) {
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if (json == null) {
 			return;
 		}
@@ -128,7 +128,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	}
 	
 	public void OnConnect(string arg) {
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if (json == null) {
 			return;
 		}
@@ -175,7 +175,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	}
 	
 	public void OnDelete(string arg) {
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if (json == null) {
 			return;
 		}
@@ -191,7 +191,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	}
 	
 	public void OnGetPoint(string arg) {
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if (json == null) {
 			return;
 		}
@@ -207,7 +207,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	}
 	
 	public void OnGUID(string arg) {
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if (json == null) {
 			return;
 		}
@@ -231,7 +231,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	}
 	
 	public void OnPurchased(string arg) {
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if (json == null) {
 			return;
 		}
@@ -247,7 +247,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	}
 	
 	public void OnUsedPoint(string arg) {
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if (json == null) {
 			return;
 		}
@@ -267,7 +267,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	}
 	public void OnBannerView(string arg)
 	{
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if (json == null) {
 			return;
 		}
@@ -321,7 +321,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	
 	public void OnReview(string arg)
 	{
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if (json == null) {
 			return;
 		}
@@ -341,7 +341,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	}
 	public void OnRewardView(string arg)
 	{
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if (json == null) {
 			return;
 		}
@@ -358,7 +358,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	
 	public void OnOffer(string arg)
 	{
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if(json == null){
 			return;
 		}
@@ -373,7 +373,7 @@ public class NoahHandler : MonoBehaviour , NoahHandlerInterface {
 	
 	public void OnShop(string arg)
 	{
-		Hashtable json = NewJSON.JsonDecode(arg) as Hashtable;
+		Hashtable json = JSON.JsonDecode(arg) as Hashtable;
 		if(json == null){
 			return;
 		}

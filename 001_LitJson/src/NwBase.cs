@@ -33,8 +33,8 @@ public class NwBase : MonoBehaviour
 	
 	//200  mod ログイン以後に必要なtokenのハッシュ値。
 	private static string 	_token    = string.Empty;	/// ユーザートークン
-	private static string 	client_ver	= "102";			/// クライアントバージョン
-	private static ClientType 	client_type	= ClientType.IOS;/// クライアントタイプ
+	private static string 	client_ver	= Config.CLIENT_VERSION;			/// クライアントバージョン
+	private static ClientType 	client_type	= Config.CLIENT_TYPE;/// クライアントタイプ
 	private static bool		_network	= true;			/// 通信可能フラグ
 	/// <summary>
 	/// Stays true while an error popup waits for the player; the error coroutines spin until the
@@ -97,8 +97,7 @@ public class NwBase : MonoBehaviour
 			AddPostData("token", _token);
 			// Millisecond local time, for example 20240102030405123; it is sent only for logged-in
 			// requests, along with the token.
-			string t = System.DateTime.Now.ToString("yyyyMMddHHmmssfff");
-			AddPostData("act_time", t);
+			AddPostData("act_time", System.DateTime.Now.ToString("yyyyMMddHHmmssfff"));
 		}
 		
 		// Must be added last, because the hash covers every field added before it.

@@ -59,6 +59,6 @@ public class NwManager : MonoBehaviour
 	/// </summary>
 	public T GetCmd<T>() where T : NwBase
 	{
-		return (T)(object)nwCmds[typeof(T)];
+		return (T)nwCmds[typeof(T)];
 	}
 }

@@ -32,14 +32,14 @@ public class SceneManager
 	/// <summary>
 	/// The first registration for a name wins; later ones only log a warning.
 	/// </summary>
-	public static void RegistSubObject(string inSubName, GameObject inSubObjects)
+	public static void RegistSubObject(string inSubName, GameObject inSubObject)
 	{
 		if(sub_objects[inSubName] != null)
 		{
 			Debug.LogWarning("Object registed...");
 			return;
 		}
-		sub_objects.Add(inSubName, inSubObjects);
+		sub_objects.Add(inSubName, inSubObject);
 	}
 	
 	public static GameObject GetSubObject(string inSubName)

@@ -231,10 +231,10 @@ public class SoundManager : MonoBehaviour
 		stopBgm();
 		Debug.Log("--->PlayBgm:"+bgmId);
 
-		AudioClip playSound2 = this._bgmData[(int)bgmId].clip;
-		float playVolume2 = this._bgmData[(int)bgmId].volume;
-		_bgmPlayer.clip = playSound2;
-		_bgmPlayer.volume = this._bgmVolume * playVolume2;
+		AudioClip bgmClip = this._bgmData[(int)bgmId].clip;
+		float bgmClipVolume = this._bgmData[(int)bgmId].volume;
+		_bgmPlayer.clip = bgmClip;
+		_bgmPlayer.volume = this._bgmVolume * bgmClipVolume;
 		_bgmPlayer.loop = is_loop;
 		_bgmPlayer.pitch = 1.0f;
 		_bgmFadeStat = FADE_STAT.NONE;

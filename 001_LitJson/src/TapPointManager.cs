@@ -120,10 +120,10 @@ public class TapPointManager : MonoBehaviour
 	{
 		if(Instance == null)
 		{
-			TapPointManager inObj = (TapPointManager)FindObjectOfType(typeof(TapPointManager));
-			if(inObj != null) 
+			TapPointManager instance = (TapPointManager)FindObjectOfType(typeof(TapPointManager));
+			if(instance != null) 
 			{
-				Instance = inObj;
+				Instance = instance;
 			}
 		}
 		

@@ -46,11 +46,11 @@ public class TillingSprite : MonoBehaviour
 		float edge = 1.0f;
 		// One pixel expressed in UV units, used to pull each UV edge in by one pixel so
 		// neighbouring atlas pixels are not sampled.
-		Vector2 pixelsPerUV = new Vector2(1 / sprite.pixelsPerUV.x, 1 / sprite.pixelsPerUV.y);
-		uvRect = new Rect(	sprite.GetUVs().x + pixelsPerUV.x * edge,
-							sprite.GetUVs().y + pixelsPerUV.y * edge,
-							sprite.GetUVs().width - pixelsPerUV.x * edge * 2,
-							sprite.GetUVs().height - pixelsPerUV.y * edge * 2);
+		Vector2 uvPerPixel = new Vector2(1 / sprite.pixelsPerUV.x, 1 / sprite.pixelsPerUV.y);
+		uvRect = new Rect(	sprite.GetUVs().x + uvPerPixel.x * edge,
+							sprite.GetUVs().y + uvPerPixel.y * edge,
+							sprite.GetUVs().width - uvPerPixel.x * edge * 2,
+							sprite.GetUVs().height - uvPerPixel.y * edge * 2);
 
 		CalcTillingRate();
 
@@ -184,8 +184,8 @@ public class TillingSprite : MonoBehaviour
 			break;
 		}
 
-		int num = vertices.Length;
-		for(int i = 0; i < num; ++i)
+		int verticesLength = vertices.Length;
+		for(int i = 0; i < verticesLength; ++i)
 		{
 			vertices[i] += offset;
 		}

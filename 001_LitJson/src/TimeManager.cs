@@ -76,7 +76,7 @@ public class TimeManager {
     /// STOP状態でなければ、NORMALに遷移させる処理
     /// </summary>
     public static void SetNormalTime() {
-        if ( (int)_currScale != 0 ) {
+        if ( _currScale != TimeScale.STOP ) {
             SetTimeScale( TimeScale.NORMAL );
         }
     }
@@ -85,7 +85,7 @@ public class TimeManager {
     /// STOP状態でなければ、VERY_FAST状態に遷移させる処理
     /// </summary>
     public static void SetFastTime() {
-        if ( (int)_currScale != 0 ) {
+        if ( _currScale != TimeScale.STOP ) {
             SetTimeScale( TimeScale.VERY_FAST );
         }
     }
@@ -96,6 +96,6 @@ public class TimeManager {
     public static void SetAccelTime() {
         // Copies the DEBUG rate of 24 into the VERY_FAST slot for all later calls; the frame rate
         // only changes the next time VERY_FAST is set.
-        _timeScaleRates[3] = _timeScaleRates[4];
+        _timeScaleRates[(int)TimeScale.VERY_FAST] = _timeScaleRates[(int)TimeScale.DEBUG];
     }
 }
