@@ -30,7 +30,7 @@ public class ExchangeScrollList : MonoBehaviour{
 	public SpriteText UText;
 	PackedSpriteManager UnitNumCurrent;
 	float _oldPosX;
-	SpriteText TciketText;
+	SpriteText TicketText;
 	int _UnitCount = 5;
 	SpriteText ExplainTextTop;
 	SpriteText ExplainTextDown;
@@ -89,12 +89,12 @@ public class ExchangeScrollList : MonoBehaviour{
 				UnitNumCurrent.gameObject.layer = gameObject.layer;
 //以下図鑑開放用
 				int StageOpen = GetStageRealCount (UserData.openMainStage, getStageData (UserData.openMainStage).openSubId);
-				// A unit already in the party counts as owned. Otherwise isCanOpen stays true only
+				// A unit already in the party counts as owned. Otherwise isLock stays true only
 				// while its unlock stage lies beyond the furthest opened stage.
 				for (int i=1; i<_UnitCount; i++) {
 						//表示できるキャラクターかどうか
 						bool IsEncountered = false;
-						bool isCanOpen = true;
+						bool isLock = true;
 		
 						//パーティに入っているキャラクターならIsEncounteredをtrueに
 						for (int j=0; j<UserData.partyIndexes.Length; j++) {
@@ -108,14 +108,14 @@ public class ExchangeScrollList : MonoBehaviour{
 						// set for this unit before either is called.
 						_monsterMaster = (MonsterMaster)DataBase.GetMasterData (DataBase.MasterNames.MONSTER, OrderUnit[i]);
 						 if (IsEncountered == true) {
-								isCanOpen = false;
+								isLock = false;
 						} else {
 								UnLockMaster unlockmaster = (UnLockMaster)DataBase.GetMasterData (DataBase.MasterNames.UNLOCK, OrderUnit[i]);	//指定したキャラのアンロック情報
 								int unitopenStage = GetStageRealCount (unlockmaster.stageMainId, unlockmaster.stageSubId);
 								if (unitopenStage <= StageOpen) {
-										isCanOpen = false;
+										isLock = false;
 								} else {
-										isCanOpen = true;
+										isLock = true;
 								}
 						}
 						PackedSpriteManager UnitNumDot = (PackedSpriteManager)Instantiate(UnitNumDot_, Vector3.zero, Quaternion.identity);
@@ -131,8 +131,8 @@ public class ExchangeScrollList : MonoBehaviour{
 				
 						//キャラ画像を作ります
 						PackedSpriteManager unitChara = null;
-						// When isCanOpen is true, the gray image is used.
-						if (isCanOpen == true) {
+						// When isLock is true, the gray image is used.
+						if (isLock == true) {
 								unitChara = (PackedSpriteManager)Instantiate (UnitCharaGray_, Vector3.zero, Quaternion.identity);
 						} else {
 								unitChara = (PackedSpriteManager)Instantiate (UnitChara_, Vector3.zero, Quaternion.identity);
@@ -153,14 +153,14 @@ public class ExchangeScrollList : MonoBehaviour{
 						UnitObject.gameObject.layer = gameObject.layer;
 				
 						//UnitObjectにユニット情報を突っ込む
-						CreatUnitObject (UnitObject, i, isCanOpen, IsEncountered);
+						CreatUnitObject (UnitObject, i, isLock, IsEncountered);
 			
 						//台座画像を作ります
-						PackedSpriteManager unitname = (PackedSpriteManager)Instantiate (UnitNameBallon_, Vector3.zero, Quaternion.identity);
-						unitname.name = "UnitNameBallon_" + i;
-						unitname.transform.parent = _listItemContainer [i - 1].transform;
-						unitname.transform.localPosition = new Vector3 (30, 90, -30);
-						unitname.gameObject.layer = gameObject.layer;
+						PackedSpriteManager nameBallon = (PackedSpriteManager)Instantiate (UnitNameBallon_, Vector3.zero, Quaternion.identity);
+						nameBallon.name = "UnitNameBallon_" + i;
+						nameBallon.transform.parent = _listItemContainer [i - 1].transform;
+						nameBallon.transform.localPosition = new Vector3 (30, 90, -30);
+						nameBallon.gameObject.layer = gameObject.layer;
 			
 						//チケット画像を作ります
 						PackedSpriteManager ticketPic = (PackedSpriteManager)Instantiate(UnitTictketbase_, Vector3.zero, Quaternion.identity);
@@ -170,7 +170,7 @@ public class ExchangeScrollList : MonoBehaviour{
 						ticketPic.gameObject.layer = gameObject.layer;
 			
 						//必要チケットの値を作ります
-						_createText(i, isCanOpen);
+						_createText(i, isLock);
 			
 						//コンテナの追加 ここまで済んだらコンテナが作成している最中に当たり判定がまだ出来てないとエラーが出るのでスキャンチルドレンをする
 						uiItemScrollList_.AddItem(_listItemContainer[i - 1]);
@@ -205,7 +205,7 @@ public class ExchangeScrollList : MonoBehaviour{
 		// found by name belong to the centred card.
 		SetUnitObjectDataExchange(_selectIndex);
 		UserData.AddUnit(OrderUnit[_selectIndex]);
-		TciketText.Text = CommaDelimited(UserData.perfectTicketNum);
+		TicketText.Text = CommaDelimited(UserData.perfectTicketNum);
 	}
 	
 	/// <summary>
@@ -220,17 +220,14 @@ public class ExchangeScrollList : MonoBehaviour{
 		PackedSpriteManager scSoldout = (PackedSpriteManager)GameObject.Find("UnitSoldout_" + selectIndex).gameObject.GetComponent("PackedSpriteManager");
 		// Hides the level label and number and shows sold-out, the same state CreatUnitObject
 		// gives an already owned unit.
-		int posLv = -1000;
 		Vector3 lvPos = scLv.transform.localPosition;
-		lvPos.z = posLv;
+		lvPos.z = -1000;
 		scLv.transform.localPosition = lvPos;
-		int posNum = -1000;
 		Vector3 numPos = scNum.transform.localPosition;
-		numPos.z = posNum;
+		numPos.z = -1000;
 		scNum.transform.localPosition = numPos;
-		int posSoldout = -30;
 		Vector3 soldoutPos = scSoldout.transform.localPosition;
-		soldoutPos.z = posSoldout;
+		soldoutPos.z = -30;
 		scSoldout.transform.localPosition = soldoutPos;
 	}
 	
@@ -240,8 +237,7 @@ public class ExchangeScrollList : MonoBehaviour{
 	/// </summary>
 	void CreatUnitObject ( GameObject UnitObject ,  int selectIndex,  bool isLock , bool isExchange){
 				//UnityをUnitObjectに突っ込んでく
-				bool isBool = true;
-				PackedSpriteManager UnitBg = (PackedSpriteManager)(PackedSprite)Instantiate(UnitBase_, Vector3.zero, Quaternion.identity);
+				PackedSpriteManager UnitBg = (PackedSpriteManager)Instantiate(UnitBase_, Vector3.zero, Quaternion.identity);
 				UnitBg.name = string.Format("UnitBase_{0}",selectIndex);
 				UnitBg.transform.parent = UnitObject.transform;
 				UnitBg.transform.localPosition = Vector3.zero;
@@ -250,7 +246,7 @@ public class ExchangeScrollList : MonoBehaviour{
 				UnitBg.SetAnim(0,0);
 				
 				int _atkLv;
-				if (isLock == isBool) {
+				if (isLock == true) {
 						_atkLv =  _monsterMaster.getParamData (1).atkStarNum;
 				} else {
 						_atkLv =  _monsterMaster.getParamData (1).atkStarNum;
@@ -259,7 +255,7 @@ public class ExchangeScrollList : MonoBehaviour{
 		//上はAttackの文字、下は星
 		//上
 		for( int ii=0; ii<5; ii++){
-			PackedSpriteManager starPic1 = (PackedSpriteManager)(PackedSprite)Instantiate(UnitIconAttack_, Vector3.zero, Quaternion.identity);
+			PackedSpriteManager starPic1 = (PackedSpriteManager)Instantiate(UnitIconAttack_, Vector3.zero, Quaternion.identity);
 			starPic1.name = string.Format("UnitIconAttack_{0}_{1}",ii,selectIndex);
 			starPic1.transform.parent = UnitObject.transform;
 			starPic1.transform.localScale = new Vector3(1,1,1);
@@ -267,20 +263,18 @@ public class ExchangeScrollList : MonoBehaviour{
 			starPic1.gameObject.layer = gameObject.layer;
 						//0-4範囲
 			if(_atkLv/10 > ii){
-						int  posLv = -25;
 				Vector3 starPos = starPic1.transform.localPosition;
-				starPos.z = posLv;
+				starPos.z = -25;
 				starPic1.transform.localPosition = starPos;
 			}else{
-						int posLv = -1000;
 				Vector3 starPos = starPic1.transform.localPosition;
-				starPos.z = posLv;
+				starPos.z = -1000;
 				starPic1.transform.localPosition = starPos;
 			}
 		}
 		//下
 		for( int i=0; i<10; i++){
-			PackedSpriteManager starPic2 = (PackedSpriteManager)(PackedSprite)Instantiate(UnitIconAttackSmall_, Vector3.zero, Quaternion.identity);
+			PackedSpriteManager starPic2 = (PackedSpriteManager)Instantiate(UnitIconAttackSmall_, Vector3.zero, Quaternion.identity);
 			starPic2.name = string.Format("UnitIconAttackSmall_{0}_{1}",i,selectIndex);
 			starPic2.transform.parent = UnitObject.transform;
 			starPic2.transform.localScale = new Vector3(1,1,1);
@@ -288,27 +282,25 @@ public class ExchangeScrollList : MonoBehaviour{
 			starPic2.gameObject.layer = gameObject.layer;
 			// Small stars come from the ones digit, 0 to 9, so the tenth slot is never shown.
 			if(_atkLv%10 > i){
-						int  posLv = -25;
 				Vector3 starPos = starPic2.transform.localPosition;
-				starPos.z = posLv;
+				starPos.z = -25;
 				starPic2.transform.localPosition = starPos;
 			}else{
-						int posLv = -1000;
 				Vector3 starPos = starPic2.transform.localPosition;
-				starPos.z = posLv;
+				starPos.z = -1000;
 				starPic2.transform.localPosition = starPos;
 			}
 		}
 
 //#####Lvで説明表示
-		PackedSpriteManager LvPic = (PackedSpriteManager)(PackedSprite)Instantiate(UnitLv_, Vector3.zero, Quaternion.identity);
+		PackedSpriteManager LvPic = (PackedSpriteManager)Instantiate(UnitLv_, Vector3.zero, Quaternion.identity);
 		LvPic.name = string.Format("UnitLv_{0}",selectIndex);
 		LvPic.transform.parent = UnitObject.transform;
 		LvPic.transform.localPosition = new Vector3(-127,-30,-30);
 		LvPic.transform.localScale = new Vector3(1,1,1);
 		LvPic.gameObject.layer = gameObject.layer;
 
-		PackedSpriteManager LvNumber = (PackedSpriteManager)(PackedSprite)Instantiate(UnitLevelNum_, Vector3.zero, Quaternion.identity);
+		PackedSpriteManager LvNumber = (PackedSpriteManager)Instantiate(UnitLevelNum_, Vector3.zero, Quaternion.identity);
 		LvNumber.name = string.Format("UnitNum_{0}",selectIndex);
 		LvNumber.transform.parent = UnitObject.transform;
 		LvNumber.transform.localPosition = new Vector3(-80,-28,-30);
@@ -316,52 +308,43 @@ public class ExchangeScrollList : MonoBehaviour{
 		LvNumber.gameObject.layer = gameObject.layer;
 		LvNumber.SetAnim(0,0);
 
-		PackedSpriteManager SoldOut = (PackedSpriteManager)(PackedSprite)Instantiate(UnitSoldout_, Vector3.zero, Quaternion.identity);
+		PackedSpriteManager SoldOut = (PackedSpriteManager)Instantiate(UnitSoldout_, Vector3.zero, Quaternion.identity);
 		SoldOut.name = string.Format("UnitSoldout_{0}",selectIndex);
 		SoldOut.transform.parent = UnitObject.transform;
 		SoldOut.transform.localScale = new Vector3(1,1,1);
 		SoldOut.transform.localPosition = new Vector3(-103,-29,-30);
 		SoldOut.gameObject.layer = gameObject.layer;
-		// An owned unit shows level and number. An unowned unit shows them only while isLock is
-		// true, and a unit unlocked by stage shows sold-out instead.
+		// A unit not yet owned shows level and number. An owned unit shows them only while isLock
+		// is true, and otherwise shows sold-out.
 		if(!isExchange){
-					int posLv = -30;
 			Vector3 lvPos = LvPic.transform.localPosition;
-			lvPos.z = posLv;
+			lvPos.z = -30;
 			LvPic.transform.localPosition = lvPos;
-					int posLv1 = -30;
 			Vector3 numPos = LvNumber.transform.localPosition;
-			numPos.z = posLv1;
+			numPos.z = -30;
 			LvNumber.transform.localPosition = numPos;
-					int posLv2 = -1000;
 			Vector3 soldoutPos = SoldOut.transform.localPosition;
-			soldoutPos.z = posLv2;
+			soldoutPos.z = -1000;
 			SoldOut.transform.localPosition = soldoutPos;
-		}else if(isLock == isBool){
-					int posLv = -30;
+		}else if(isLock == true){
 			Vector3 lvPos = LvPic.transform.localPosition;
-			lvPos.z = posLv;
+			lvPos.z = -30;
 			LvPic.transform.localPosition = lvPos;
-					int posLv1 = -30;
 			Vector3 numPos = LvNumber.transform.localPosition;
-			numPos.z = posLv1;
+			numPos.z = -30;
 			LvNumber.transform.localPosition = numPos;
-					int posLv2 = -1000;
 			Vector3 soldoutPos = SoldOut.transform.localPosition;
-			soldoutPos.z = posLv2;
+			soldoutPos.z = -1000;
 			SoldOut.transform.localPosition = soldoutPos;
 		}else{
-					int posLv = -1000;
 			Vector3 lvPos = LvPic.transform.localPosition;
-			lvPos.z = posLv;
+			lvPos.z = -1000;
 			LvPic.transform.localPosition = lvPos;
-					int posLv1 = -1000;
 			Vector3 numPos = LvNumber.transform.localPosition;
-			numPos.z = posLv1;
+			numPos.z = -1000;
 			LvNumber.transform.localPosition = numPos;
-					int posLv2 = -30;
 			Vector3 soldoutPos = SoldOut.transform.localPosition;
-			soldoutPos.z = posLv2;
+			soldoutPos.z = -30;
 			SoldOut.transform.localPosition = soldoutPos;
 		}
 #endregion
@@ -378,17 +361,15 @@ public class ExchangeScrollList : MonoBehaviour{
 								//小さく　下げる
 								_listItemContainer [i - 1].transform.localScale = new Vector3 (0.6f, 0.6f, 0.6f);
 				
-								int posLv = -45;
 								Vector3 itemPos = _listItemContainer [i - 1].transform.localPosition;
-								itemPos.y = posLv;
+								itemPos.y = -45;
 								_listItemContainer [i - 1].transform.localPosition = itemPos;
 						} else {
 								//	大きく　上げる
 								_listItemContainer [i - 1].transform.localScale = new Vector3 (1f, 1f, 1f);
 				
-								int posLv = 0;
 								Vector3 itemPos = _listItemContainer [i - 1].transform.localPosition;
-								itemPos.y = posLv;
+								itemPos.y = 0;
 								_listItemContainer [i - 1].transform.localPosition = itemPos;
 					
 								//今どこのキャラが中央にあるのかを知るために中央に来た時にドットとキャラIndexを更新する
@@ -407,16 +388,14 @@ public class ExchangeScrollList : MonoBehaviour{
 						if (_listItemContainer [i - 1].transform.position.x > 643 || !(_listItemContainer [i - 1].transform.position.x > 353)) {
 								//小さく　下げる
 				
-								int posLv = -45;
 								Vector3 itemPos = _listItemContainer [i - 1].transform.localPosition;
-								itemPos.y = posLv;
+								itemPos.y = -45;
 								_listItemContainer [i - 1].transform.localPosition = itemPos;
 						} else {
 								//	大きく　上げる
 				
-								int posLv = 0;
 								Vector3 itemPos = _listItemContainer [i - 1].transform.localPosition;
-								itemPos.y = posLv;
+								itemPos.y = 0;
 								_listItemContainer [i - 1].transform.localPosition = itemPos;
 					
 								//今どこのキャラが中央にあるのかを知るために中央に来た時にドットとキャラIndexを更新する
@@ -481,10 +460,10 @@ public class ExchangeScrollList : MonoBehaviour{
 		public void _createText ()
 		{
 				//現在のチケット枚数を表示
-				TciketText = (SpriteText)Instantiate (UnitText);
-				TciketText.SetCharacterSize (37);
-				TciketText.Text = CommaDelimited (UserData.perfectTicketNum);
-				TciketText.transform.localPosition = new Vector3 (904, -19, -10);
+				TicketText = (SpriteText)Instantiate (UnitText);
+				TicketText.SetCharacterSize (37);
+				TicketText.Text = CommaDelimited (UserData.perfectTicketNum);
+				TicketText.transform.localPosition = new Vector3 (904, -19, -10);
 		}
 	
 		public void UintText ()
@@ -501,13 +480,9 @@ public class ExchangeScrollList : MonoBehaviour{
 						ExplainTextTop.transform.localPosition = new Vector3 (185, -521, -10);
 				} else {//22以上の場合改行する
 						//文字列を切り出す
-						string text1 = _monsterMaster.text;
-						object text = null;
-						object text2 = null;
-						text = text1.Substring (0, 22);
-						ExplainTextTop.text = (string)(text);
-						text2 = text1.Substring (22, _monsterMaster.text.Length - 22);
-						ExplainTextDown.text = (string)(text2);
+						string description = _monsterMaster.text;
+						ExplainTextTop.text = description.Substring (0, 22);
+						ExplainTextDown.text = description.Substring (22, _monsterMaster.text.Length - 22);
 						ExplainTextTop.transform.localPosition = new Vector3 (185, -495, -10);
 						
 				}
@@ -534,7 +509,7 @@ public class ExchangeScrollList : MonoBehaviour{
 	
 	void _pushExchange (){
 	    bool isNoUse = true;
-		// This mirrors the lock check in InstantiateItemPic, so the dialog's active flag agrees
+		// This mirrors the lock check in InstantiateItemPic, so the dialog's isLock flag agrees
 		// with the card's gray state.
 		int StageOpen = GetStageRealCount (UserData.openMainStage, getStageData (UserData.openMainStage).openSubId);
 	    for( int i=0; i<UserData.partyIndexes.Length ; i++){
@@ -545,19 +520,19 @@ public class ExchangeScrollList : MonoBehaviour{
 	    }
 	    // Party members open no dialog. The button does nothing for them.
 	    if(isNoUse == true){
-	    	bool active = true;
+	    	bool isLock = true;
 			//ここは図鑑解放条件;
 			UnLockMaster unlockmaster = (UnLockMaster)DataBase.GetMasterData(DataBase.MasterNames.UNLOCK, OrderUnit[_selectIndex]);	//指定したキャラのアンロック情報
 			int unitopenStage = GetStageRealCount( unlockmaster.stageMainId, unlockmaster.stageSubId );
-			// active becomes false once the unit's unlock stage has been reached.
+			// isLock becomes false once the unit's unlock stage has been reached.
 			if(unitopenStage <= StageOpen){
-				active = false;
+				isLock = false;
 			}
 
 					PowerUsing powerUsing = (PowerUsing)Instantiate(PowerUsing, new Vector3(0,0,-50), Quaternion.identity);
 					// This GameObject is passed along so the dialog can report back, for example
 					// through _exchangeSuccess.
-					powerUsing.ShowExchange(_selectIndex,active, gameObject);
+					powerUsing.ShowExchange(_selectIndex,isLock, gameObject);
 					}
 				}
 		void OnGUI ()
@@ -567,8 +542,8 @@ public class ExchangeScrollList : MonoBehaviour{
 						return;
 				if (GUI.Button (new Rect (Screen.width - 100, 0, 100, 50), "组合开放\0\0")) {
 						//ユニットを開放
-						foreach (int fall in OrderUnit) {
-								UserData.AddUnit (fall);
+						foreach (int unitId in OrderUnit) {
+								UserData.AddUnit (unitId);
 						}
 				}
 		}

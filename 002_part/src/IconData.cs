@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Boo.Lang.Runtime;
 
 [Serializable]
 public class IconData
@@ -33,7 +32,7 @@ public class IconData
 	/// </summary>
 	public virtual void setCost(int index, int inCost)
 	{
-		if (RuntimeServices.op_Equality(_buyCost, null))
+		if (_buyCost == null)
 		{
 			_buyCost = new int[masterIds.Length];
 		}

@@ -32,7 +32,7 @@ public class Option : MonoBehaviour
 	public GameObject gTextFieldPresentCode;
 	private UITextField	tfAdress;
 	private UITextField	tfMessage;
-	private UITextField	presentcode;
+	private UITextField	tfPresentCode;
 	
 	public IEnumerator Start()
 	{
@@ -74,8 +74,8 @@ public class Option : MonoBehaviour
 	{
 		// The transfer field is cleared on every visit, so a code left over from an earlier visit
 		// is never sent again.
-		presentcode = gTextFieldPresentCode.GetComponent("UITextField") as UITextField;
-		presentcode.Text = string.Empty;	
+		tfPresentCode = gTextFieldPresentCode.GetComponent("UITextField") as UITextField;
+		tfPresentCode.Text = string.Empty;	
 		
 		Present.SetActive(true);
 		OptionSetting.SetActive(false);
@@ -89,7 +89,7 @@ public class Option : MonoBehaviour
 		
 		// Shows the button for the opposite state: with notices off only the on button is visible,
 		// and with notices on only the off button.
-		if (Convert.ToInt32(UserData.pushNotify) == 0) {
+		if (!UserData.pushNotify) {
 			BtnOn.gameObject.SetActive(false);
 			BtnOff.gameObject.SetActive(true);
 		} else {
@@ -135,7 +135,7 @@ public class Option : MonoBehaviour
 	// 引継ぎコード送信ボタン押したとき
 	private void _pushBtnSend()
 	{
-		var presentcode = this.presentcode.Text;
+		var presentcode = tfPresentCode.Text;
 		
 		// Only lengths of 16 or 19 are sent, for example 16 bare characters or 19 with three
 		// separators; any other length shows the frame alert.

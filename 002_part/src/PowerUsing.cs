@@ -19,7 +19,7 @@ public class PowerUsing : MonoBehaviour {
 	public PackedSpriteManager	UnitChara_;
 	public PackedSpriteManager	UnitCharaLine_;
 	private bool	isPowerUpUsing;
-	private int	_selectIndex;
+	private int	_powerUpUnitId;
 	private GameObject	_targetObject;
 	
 	private SpriteText PowerupText;
@@ -28,7 +28,7 @@ public class PowerUsing : MonoBehaviour {
 	private SpriteText CostText;
 
 	private MonsterMaster _monsterMaster;
-	private int _UnitId;
+	private int _exchangeIndex;
 	private AnimeManager _anim;
 	
 	private int[] OrderUnit;
@@ -92,27 +92,27 @@ public class PowerUsing : MonoBehaviour {
 		// BtnYes and BtnPowerUp add a delegate on every call.
 		BtnYes.SetValueChangedDelegate(delegate { _pushBtnYes(); });
 		// This stores the order index, and Tictketcost maps it through OrderUnit again.
-		_UnitId = selectIndex;
+		_exchangeIndex = selectIndex;
 
 	}
 	
 	// 強化の画面を出すときに使います。
-	public void ShowPowerUsing(int selectIndex, GameObject target)
+	public void ShowPowerUsing(int unitId, GameObject target)
 	{
 		_targetObject = target;
 		
 		// 強化するのに必要な金額とか
-		MonsterData monster = DataBase.GetMonsterData(selectIndex);
+		MonsterData monster = DataBase.GetMonsterData(unitId);
 		// The cost is worked out once here and reused by the button check, the texts and the
 		// deduction, so all of them agree.
-		PowerUpScore = UserData.GetPowerUpScore(selectIndex, monster.gradeLevel);
+		PowerUpScore = UserData.GetPowerUpScore(unitId, monster.gradeLevel);
 
 		powerUsing();
 		
-		CreateChara(selectIndex);
-		CreateText(selectIndex);
+		CreateChara(unitId);
+		CreateText(unitId);
 		
-		_selectIndex	= selectIndex;
+		_powerUpUnitId	= unitId;
 		
 		BtnPowerUp.SetValueChangedDelegate(delegate { _pushBtnPowerUp(); });
 	}
@@ -134,7 +134,7 @@ public class PowerUsing : MonoBehaviour {
 	}
 	
 	// テキストデータを作る
-	private void CreateText(int selectIndex)
+	private void CreateText(int unitId)
 	{		
 		// 確認テキスト
 		PowerupText = (SpriteText)Instantiate(UnitText);
@@ -169,16 +169,16 @@ public class PowerUsing : MonoBehaviour {
 		
 	}
 	// アイコン画像
-	private void CreateChara(int selectIndex)
+	private void CreateChara(int unitId)
 	{
 		// きゃら
 		PackedSpriteManager chara = null;
 		chara = (PackedSpriteManager)Instantiate(UnitCharaLine_,Vector3.zero,Quaternion.identity);
-		chara.name = string.Format("CharaIcon_{0}",selectIndex);
+		chara.name = string.Format("CharaIcon_{0}",unitId);
 		chara.transform.parent = ParticularsObject.transform;
 		chara.transform.localPosition = new Vector3(480,-182,-250);
 		chara.gameObject.layer = this.gameObject.layer;
-		chara.SetAnim(0, selectIndex);
+		chara.SetAnim(0, unitId);
 		
 	}
 	// アイコン画像
@@ -205,11 +205,11 @@ public class PowerUsing : MonoBehaviour {
 	}
 	
 	// テキストデータを作る(モンスター解禁時)
-	private void CreateExchangeText(int id, bool isLock)
+	private void CreateExchangeText(int selectIndex, bool isLock)
 	{		
-		_monsterMaster = (MonsterMaster)DataBase.GetMasterData(DataBase.MasterNames.MONSTER, OrderUnit[id]);
+		_monsterMaster = (MonsterMaster)DataBase.GetMasterData(DataBase.MasterNames.MONSTER, OrderUnit[selectIndex]);
 		
-		UnLockMaster unLock = (UnLockMaster)DataBase.GetMasterData(DataBase.MasterNames.MONSTER_UNLOCK, OrderUnit[id]);
+		UnLockMaster unLock = (UnLockMaster)DataBase.GetMasterData(DataBase.MasterNames.MONSTER_UNLOCK, OrderUnit[selectIndex]);
 		int Realstagecount = GetStageRealCount(unLock.stageMainId, unLock.stageSubId);
 				
 		// 確認テキスト
@@ -268,7 +268,7 @@ public class PowerUsing : MonoBehaviour {
 	// 券消費
 	private void Tictketcost()
 	{
-		_monsterMaster = (MonsterMaster)DataBase.GetMasterData(DataBase.MasterNames.MONSTER, OrderUnit[_UnitId]);
+		_monsterMaster = (MonsterMaster)DataBase.GetMasterData(DataBase.MasterNames.MONSTER, OrderUnit[_exchangeIndex]);
 		// Tickets are deducted without calling UserData.Save, unlike the points path.
 		UserData.perfectTicketNum	-= _monsterMaster.ticket_price;
 		_targetObject.SendMessage("_exchangeSuccess");

@@ -104,14 +104,12 @@ public class ResultTwoManager : MonoBehaviour
 
 	private void _pushBtnExchange()
 	{
-		ResultTwoManager resultTwoManager = this;
-		StartCoroutine_Auto(resultTwoManager._next(1));
+		StartCoroutine_Auto(_next(1));
 	}
 
 	private void _pushBtnNext()
 	{
-		ResultTwoManager resultTwoManager = this;
-		StartCoroutine_Auto(resultTwoManager._next(0));
+		StartCoroutine_Auto(_next(0));
 	}
 
 	public virtual IEnumerator Play()
@@ -178,7 +176,7 @@ public class ResultTwoManager : MonoBehaviour
 		// clearTime is divided by 30 before subtracting it from limitTime; a result below zero
 		// gives no bonus instead of a negative one. With limitTime 120, clearTime 2700 and
 		// timeBonus 10: (120 - 90) * 10 = 300.
-		int timeBonus = Mathf.Max(0, UnityBuiltins.parseInt(_stageMaster.limitTime - UserData.clearTime / 30) * _stageMaster.timeBonus);
+		int timeBonus = Mathf.Max(0, (_stageMaster.limitTime - UserData.clearTime / 30) * _stageMaster.timeBonus);
 		StartCoroutine_Auto(_setScore(baseScoreText, UserData.score, "{0}"));
 		StartCoroutine_Auto(_anim.FadeIn(baseScore, appearTextTime));
 		StartCoroutine_Auto(_anim.FadeIn(baseScoreText, appearTextTime));

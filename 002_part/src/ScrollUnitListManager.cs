@@ -89,8 +89,7 @@ public class ScrollUnitListManager : MonoBehaviour
                 _listItemContainer[i] = ((GameObject)(UnityEngine.Object.Instantiate(ItemContainer_, Vector3.zero, Quaternion.identity)));
                 _listItemContainer[i].name = string.Format("Container_{0}", i);
                 {
-                    PackedSpriteManager UnitChara = null;
-                    UnitChara = ((PackedSpriteManager)(UnityEngine.Object.Instantiate(UnitChara_, Vector3.zero, Quaternion.identity)));
+                    PackedSpriteManager UnitChara = ((PackedSpriteManager)(UnityEngine.Object.Instantiate(UnitChara_, Vector3.zero, Quaternion.identity)));
                     // Every child gets a name ending in its carousel index; SetUnitObjectData
                     // finds these objects again by name, so the formats must stay in step.
                     UnitChara.name = string.Format("UnitChara_{0}", i);
@@ -490,17 +489,17 @@ public class ScrollUnitListManager : MonoBehaviour
         PU.ShowPowerUsing(OrderUnit[_selectIndex], gameObject);
     }
     /// <summary>
-    /// id is the carousel index used in object names; orderid is the unit id used for the cost
+    /// index is the carousel index used in object names; unitId is the unit id used for the cost
     /// lookup.
     /// </summary>
-    private void _createText(int id, int orderid)
+    private void _createText(int index, int unitId)
     {
         SpriteText SkillText = ((SpriteText)(UnityEngine.Object.Instantiate(UnitText)));
         SkillText.color = Color.white;
         SkillText.SetCharacterSize(30);
         SkillText.text = _monsterdata.skillDispName(1);
-        SkillText.name = string.Format("SkillText_{0}", id);
-        SkillText.transform.parent = _listItemContainer[id].transform;
+        SkillText.name = string.Format("SkillText_{0}", index);
+        SkillText.transform.parent = _listItemContainer[index].transform;
         SkillText.transform.localPosition = new Vector3(50, -15, -40);
         SkillText.gameObject.layer = gameObject.layer;
         SpriteText GpText = ((SpriteText)(UnityEngine.Object.Instantiate(UnitText)));
@@ -513,18 +512,18 @@ public class ScrollUnitListManager : MonoBehaviour
         }
         else
         {
-            GpText.text = CommaDelimited(UserData.GetPowerUpScore(orderid, _monsterdata.gradeLevel));
+            GpText.text = CommaDelimited(UserData.GetPowerUpScore(unitId, _monsterdata.gradeLevel));
         }
-        GpText.name = string.Format("GpText_{0}", id);
-        GpText.transform.parent = _listItemContainer[id].transform;
+        GpText.name = string.Format("GpText_{0}", index);
+        GpText.transform.parent = _listItemContainer[index].transform;
         GpText.transform.localPosition = new Vector3(20, -60, -40);
         GpText.gameObject.layer = gameObject.layer;
         SpriteText CharaText = ((SpriteText)(UnityEngine.Object.Instantiate(UnitText)));
         CharaText.color = UserData.ColorHex(2645964);
         CharaText.SetCharacterSize(30);
         CharaText.text = _monsterdata.masterName;
-        CharaText.name = string.Format("CharaText_{0}", id);
-        CharaText.transform.parent = _listItemContainer[id].transform;
+        CharaText.name = string.Format("CharaText_{0}", index);
+        CharaText.transform.parent = _listItemContainer[index].transform;
         CharaText.transform.localPosition = new Vector3(25, 118, -40);
         CharaText.gameObject.layer = gameObject.layer;
     }
@@ -564,12 +563,8 @@ public class ScrollUnitListManager : MonoBehaviour
         else
         {
             var str = _monsterdata.text;
-            object s1 = null;
-            object s2 = null;
-            s1 = str.Substring(0, 22);
-            ExplainTextTop.text = ((string)(s1));
-            s2 = str.Substring(22, _monsterdata.text.Length - 22);
-            ExplainTextDown.text = ((string)(s2));
+            ExplainTextTop.text = str.Substring(0, 22);
+            ExplainTextDown.text = str.Substring(22, _monsterdata.text.Length - 22);
             // With two lines, the top line moves up from y -521 to -495 so both lines fit above
             // -547.
             ExplainTextTop.transform.localPosition = new Vector3(185, -495, -10);

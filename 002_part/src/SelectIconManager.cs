@@ -103,26 +103,26 @@ public class SelectIconManager   : MonoBehaviour {
 	/// </summary>
 	public void GetUseMasterIds ()
 	{
-		var bln = false;
+		var hasDeckUnit = false;
 		var commonData = new CommonData();
-		var pm = 0;
-		var ln = 0;
+		var masterId = 0;
+		var deckIndex = 0;
 		// The popup always opens on iconDatas[1]; its masterIds and subPos are overwritten here.
 		this._selectedIcon = this.iconDatas[1];
 		this._selectedIcon.masterIds = new int[SelectIconManager.ICON_COUNT];
 		for (var i = 0; i < SelectIconManager.ICON_COUNT; i++) {
 			if (i < SelectIconManager.ICON_COUNT / 2) {
-				ln = i;
-				pm = commonData.DeckA[ln];
+				deckIndex = i;
+				masterId = commonData.DeckA[deckIndex];
 			} else {
-				ln = i % (SelectIconManager.ICON_COUNT / 2);
-				pm = commonData.DeckB[ln];
+				deckIndex = i % (SelectIconManager.ICON_COUNT / 2);
+				masterId = commonData.DeckB[deckIndex];
 			}
-			if (pm != -1) bln = true;
-			this._selectedIcon.masterIds[i] = pm;
+			if (masterId != -1) hasDeckUnit = true;
+			this._selectedIcon.masterIds[i] = masterId;
 		}
 		// The default ids replace the deck ids only if every slot was -1.
-		if (!bln) this._selectedIcon.masterIds = SelectIconManager.DefaultMasterIds; //ディフォルト
+		if (!hasDeckUnit) this._selectedIcon.masterIds = SelectIconManager.DefaultMasterIds; //ディフォルト
 		this._selectedIcon.subPos = SelectIconManager.DefaultSubPos; //ディフォルト
 	}
 
@@ -218,7 +218,7 @@ public class SelectIconManager   : MonoBehaviour {
 			// later code must not read them at this index.
 			if (UserData.IsPartyUnitId(_selectedIcon.masterIds[i]) && _selectedIcon.masterIds[i] != 3) {
 				this._subBtns[i] = (UIButton)GameObject.Instantiate(this.btnSubIcons[_selectedIcon.masterIds[i]]);
-				this._monsterDatas[i] = (MonsterData)DataBase.GetMonsterData(_selectedIcon.masterIds[i]);
+				this._monsterDatas[i] = DataBase.GetMonsterData(_selectedIcon.masterIds[i]);
 				// The cost is taken from level 1 and stored so that both the text and the later
 				// payment use the same value.
 				this._selectedIcon.setCost(i, this._monsterDatas[i].buyCost(1));

@@ -70,21 +70,21 @@ public class StatusWindowManager   : MonoBehaviour {
 		var bigStarNum = this._monsterData.atkStarNum(inLevel) / 10;
 		var smallStarNum = this._monsterData.atkStarNum(inLevel) % 10;
 		// Both rows start at the same x and step separately, big stars at y 13 and small at y 2.
-		var width1 = this.starInitWidth;
-		var width2 = this.starInitWidth;
+		var bigStarX = this.starInitWidth;
+		var smallStarX = this.starInitWidth;
 		for (int i = 0; i < bigStarNum; i ++) {
 			var sprite = (PackedSpriteManager)GameObject.Instantiate(this.bigStar);
 			sprite.transform.parent = this.atkStarObject;
-			sprite.transform.localPosition = new Vector3(width1, 13, -1);
+			sprite.transform.localPosition = new Vector3(bigStarX, 13, -1);
 			this._stars.Add(sprite);
-			width1 += this.bigStarSpaceWidth;
+			bigStarX += this.bigStarSpaceWidth;
 		}
 		for (int i = 0; i < smallStarNum; i ++) {
 			var sprite = (PackedSpriteManager)GameObject.Instantiate(this.smallStar);
 			sprite.transform.parent = this.atkStarObject;
-			sprite.transform.localPosition = new Vector3(width2, 2, -1);
+			sprite.transform.localPosition = new Vector3(smallStarX, 2, -1);
 			this._stars.Add(sprite);
-			width2 += this.smallStarSpaceWidth;
+			smallStarX += this.smallStarSpaceWidth;
 		}
 	}
 }

@@ -262,7 +262,7 @@ public class TDManager : MonoBehaviour
 		if(UserData.OpenStage(_stageMaster.unlockStageId, true))
 		{
 			int userStage = GetStageRealCount(UserData.openMainStage, getStageData(UserData.openMainStage).openSubId);
-			FlurryRecordManager.GetInstance().Record (FlurryPoint.CLEAR_STAGE, (UnityScript.Lang.Array)(System.Array)new int[] { userStage });
+			FlurryRecordManager.GetInstance().Record (FlurryPoint.CLEAR_STAGE, new int[] { userStage });
             int stage = getStageData(UserData.openMainStage).openSubId;
             // Sent only when this first unlock moves play from the first stage to the second.
             if (currentstage == 1 && stage == 2) FoxRec();
@@ -295,7 +295,7 @@ public class TDManager : MonoBehaviour
 		else
 		{
 			int userStage = GetStageRealCount(UserData.openMainStage, getStageData(UserData.openMainStage).openSubId);
-			FlurryRecordManager.GetInstance().Record (FlurryPoint.CLEAR_STAGE, (UnityScript.Lang.Array)(System.Array)new int[] { userStage });
+			FlurryRecordManager.GetInstance().Record (FlurryPoint.CLEAR_STAGE, new int[] { userStage });
 
 			if(status == 0)
             {

@@ -109,8 +109,8 @@ public class UnLockManager : MonoBehaviour
 		charaLine.SetAnim(0, selectIndex);
 
 		// The unlock text comes from the UNIT master row with the same index.
-		UnitMaster act = (UnitMaster)DataBase.GetMasterData( DataBase.MasterNames.UNIT, selectIndex );
-		unitText.Text = act.text;
+		UnitMaster unitMaster = (UnitMaster)DataBase.GetMasterData( DataBase.MasterNames.UNIT, selectIndex );
+		unitText.Text = unitMaster.text;
 	}
 
 	//----------------------------------------------

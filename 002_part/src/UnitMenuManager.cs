@@ -178,18 +178,18 @@ public class UnitMenuManager : MonoBehaviour
 			_btnLevelup.transform.parent = transform;
 			_btnLevelup.controlIsEnabled = false;
 
-			StatusWindowManager windw = (StatusWindowManager)Instantiate(statusWindow);
-			windw.transform.parent = _btnLevelup.transform;
-			windw.transform.localPosition = windw.statusWindowPos;
-			windw.setData(_unitData.monsterData, _unitData.level, _unitData.monsterData.unitType);
-			windw.setColorEnabled();
+			StatusWindowManager window = (StatusWindowManager)Instantiate(statusWindow);
+			window.transform.parent = _btnLevelup.transform;
+			window.transform.localPosition = window.statusWindowPos;
+			window.setData(_unitData.monsterData, _unitData.level, _unitData.monsterData.unitType);
+			window.setColorEnabled();
 
-			PackedSpriteManager psm = (PackedSpriteManager)Instantiate(levelLabelBig);
-			psm.transform.parent = _btnLevelup.transform;
-			psm.transform.localPosition = levelLabelBigPos;
+			PackedSpriteManager levelLabel = (PackedSpriteManager)Instantiate(levelLabelBig);
+			levelLabel.transform.parent = _btnLevelup.transform;
+			levelLabel.transform.localPosition = levelLabelBigPos;
 			// Max level uses frame level-2 where the other path uses level-1; at level 5 that is
 			// frame 3 against frame 4.
-			psm.SetAnim(0, _unitData.level-2);
+			levelLabel.SetAnim(0, _unitData.level-2);
 
 			levelupAllow.transform.parent = _btnLevelup.transform;
 			levelupAllow.transform.localPosition = levelupAllowPos;
@@ -221,31 +221,31 @@ public class UnitMenuManager : MonoBehaviour
 			levelupAllow.SetAnim(0, 2);	
 
 			//レベル__
-			PackedSpriteManager chainTexture = (PackedSpriteManager)Instantiate(levelLabelBig);
-			chainTexture.transform.parent = _btnLevelup.transform;
-			chainTexture.transform.localPosition = levelLabelBigPos;
-			chainTexture.SetAnim(0, _unitData.level-1);	
+			PackedSpriteManager levelLabel = (PackedSpriteManager)Instantiate(levelLabelBig);
+			levelLabel.transform.parent = _btnLevelup.transform;
+			levelLabel.transform.localPosition = levelLabelBigPos;
+			levelLabel.SetAnim(0, _unitData.level-1);	
 			//perform processing backward status window 強化後のユニット画像
-			UIButton the_e = (UIButton)Instantiate(charaIcons[_unitData.masterId]);
-			the_e.transform.parent = _btnLevelup.transform;
-			the_e.transform.localPosition = beforeWindowPos;
-			the_e.controlIsEnabled = false;
+			UIButton beforeIcon = (UIButton)Instantiate(charaIcons[_unitData.masterId]);
+			beforeIcon.transform.parent = _btnLevelup.transform;
+			beforeIcon.transform.localPosition = beforeWindowPos;
+			beforeIcon.controlIsEnabled = false;
 
 			//세팅 강화후 스테이터스창
 			_beforeWindow = (StatusWindowManager)Instantiate(statusWindow);
-			_beforeWindow.transform.parent = the_e.transform;
+			_beforeWindow.transform.parent = beforeIcon.transform;
 			_beforeWindow.transform.localPosition = _beforeWindow.statusWindowPos;
 			_beforeWindow.setData(_unitData.monsterData, _unitData.level);
 			_beforeWindow.changeLabel(_unitData.monsterData.unitType, 1);
 			// The current-level icon is drawn at 85% scale and 50% filter so the next-level window
 			// stands out.
-			the_e.transform.localScale = new Vector3(0.85f, 0.85f, 1);
+			beforeIcon.transform.localScale = new Vector3(0.85f, 0.85f, 1);
 			_beforeWindow.allFilter(0.5f);
 			//강화후 레벨__
-			PackedSpriteManager ess = (PackedSpriteManager)Instantiate(levelLabelSmall);
-			ess.transform.parent = _btnLevelup.transform;
-			ess.transform.localPosition = levelLabelSmallPos;
-			ess.SetAnim(0, _unitData.level-1);
+			PackedSpriteManager smallLevelLabel = (PackedSpriteManager)Instantiate(levelLabelSmall);
+			smallLevelLabel.transform.parent = _btnLevelup.transform;
+			smallLevelLabel.transform.localPosition = levelLabelSmallPos;
+			smallLevelLabel.SetAnim(0, _unitData.level-1);
 		}			
 	}
 	
@@ -264,8 +264,8 @@ public class UnitMenuManager : MonoBehaviour
 		{
 			_sellTextIcon = (SpriteText)Instantiate( costTextIcon );
 			// The sell price icon is a copy of the level-up one with its child sprite hidden.
-			PackedSpriteManager g = (PackedSpriteManager)_sellTextIcon.GetComponentInChildren(typeof(PackedSpriteManager)) as PackedSpriteManager;
-			g.gameObject.SetActive(false);
+			PackedSpriteManager iconSprite = (PackedSpriteManager)_sellTextIcon.GetComponentInChildren(typeof(PackedSpriteManager));
+			iconSprite.gameObject.SetActive(false);
 
 			_sellTextIcon.transform.parent = this.btnSell.transform;
 			_sellTextIcon.transform.localPosition = sellCostTextPos;

@@ -608,20 +608,20 @@ public class LoadLocalMasterManager : MonoBehaviour
 	
 	private string[] _getDataArrayFromFileName( string dataName )
 	{
-		string str = String.Format( _fileNameFormat, dataName );
+		string resourcePath = String.Format( _fileNameFormat, dataName );
 		// Resources.Load returns null when no asset exists at the path, which is handled just
 		// below.
-		TextAsset txt1 = (TextAsset)Resources.Load( str, typeof(TextAsset) );
+		TextAsset textAsset = (TextAsset)Resources.Load( resourcePath, typeof(TextAsset) );
 		
-		if( txt1 == null )
+		if( textAsset == null )
 		{
-			LHDebug.LogWarning( str + "不存在" );
+			LHDebug.LogWarning( resourcePath + "不存在" );
 			return null;
 		}
 		
 		// Split only on '\n', so files saved with CRLF keep a trailing '\r' on each line. That
 		// reaches the last column of every row; string fields there keep it, and Trim in the
 		// callers only affects the emptiness check.
-		return txt1.text.Split('\n');
+		return textAsset.text.Split('\n');
 	}
 }
