@@ -28,7 +28,7 @@ namespace GameServer
 {
 	public class Server
 	{
-		/// NETWORK_STATUS values (001_LitJson/src/APIConstants.cs).
+		/// NETWORK_STATUS values (src/APIConstants.cs).
 		public const int SUCCESS = 0, ERROR_PARAM = 2, ERROR_NO_LOGIN = 4, ERROR_LESS_MEDAL = 12,
 			ERROR_MAINTENANCE = 20, ERROR_CLIENT_VERSION = 30,
 			ERROR_PAYMENT_ALREADY_PURCHASED = 40, ERROR_PAYMENT_RECEIPT_NOT_FOUND = 42;
