@@ -270,12 +270,7 @@ public class CharaManager : MonoBehaviour {
 
 		// 売却されたユニットを削除
 		if (_releaseUnitId != -1) {
-			foreach (UnitData unit in _units) {
-				if (unit.unitId == _releaseUnitId) {
-					_units.Remove(unit);
-					break;
-				}
-			}
+			_units.Remove(getUnit(_releaseUnitId));
 			_releaseUnitId = -1;
 		}
 	}
